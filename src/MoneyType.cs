@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class MoneyType
+{
+    public int quantity;
+    public string identificationName;
+}
