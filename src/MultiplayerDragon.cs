@@ -397,7 +397,7 @@ public class MultiplayerDragon : MonoBehaviour
                     // Take a copy rather than the shared list, so later changes to the manager's
                     // list are detected by the count comparison above.
                     spawnedMultiplayerDragons = MultiplayerManager.spawnedMultiplayerDragons.GetRange(0, MultiplayerManager.spawnedMultiplayerDragons.Count);
-                    destroyedBuildings = MultiplayerManager.destroyedBuildings;
+                    destroyedBuildings = (int)MultiplayerManager.destroyedBuildings;
                 }
                 else
                 {

@@ -2,39 +2,6 @@ using UnityEngine;
 using Money;
 using UnityEngine.UI;
 
-[System.Serializable]
-public class Spell
-{
-    public string name;
-    public int cost;
-    public int productionTime;
-    public int unlocksAtLevel;
-    public Sprite icon;
-    public string description;
-    public bool autoUnlock;
-
-    public GameObject realButton;
-
-    // Variables used in the list of spells in production
-    public GameObject button;
-    public float remainingTime;
-
-    public Spell Clone()
-    {
-        var newSpell = new Spell();
-        newSpell.name = name;
-        newSpell.cost = cost;
-        newSpell.productionTime = productionTime;
-        newSpell.unlocksAtLevel = unlocksAtLevel;
-        newSpell.icon = icon;
-        newSpell.description = description;
-        newSpell.autoUnlock = autoUnlock;
-
-        return newSpell;
-    }
-}
-
-
 public class SpellsManager : MonoBehaviour
 {
     public System.Collections.Generic.List<Spell> allSpells;
@@ -231,7 +198,7 @@ public class SpellsManager : MonoBehaviour
         {
             if(s.name == name)
             {
-                spellToDisplay = s.Clone();
+                spellToDisplay = (Spell) s.Clone();
             }
         }
 

@@ -1,0 +1,62 @@
+// The scene that the Unity player would load: built by the host from the game's own components, one file per area.
+// Roots are kept inactive while they are built, so that every inspector value is in place before Awake, as in Unity.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+public static partial class Scene
+{
+    static readonly List<KeyValuePair<GameObject, bool>> roots = new List<KeyValuePair<GameObject, bool>>();
+
+    public static void Build()
+    {
+        BuildManagers();
+        foreach (var root in roots) root.Key.SetActive(root.Value);
+    }
+
+    /// <summary>A scene object; a root is held inactive until the whole scene is built.</summary>
+    public static GameObject Obj(string name, Transform parent = null, bool active = true)
+    {
+        var go = new GameObject(name);
+        Place(go, parent, active);
+        return go;
+    }
+
+    /// <summary>A UI object (RectTransform).</summary>
+    public static GameObject Ui(string name, Transform parent = null, bool active = true)
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        Place(go, parent, active);
+        return go;
+    }
+
+    static void Place(GameObject go, Transform parent, bool active)
+    {
+        if (parent == null)
+        {
+            roots.Add(new KeyValuePair<GameObject, bool>(go, active));
+            go.SetActive(false);
+        }
+        else
+        {
+            go.transform.SetParent(parent, false);
+            if (!active) go.SetActive(false);
+        }
+    }
+
+    public static Text Label(string name, Transform parent, string text = "", bool active = true)
+    {
+        var label = Ui(name, parent, active).AddComponent<Text>();
+        label.text = text;
+        return label;
+    }
+
+    public static Button Btn(string name, Transform parent, UnityAction onClick = null, bool active = true)
+    {
+        var button = Ui(name, parent, active).AddComponent<Button>();
+        button.gameObject.AddComponent<Image>();
+        if (onClick != null) button.onClick.AddListener(onClick);
+        return button;
+    }
+}

@@ -1,0 +1,6 @@
+public enum BackgroundMusic
+{
+    Main,
+    Battle,
+    Normal
+}

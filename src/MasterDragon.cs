@@ -1,0 +1,6 @@
+public enum MasterDragon
+{
+    Sun,
+    Moon,
+    Rainbow
+}

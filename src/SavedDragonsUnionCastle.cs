@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class SavedDragonsUnionCastle
+{
+    public SerializableVector3 slotId;
+    public DragonsUnionCastleSaves identifier;
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class SavedGoldenTree
+{
+    public SerializableVector3 slotId;
+    public GoldenTreeSaves identifier;
+}

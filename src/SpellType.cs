@@ -1,0 +1,11 @@
+public enum SpellType
+{
+    Fire,
+    Shield,
+    Wall,
+    BlackHole,
+    Hypernova,
+    Rainbow,
+    Shrink,
+    Skeletal
+}

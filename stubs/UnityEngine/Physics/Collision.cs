@@ -1,0 +1,14 @@
+// Stand-in for Unity's UnityEngine.Collision: the other side of a contact, as given to OnCollisionEnter.
+namespace UnityEngine
+{
+    public class Collision
+    {
+        readonly Collider m_Collider;
+
+        internal Collision(Collider other) { m_Collider = other; }
+
+        public Collider collider { get { return m_Collider; } }
+        public GameObject gameObject { get { return m_Collider.gameObject; } }
+        public Transform transform { get { return m_Collider.transform; } }
+    }
+}

@@ -1,0 +1,15 @@
+// Stand-in for Unity's UnityEngine.Serialization.FormerlySerializedAs: a field's former name; does nothing here.
+using System;
+
+namespace UnityEngine.Serialization
+{
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true, Inherited = false)]
+    public class FormerlySerializedAsAttribute : Attribute
+    {
+        readonly string m_OldName;
+
+        public FormerlySerializedAsAttribute(string oldName) { m_OldName = oldName; }
+
+        public string oldName { get { return m_OldName; } }
+    }
+}

@@ -1,0 +1,41 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace Game.Tests
+{
+    /// <summary>Runs the host as the player would: its own process, a data folder of the test's, commands on stdin.</summary>
+    public sealed class GameHost : IDisposable
+    {
+        public readonly string DataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+        public string SavePath { get { return Path.Combine(DataDir, "data/data/com.valdalix.cuddlydragons/files/SaveGame.dat"); } }
+
+        /// <summary>Starts the game, types the commands, and returns all it printed.</summary>
+        public string Run(params string[] commands)
+        {
+            var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll"))
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false,
+            };
+            start.Environment["GAME_DATA_DIR"] = DataDir;
+            using (var process = Process.Start(start))
+            {
+                var error = process.StandardError.ReadToEndAsync();
+                foreach (var command in commands) process.StandardInput.WriteLine(command);
+                process.StandardInput.Close();
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return output + error.Result;
+            }
+        }
+
+        public void Dispose()
+        {
+            if (Directory.Exists(DataDir)) Directory.Delete(DataDir, true);
+        }
+    }
+}
