@@ -38,6 +38,9 @@ public static class Commands
                     EventSystem.Drag(Need(rest[0]), Need(rest[1]));
                     Engine.Frame(Step);
                     break;
+                case "type":
+                    Need(rest[0]).GetComponent<InputField>().text = string.Join(" ", rest.Skip(1));
+                    break;
                 case "key":
                     Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest[0], true));
                     Engine.Frame(Step);

@@ -12,8 +12,22 @@ public static partial class Scene
     public static void Build()
     {
         BuildManagers();
+        BuildTown();
+        BuildDragons();
+        BuildProduction();
+        BuildBattle();
+        BuildOnline();
+        BuildShop();
         foreach (var root in roots) root.Key.SetActive(root.Value);
     }
+
+    // The areas, one file each (partial: an area not written yet adds nothing).
+    static partial void BuildTown();
+    static partial void BuildDragons();
+    static partial void BuildProduction();
+    static partial void BuildBattle();
+    static partial void BuildOnline();
+    static partial void BuildShop();
 
     /// <summary>A scene object; a root is held inactive until the whole scene is built.</summary>
     public static GameObject Obj(string name, Transform parent = null, bool active = true)

@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.Debug: the game's log lines go to standard output.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -12,10 +13,14 @@ namespace UnityEngine
         public static void LogError(object message) { Console.WriteLine("Error: " + message); }
         public static void LogError(object message, Object context) { LogError(message); }
         public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
+        static readonly HashSet<string> shownExceptions = new HashSet<string>();
+
+        /// <summary>Prints an exception once, as the console's collapse does for its repeats every frame.</summary>
         public static void LogException(Exception exception)
         {
             var trace = (exception.StackTrace ?? "").Split('\n');
-            Console.WriteLine("Exception: " + exception.GetType().Name + ": " + exception.Message + " " + (trace.Length > 0 ? trace[0].Trim() : ""));
+            string line = "Exception: " + exception.GetType().Name + ": " + exception.Message + " " + trace[0].Trim();
+            if (shownExceptions.Add(line)) Console.WriteLine(line);
         }
         public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
