@@ -44,6 +44,7 @@ public static class Commands
                 case "key":
                     Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest[0], true));
                     Engine.Frame(Step);
+                    Engine.Frame(Step);
                     break;
                 case "call":
                     Call(rest[0], rest.Skip(1).ToArray());
@@ -161,6 +162,8 @@ public static class Commands
         if (field != null) line.Append(" [input \"" + field.text + "\"]");
         var slider = go.GetComponent<Slider>();
         if (slider != null) line.Append(" [value " + slider.value.ToString(CultureInfo.InvariantCulture) + "]");
+        var particles = go.GetComponent<ParticleSystem>();
+        if (particles != null) line.Append(" [emission " + particles.emission.rateOverTime.constant.ToString(CultureInfo.InvariantCulture) + "]");
         Console.WriteLine(line);
         foreach (Transform child in t) Show(child, depth + 1);
     }

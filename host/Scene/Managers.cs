@@ -97,6 +97,11 @@ public static partial class Scene
         BuildSounds();
         BuildTutorial();
 
+        var ambient = Obj("AmbientParticles").AddComponent<ParticleSystem>();
+        var emission = ambient.emission;
+        emission.rateOverTime = new ParticleSystem.MinMaxCurve(20f);
+        ambient.gameObject.AddComponent<ParticlesSaving>();
+
         buildingMenu.buildingPlacement = buildingPlacement;
         buildingMenu.dragonsPlacement = dragonsPlacement;
         buildingMenu.buildingMovement = buildingMovement;
@@ -140,6 +145,7 @@ public static partial class Scene
         Btn("RateButton", rateUsCanvas.transform, () => updatingManager.RateUs());
         Btn("CloseButton", rateUsCanvas.transform, () => rateUsCanvas.SetActive(false));
         Label("Title", rateUsCanvas.transform).gameObject.AddComponent<LocalizedText>().key = "rate_us";
+        Label("Title", exitCanvas.transform).gameObject.AddComponent<LocalizedText>().key = "exit_question";
     }
 
     static void BuildSounds()

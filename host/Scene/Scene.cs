@@ -9,6 +9,9 @@ public static partial class Scene
 {
     static readonly List<KeyValuePair<GameObject, bool>> roots = new List<KeyValuePair<GameObject, bool>>();
 
+    /// <summary>The shop's building prefabs by identificationName (made by the town area, configured by the others).</summary>
+    public static readonly Dictionary<string, GameObject> buildingPrefabs = new Dictionary<string, GameObject>();
+
     public static void Build()
     {
         BuildManagers();

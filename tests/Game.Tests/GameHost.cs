@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 
@@ -8,6 +9,9 @@ namespace Game.Tests
     public sealed class GameHost : IDisposable
     {
         public readonly string DataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+        /// <summary>Settings for the host process (GAME_SERVER_URL, GAME_PLAYER_NAME ...).</summary>
+        public readonly Dictionary<string, string> Settings = new Dictionary<string, string>();
 
         public string SavePath { get { return Path.Combine(DataDir, "data/data/com.valdalix.cuddlydragons/files/SaveGame.dat"); } }
 
@@ -22,6 +26,7 @@ namespace Game.Tests
                 UseShellExecute = false,
             };
             start.Environment["GAME_DATA_DIR"] = DataDir;
+            foreach (var setting in Settings) start.Environment[setting.Key] = setting.Value;
             using (var process = Process.Start(start))
             {
                 var error = process.StandardError.ReadToEndAsync();
