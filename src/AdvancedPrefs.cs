@@ -22,17 +22,15 @@ namespace VelvilorEngine.Prefs
 
         private static Store store;
         private static string storePath;
-        private static DateTime storeTime;
 
-        // Reads the file again when the data folder or the file has changed since the last read.
+        // Reads the file again when the data folder has changed since the last read.
         private static Store Load()
         {
             string path = Path.Combine(Application.persistentDataPath, "AdvancedPrefs.json");
-            if (store == null || path != storePath || File.GetLastWriteTimeUtc(path) != storeTime)
+            if (store == null || path != storePath)
             {
                 store = File.Exists(path) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(path)) : new Store();
                 storePath = path;
-                storeTime = File.GetLastWriteTimeUtc(path);
             }
             return store;
         }
@@ -41,7 +39,6 @@ namespace VelvilorEngine.Prefs
         {
             Directory.CreateDirectory(Path.GetDirectoryName(storePath));
             File.WriteAllText(storePath, JsonSerializer.Serialize(store));
-            storeTime = File.GetLastWriteTimeUtc(storePath);
         }
 
         public static void SetInt(string key, int value)

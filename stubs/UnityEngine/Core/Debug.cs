@@ -18,9 +18,9 @@ namespace UnityEngine
         /// <summary>Prints an exception once, as the console's collapse does for its repeats every frame.</summary>
         public static void LogException(Exception exception)
         {
+            if (!shownExceptions.Add(exception.GetType().Name + exception.Message + exception.TargetSite)) return;
             var trace = (exception.StackTrace ?? "").Split('\n');
-            string line = "Exception: " + exception.GetType().Name + ": " + exception.Message + " " + trace[0].Trim();
-            if (shownExceptions.Add(line)) Console.WriteLine(line);
+            Console.WriteLine("Exception: " + exception.GetType().Name + ": " + exception.Message + " " + trace[0].Trim());
         }
         public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }

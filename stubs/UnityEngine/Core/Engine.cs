@@ -16,7 +16,9 @@ namespace UnityEngine
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<Timer> timers = new List<Timer>();
         static readonly List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
-        static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+        static readonly Dictionary<Type, Array> liveCache = new Dictionary<Type, Array>();
+        static GameObject[] sceneCache;
         static readonly Assembly stubs = typeof(Engine).Assembly;
         static float fixedClock;
 
@@ -38,6 +40,7 @@ namespace UnityEngine
         {
             var go = new GameObject(name);
             go.isAssetRoot = true;
+            Changed();
             return go;
         }
 
@@ -96,7 +99,7 @@ namespace UnityEngine
 
         static MethodInfo Method(Type type, string name)
         {
-            string key = type.FullName + "." + name;
+            var key = (type, name);
             if (methods.TryGetValue(key, out var found)) return found;
             for (var t = type; t != null && found == null; t = t.BaseType)
                 found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
@@ -138,7 +141,18 @@ namespace UnityEngine
 
         // ---- lifecycle ----
 
-        internal static void Register(GameObject go) { gameObjects.Add(go); }
+        internal static void Register(GameObject go)
+        {
+            gameObjects.Add(go);
+            Changed();
+        }
+
+        /// <summary>The scene's objects, their activity or their components changed: the cached queries are stale.</summary>
+        internal static void Changed()
+        {
+            sceneCache = null;
+            liveCache.Clear();
+        }
 
         internal static void ComponentAdded(Component c)
         {
@@ -173,6 +187,7 @@ namespace UnityEngine
 
         internal static void ActivationChanged(GameObject go, bool nowActive)
         {
+            Changed();
             if (go.IsAsset) return;
             foreach (var c in go.components.ToArray())
             {
@@ -204,6 +219,7 @@ namespace UnityEngine
         internal static void DestroyNow(Object obj)
         {
             if (obj == null) return;
+            Changed();
             if (obj is GameObject go)
             {
                 foreach (var child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
@@ -212,6 +228,7 @@ namespace UnityEngine
                 var parent = go.transform.parentT;
                 if (parent != null) parent.children.Remove(go.transform);
                 gameObjects.Remove(go);
+                Changed();
             }
             else if (obj is Component c)
             {
@@ -242,7 +259,7 @@ namespace UnityEngine
 
         internal static IEnumerable<GameObject> SceneGameObjects()
         {
-            return gameObjects.Where(g => !g.destroyed && g.activeInHierarchy && !g.IsAsset).ToArray();
+            return sceneCache ?? (sceneCache = gameObjects.Where(g => !g.destroyed && g.activeInHierarchy && !g.IsAsset).ToArray());
         }
 
         /// <summary>Every scene object, active or not (the host's find and show).</summary>
@@ -253,7 +270,9 @@ namespace UnityEngine
 
         internal static IEnumerable<T> Live<T>() where T : Component
         {
-            return SceneGameObjects().SelectMany(g => g.components.OfType<T>()).Where(c => !c.destroyed).ToArray();
+            if (!liveCache.TryGetValue(typeof(T), out var live))
+                liveCache[typeof(T)] = live = SceneGameObjects().SelectMany(g => g.components.OfType<T>()).Where(c => !c.destroyed).ToArray();
+            return ((T[])live).Where(c => !c.destroyed);
         }
 
         internal static IEnumerable<Object> SceneObjects(Type type, bool includeInactiveAndAssets)

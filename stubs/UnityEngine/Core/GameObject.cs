@@ -43,6 +43,7 @@ namespace UnityEngine
         {
             c.go = this;
             components.Add(c);
+            Engine.Changed();
         }
 
         public Transform transform { get { return ownTransform; } }

@@ -91,6 +91,7 @@ namespace UnityEngine
             bool wasActive = gameObject.activeInHierarchy;
             if (parentT != null) parentT.children.Remove(this);
             parentT = newParent;
+            Engine.Changed();
             if (newParent != null) newParent.children.Add(this);
             if (worldPositionStays)
             {
