@@ -1084,8 +1084,10 @@ public class BuildingMenu : MonoBehaviour
 
 												UnityAction speedUp = () => { SpeedUpDragonGrow(speedCost, habitatDragon); };
 												
-												// Each time this opens, a new speed-up listener is
-												// added to the shared button.
+												// Each time this opens, the shared button's speed-up
+												// listener is replaced by this dragon's.
+												growParkCanvas.transform.Find("SpeedUpButton").GetComponent<Button>()
+													.onClick.RemoveAllListeners();
 												growParkCanvas.transform.Find("SpeedUpButton").GetComponent<Button>()
 													.onClick.AddListener(speedUp);
 												
@@ -1867,6 +1869,7 @@ public class BuildingMenu : MonoBehaviour
 			dragon.remaingGrowingTime = 0;
 			parkCanvas.GetComponent<CanvasAnimator>().Close();
 			MoneyManager.RemoveCustomMoney("Gems", cost);
+			MoneyManager.SaveCustomMoney("Gems");
 			NotificationManager.CancelNotification(dragon.notificationIdentifier);
 			All.soundsManager.PlayEffect("grow");
 		}

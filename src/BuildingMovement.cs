@@ -140,6 +140,7 @@ public class BuildingMovement : MonoBehaviour
                 // do no harm.
                 building.transform.position = building.originalPosition;
             }
+            hittedBuildings = new List<HittedBuilding>();
         }
         canMove = false;
         canSelect = false;

@@ -81,10 +81,10 @@ public class DragonSelling : MonoBehaviour
                 }
             }
 
-            Dragon firstRequest = listToIndicate[UnityEngine.Random.Range(0, listToIndicate.Count - 1)];
+            Dragon firstRequest = listToIndicate[UnityEngine.Random.Range(0, listToIndicate.Count)];
             requests.Add(firstRequest);
             listToIndicate.Remove(firstRequest);
-            Dragon secondRequest = listToIndicate[UnityEngine.Random.Range(0, listToIndicate.Count - 1)];
+            Dragon secondRequest = listToIndicate[UnityEngine.Random.Range(0, listToIndicate.Count)];
             requests.Add(secondRequest);
 
             PlayerPrefs.SetString("FirstRequest", requests[0].identificationName);

@@ -981,7 +981,7 @@ public class DragonsUnionManager : MonoBehaviour
         {
             name = GetUsername(),
             level = FindObjectOfType<LevelsManager>().level,
-            trophies = PlayerPrefs.GetInt("Trophies")
+            trophies = int.Parse(PlayerPrefs.GetString("Trophies"))
         };
     }
     void AddPerson(string id, DragonsUnion union)
@@ -996,6 +996,7 @@ public class DragonsUnionManager : MonoBehaviour
         }
         else
         {
+            PlayerPrefs.SetString("Clan", "");
             FindObjectOfType<FloatingText>().Create("The Dragons Union is full");
         }
     }

@@ -26,7 +26,7 @@ public class ParkIdentifier : MonoBehaviour
     {
         // This is the absolute difference in whole seconds. A lastTime later than now still counts
         // as time passed.
-        float secondsDelta = Mathf.Abs(Mathf.FloorToInt((float)(lastTime - DateTime.UtcNow).TotalSeconds));
+        float secondsDelta = Mathf.FloorToInt(Mathf.Abs((float)(lastTime - DateTime.UtcNow).TotalSeconds));
         foreach (HabitatDragon habitatDragon in allDragons)
         {
            // Dragons that had already finished growing are grown again on load, which rebuilds the

@@ -30,11 +30,11 @@ public class ResearchManager : MonoBehaviour
         {
             if (reward.Contains("Habitat") || reward.Contains("Gems"))
             {
-                // Each lookup takes the first match and throws if none exists, so the research
-                // name must match a building and a counter.
+                // Each lookup takes the first match and throws if none exists, so the reward must
+                // match a building and a counter.
                 All.levelsManager.allLevels.Where(x => x.level == 0).ToList()[0].whatToUnlock.Add(new Unlock { name = reward, unlocked = true });
-                All.buildingPlacement.allBuildsType.Where(x => x.identificationName == research.name).ToList()[0].buildLimit++;
-                Resources.FindObjectsOfTypeAll<BuildingsCounting>().Where(x => x.building == research.name).ToList()[0].limit++;
+                All.buildingPlacement.allBuildsType.Where(x => x.identificationName == reward).ToList()[0].buildLimit++;
+                Resources.FindObjectsOfTypeAll<BuildingsCounting>().Where(x => x.building == reward).ToList()[0].limit++;
             }
 
             if (reward.Contains("Spell"))

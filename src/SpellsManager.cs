@@ -233,6 +233,7 @@ public class SpellsManager : MonoBehaviour
             }
 
             MoneyManager.RemoveCustomMoney("Gems", gemsCost);
+            MoneyManager.SaveCustomMoney("Gems");
             return;
         }
 

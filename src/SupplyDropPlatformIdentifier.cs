@@ -103,6 +103,7 @@ public class SupplyDropPlatformIdentifier : MonoBehaviour
                     if (!isAGift)
                     {
                         Money.MoneyManager.RemoveCustomMoney("Gems", supplyDrop.cost);
+                        Money.MoneyManager.SaveCustomMoney("Gems");
                     }
 
 

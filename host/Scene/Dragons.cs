@@ -16,7 +16,7 @@ public static partial class Scene
     public static GameObject allDragonsCanvas, dragopediaCanvas, dragonSellingCanvas, exchangeCanvas;
 
     static RuntimeAnimatorController dragonController, smallDragonController;
-    static GameObject coinPrefab, gemPrefab, hearthPrefab;
+    static GameObject hearthPrefab;
     static readonly List<EggType> eggTypes = new List<EggType>();
 
     static partial void BuildDragons()
@@ -175,6 +175,7 @@ public static partial class Scene
         Label("CurrentMoney", habitat.transform);
         Label("MaxMoney", habitat.transform);
         Label("MoneyPerMinuteText", habitat.transform);
+        SellButton(habitat.transform);
         CloseButton(habitat);
         menu.habitatCanvas = habitat;
 
@@ -190,13 +191,15 @@ public static partial class Scene
         var scroll = Ui("Scroll", cave.transform);
         var viewport = Ui("Viewport", scroll.transform);
         menu.breedingSlotsContent = Ui("Content", viewport.transform).transform;
-        menu.slot1 = Ui("Slot1", cave.transform).transform;
+        menu.slot1 = Ui("ParentSlot1", cave.transform).transform;
         menu.slot1.gameObject.AddComponent<Image>();
         menu.slot1.gameObject.AddComponent<SlotDrop>();
-        menu.slot2 = Ui("Slot2", cave.transform).transform;
+        menu.slot2 = Ui("ParentSlot2", cave.transform).transform;
         menu.slot2.gameObject.AddComponent<Image>();
         menu.slot2.gameObject.AddComponent<SlotDrop>();
         Btn("BreedButton", cave.transform, () => menu.StartBreeding());
+        var caveSell = SellButton(cave.transform);
+        if (tutorialManager.breedingCaveSellButton == null) tutorialManager.breedingCaveSellButton = caveSell.gameObject;
         var caveClose = CloseButton(cave);
         caveClose.onClick.AddListener(() => menu.CloseBreeding());
         menu.breedingCaveCanvas = cave;
@@ -230,12 +233,13 @@ public static partial class Scene
         var parkDragons = Ui("Dragons", park.transform).transform;
         for (int i = 0; i < 3; i++)
         {
-            var place = Btn("Dragon" + i, parkDragons);
+            var place = Btn("Place" + i, parkDragons);
             var icon = Ui("Icon", place.transform);
             icon.AddComponent<Image>();
             Ui("Grown", icon.transform).AddComponent<Image>();
             Btn("InfoButton", place.transform);
         }
+        SellButton(park.transform);
         CloseButton(park);
         menu.parkCanvas = park;
 
@@ -263,6 +267,7 @@ public static partial class Scene
         Label("MaxMoney", go.transform);
         Label("MoneyPerMinuteText", go.transform);
         Btn("UpgradeButton", go.transform, upgrade);
+        SellButton(go.transform);
         CloseButton(go);
         return go;
     }
@@ -376,12 +381,11 @@ public static partial class Scene
 
     static void WireDragonBuildings()
     {
-        coinPrefab = Collectable("Coin");
-        gemPrefab = Collectable("Gem");
+        // The town gives its buildings their places, rates and coins; the dragon parts that are still unset are filled here.
         hearthPrefab = Engine.Prefab("Hearth");
         var heart = Obj("Heart", hearthPrefab.transform);
         heart.AddComponent<HearthDestroyer>();
-        heart.AddComponent<Animator>().AddEvent("", "Destroy", 1f);
+        heart.AddComponent<Animator>().AddEvent("", "Destroy", 1f);   // a heart goes before the egg comes, so the egg is the cave's child 0 when hatched
 
         foreach (var pair in buildingPrefabs)
         {
@@ -389,41 +393,20 @@ public static partial class Scene
             var habitat = prefab.GetComponent<HabitatIdentifier>();
             if (habitat != null)
             {
-                habitat.habitatName = System.Text.RegularExpressions.Regex.Replace(pair.Key, "([a-z])([A-Z])", "$1 $2");
-                habitat.maxSpace = 3;
-                habitat.maxMoney = 300;
-                habitat.spawnPos = new[] { new Vector3(-3, 1, 0), new Vector3(0, 1, 0), new Vector3(3, 1, 0) };
-                habitat.coinPrefab = coinPrefab;
+                if (habitat.habitatName == "") habitat.habitatName = pair.Key.Replace("Habitat", " Habitat");
+                if (habitat.spawnPos.Length < habitat.maxSpace) habitat.spawnPos = Places(habitat.maxSpace);
+                if (habitat.maxMoney == 0) habitat.maxMoney = 200;
+                if (habitat.coinPrefab == null) habitat.coinPrefab = Collectable("Coin");
             }
             var farm = prefab.GetComponent<FarmIdentifier>();
-            if (farm != null)
-            {
-                farm.moneyPerMinute = 12;
-                farm.maxMoney = 360;
-                farm.coinPrefab = coinPrefab;
-                farm.upgradedFarmMesh = new Mesh { name = "UpgradedFarm" };
-                farm.upgradedFarmMaterial = new Material((Shader)null) { name = "UpgradedFarm" };
-                farm.waterParticles = Particles("WaterParticles");
-                Need<MeshFilter>(prefab);
-                Need<MeshRenderer>(prefab);
-            }
+            if (farm != null && farm.coinPrefab == null) farm.coinPrefab = Collectable("Coin");
             var gems = prefab.GetComponent<GemsextractorIdentifier>();
-            if (gems != null)
-            {
-                gems.moneyPerMinute = 0.2f;
-                gems.maxMoney = 12;
-                gems.gemPrefab = gemPrefab;
-                gems.upgradedGemsExtractorMesh = new Mesh { name = "UpgradedGemsExtractor" };
-                gems.upgradedGemsExtractorMaterial = new Material((Shader)null) { name = "UpgradedGemsExtractor" };
-                gems.gemsParticles = Particles("GemsParticles");
-                Need<MeshFilter>(prefab);
-                Need<MeshRenderer>(prefab);
-            }
+            if (gems != null && gems.gemPrefab == null) gems.gemPrefab = Collectable("Gem");
             var cave = prefab.GetComponent<BreedingCaveIdentifier>();
             if (cave != null)
             {
                 cave.eggsType = eggTypes;
-                cave.spawnPos = new[] { new Vector3(-2, 1, 0), new Vector3(2, 1, 0) };
+                if (cave.spawnPos.Length < 2) cave.spawnPos = Places(2);
                 cave.hearthPrefab = hearthPrefab;
                 dragopediaManager.breedingCave = prefab;
                 if (tutorialManager.breedingCave == null) tutorialManager.breedingCave = prefab;
@@ -431,10 +414,17 @@ public static partial class Scene
             var park = prefab.GetComponent<ParkIdentifier>();
             if (park != null)
             {
-                park.maxSpace = 3;
-                park.spawnPos = new[] { new Vector3(-3, 1, 0), new Vector3(0, 1, 0), new Vector3(3, 1, 0) };
+                if (park.maxSpace == 0) park.maxSpace = 3;
+                if (park.spawnPos.Length < park.maxSpace) park.spawnPos = Places(park.maxSpace);
             }
         }
+    }
+
+    static Vector3[] Places(int count)
+    {
+        var places = new Vector3[count];
+        for (int i = 0; i < count; i++) places[i] = new Vector3(-2 + 2 * i, 1, 0);
+        return places;
     }
 
     /// <summary>A coin or gem over a full building: a tap plays its exit, whose clip ends by destroying it.</summary>
@@ -444,18 +434,6 @@ public static partial class Scene
         prefab.AddComponent<CoinDestroyer>();
         prefab.AddComponent<Animator>().AddEvent("canExit", "Destroy", 0.5f);
         return prefab;
-    }
-
-    static GameObject Particles(string name)
-    {
-        var prefab = Engine.Prefab(name);
-        prefab.AddComponent<ParticleSystem>();
-        return prefab;
-    }
-
-    static T Need<T>(GameObject go) where T : Component
-    {
-        return go.GetComponent<T>() ?? go.AddComponent<T>();
     }
 
     // ---- the golden tree and the banana slot ----

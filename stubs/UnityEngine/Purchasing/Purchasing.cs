@@ -132,14 +132,14 @@ namespace UnityEngine.Purchasing
     }
 
     /// <summary>
-    /// Test-facing (public for tests only; nothing in the host or the settings calls it):
+    /// Test-facing (internal, seen by Game.Tests only, so that the host's public "call" cannot reach it):
     /// PayNext() makes the next InitiatePurchase pay, calling ProcessPurchase instead of OnPurchaseFailed.
     /// </summary>
-    public static class TestStore
+    internal static class TestStore
     {
         static bool payNext;
 
-        public static void PayNext() { payNext = true; }
+        internal static void PayNext() { payNext = true; }
 
         /// <summary>Whether this purchase pays; a PayNext() counts for one purchase only.</summary>
         internal static bool TakePayment()

@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class ShopTests
+    {
+        // Job 30: prices shown; every purchase refused as unpaid; restore unsupported; the ads pay their rewards.
+        [Fact]
+        public void ShopShowsPricesRefusesUnpaidPurchasesAndPaysAdRewards()
+        {
+            using (var game = new GameHost())
+            {
+                var output = game.Run("show ResourcesCanvas/GemsBag", "click ResourcesCanvas/GemsBag",
+                    "click SpecialOfferCanvas/BuyButton", "call TestStore.PayNext", "click ResourcesCanvas/GemsSafe",
+                    "call InAppPurchaseManager.RestorePurchases", "show Gems",
+                    "click ResourcesCanvas/WatchVideoCoins", "click ResourcesCanvas/WatchVideoGems", "show Coins", "show Gems", "quit");
+                Assert.Contains("OnInitialized: PASS", output);
+                Assert.Contains("Price: \"0.99\"", output);
+                Assert.Contains("OnPurchaseFailed: FAIL. Product: 'gemsbag', PurchaseFailureReason: PaymentDeclined", output);
+                Assert.Contains("OnPurchaseFailed: FAIL. Product: 'chickenoffer'", output);
+                Assert.Contains("error: no method TestStore.PayNext", output);   // the host cannot make the store pay
+                Assert.Contains("OnPurchaseFailed: FAIL. Product: 'gemssafe'", output);
+                Assert.DoesNotContain("ProcessPurchase", output);
+                Assert.Contains("RestorePurchases FAIL. Not supported on this platform", output);
+                Assert.Contains("Gems: \"117\"", output);
+                Assert.Contains("Coins: \"28510\"", output);
+                Assert.Contains("Gems: \"147\"", output);
+            }
+        }
+
+        // Job 30, the paid path: only the test's own call makes the stand-in store pay; ProcessPurchase grants.
+        [Fact]
+        public void PaidPurchasesGrantWhatTheProductGives()
+        {
+            string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+            string before = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", data);
+            try
+            {
+                var iap = new GameObject("InAppPurchaseManager").AddComponent<InAppPurchaseManager>();
+                foreach (var field in typeof(InAppPurchaseManager).GetFields())
+                    if (field.FieldType == typeof(Text)) field.SetValue(iap, new GameObject(field.Name).AddComponent<Text>());
+                iap.completedCanvas = new GameObject("Completed");
+                iap.completedCanvas.SetActive(false);
+                iap.levelsManager = new GameObject("Levels").AddComponent<LevelsManager>();
+                var chicken = new Unlock { name = "Chicken Dragon", specialUnlock = true };
+                iap.levelsManager.allLevels = new List<Level> { new Level { level = 1, whatToUnlock = new List<Unlock> { chicken } } };
+                iap.InitializePurchasing();
+                Assert.Equal("0.99", iap.gemsStackText.text);
+
+                int gems = Money.MoneyManager.GetCustomMoney("Gems");
+                iap.BuyGemsStack();                      // unpaid
+                Assert.Equal(gems, Money.MoneyManager.GetCustomMoney("Gems"));
+                TestStore.PayNext();
+                iap.BuyGemsStack();
+                Assert.Equal(gems + 200, Money.MoneyManager.GetCustomMoney("Gems"));
+                Assert.True(iap.completedCanvas.activeSelf);
+
+                TestStore.PayNext();
+                iap.BuyChickenOffer();
+                Assert.Equal(gems + 1000, Money.MoneyManager.GetCustomMoney("Gems"));
+                Assert.True(chicken.unlocked);
+                Assert.Equal(1, PlayerPrefs.GetInt("SpecialOfferChicken"));
+
+                int coins = Money.MoneyManager.money;
+                TestStore.PayNext();
+                iap.BuyStarterPack();
+                Assert.Equal(coins + 20000, Money.MoneyManager.money);
+                Assert.False(iap.starterPackText.transform.parent != null && iap.starterPackText.transform.parent.gameObject.activeSelf);
+                iap.BuyGemsStack();                      // PayNext counts once
+                Assert.Equal(gems + 1200, Money.MoneyManager.GetCustomMoney("Gems"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_DATA_DIR", before);
+                if (Directory.Exists(data)) Directory.Delete(data, true);
+            }
+        }
+
+        // Job 22's chicken item reaches UnlockChickenSpecialOffer: the special unlocks and the offer flag are set.
+        [Fact]
+        public void BattleShopChickenUnlocksTheChickenOffer()
+        {
+            using (var game = new GameHost())
+            {
+                var output = game.Run("call PlayerPrefs.SetInt BattlePoints 500", "call BattleShopManager.OpenConfirm \"Chicken Dragon\"",
+                    "click BattleShopConfirmCanvas/ConfirmButton", "call PlayerPrefs.GetInt SpecialOfferChicken",
+                    "call PlayerPrefs.GetString \"Chicken Habitat\"", "quit");
+                Assert.Contains("= 1", output);
+                Assert.Contains("= true", output);
+            }
+        }
+
+        // Job 31: a building started after the tutorial schedules its notification; speeding it up cancels it.
+        [Fact]
+        public void BuildingSchedulesANotificationAndSpeedUpCancelsIt()
+        {
+            using (var game = new GameHost())
+            {
+                game.Run("call PlayerPrefs.SetInt FirstTime 1", "quit");
+                var output = game.Run("call BuildingPlacement.InstantiateBuilding Farm", "click BuildCanvas/ConfirmButton",
+                    "tap Slot1", "click RemainingTimeCanvas/SpeedUpButton", "quit");
+                Assert.Contains("[Notifications] channel cuddlydragons \"Cuddly Dragons\" (High)", output);
+                Assert.Contains("[Notifications] scheduled 1 on cuddlydragons: \"Dragon Builder\" \"A Farm has been built", output);
+                Assert.Contains("[Notifications] cancelled 1", output);
+            }
+        }
+
+        // The settings' notifications switch ("Notifi" 0) stops scheduling; the tutorial's own builds schedule nothing.
+        [Fact]
+        public void NoNotificationsWhenSwitchedOffOrDuringTheTutorial()
+        {
+            using (var game = new GameHost())
+            {
+                var output = game.Run("call BuildingPlacement.InstantiateBuilding Farm", "click BuildCanvas/ConfirmButton",
+                    "call PlayerPrefs.SetInt FirstTime 1", "click SettingsCanvas/NotificationsButton",
+                    "call BuildingPlacement.InstantiateBuilding Farm", "click BuildCanvas/ConfirmButton", "call PlayerPrefs.GetInt Notifi", "quit");
+                Assert.Contains("= 0", output);
+                Assert.Equal(2, output.Split("FARM_ACHIEVEMENT_ID done").Length - 1);
+                Assert.DoesNotContain("[Notifications] scheduled", output);
+            }
+        }
+    }
+}
