@@ -349,6 +349,12 @@ public class BuildingMenu : MonoBehaviour
 						spell.GetComponent<Rigidbody>().AddForce(-transform.up * 1000);
 						spell.GetComponent<Rigidbody>().AddTorque(Vector3.left * 500);
 
+						// Logged before the button may clear the selection below.
+						Analytics.CustomEvent("spellUsed",
+							new Dictionary<string, object> {
+								{ "Name: " , MultiplayerManager.selectedSpell.name }
+							});
+
 						// Button counts and the battle's first-timer switch only change outside
 						// the placement mode above.
 						if (!firstTimeAtSecondTimer)
@@ -369,10 +375,6 @@ public class BuildingMenu : MonoBehaviour
 							}
 						}
 
-						Analytics.CustomEvent("spellUsed",
-							new Dictionary<string, object> {
-								{ "Name: " , MultiplayerManager.selectedSpell.name }
-							});
 					
 						PlayGamesManager.IncrementAchievement("ACHIEVEMENT_ID_DRAGON_LAUNCHER");
 					}
@@ -1354,10 +1356,10 @@ public class BuildingMenu : MonoBehaviour
 					}
 				}
 			}
-		}
-		else
-		{
-			obstacleCanvas.GetComponent<CanvasAnimator>().Close();
+			else
+			{
+				obstacleCanvas.GetComponent<CanvasAnimator>().Close();
+			}
 		}
 		
 		

@@ -139,14 +139,20 @@ public class CampaignManager : MonoBehaviour
 
         MultiplayerManager.selectedDragon = null;
         MultiplayerManager.selectedSpell = null;
+        // The first drop switched the match timer over; reset, it would run down in the town and end the next battle.
+        FindObjectOfType<MultiplayerManager>().firstTimer = 0;
+        FindObjectOfType<MultiplayerManager>().firstTimerFinished = false;
+        battleCanvas.transform.Find("Timer").gameObject.SetActive(true);
+        endCanvas.SetActive(false);
         GameObject.Find("BattleShip").GetComponent<Animator>().SetTrigger("exit");
         hall.SetActive(true);
         dragonsUnionCastle.SetActive(true);
 
-        endCanvas.transform.Find("Player_0").gameObject.SetActive(false);
-        endCanvas.transform.Find("PlayerPercentage_0").gameObject.SetActive(false);
-        endCanvas.transform.Find("Player_1").gameObject.SetActive(false);
-        endCanvas.transform.Find("PlayerPercentage_1").gameObject.SetActive(false);
+        // The match's end canvas is restored: the players' names and percentages shown again, the trophies icon.
+        endCanvas.transform.Find("Player_0").gameObject.SetActive(true);
+        endCanvas.transform.Find("PlayerPercentage_0").gameObject.SetActive(true);
+        endCanvas.transform.Find("Player_1").gameObject.SetActive(true);
+        endCanvas.transform.Find("PlayerPercentage_1").gameObject.SetActive(true);
         endCanvas.transform.Find("Image").GetComponent<Image>().sprite = trophiesIcon;
 
         // Obstacles hidden by RemoveObstacle are shown again. The list itself is never cleared

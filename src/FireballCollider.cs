@@ -26,6 +26,8 @@ public class FireballCollider : MonoBehaviour
             Destroy(transform.GetChild(0).gameObject, 3f);
 
             transform.DetachChildren();
+            // Spent: it hits nothing more (its flame is detached) in the half second before it goes.
+            GetComponent<Collider>().enabled = false;
             Destroy(gameObject, 0.5f);
         }
     }

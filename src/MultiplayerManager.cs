@@ -60,6 +60,7 @@ public class MultiplayerManager : MonoBehaviour
     public static MatchState currentState;
 
     bool finished = false;
+    GameObject hiddenCastleRuin;   // the battle island's castle ruin, hidden while the opponent's rebuilt castle stands
 
     private static bool isAutoMatch;
 
@@ -140,6 +141,7 @@ public class MultiplayerManager : MonoBehaviour
                     spawnedBuildings.Add(clone.transform);
 
                     original.SetActive(false);
+                    hiddenCastleRuin = original;
                 }
 
                 if (buildingPrefab != null)
@@ -226,7 +228,7 @@ public class MultiplayerManager : MonoBehaviour
                 Rigidbody rb = dragon_.AddComponent<Rigidbody>();
                 rb.useGravity = false;
 
-                DragonBoost boost = defenseBoosts.Where(x => x.name == message[1]).ToList()[0];
+                DragonBoost boost = defenseBoosts.Where(x => x.name == dragonsPlacement.allDragonsType.Find(d => d.name == message[1]).identificationName).ToList()[0];
                 DragonIdentifier dragonToBeBoosted = dragon_.GetComponent<DragonIdentifier>();
 
                 dragonToBeBoosted.maxHealth += (int)boost.health;
@@ -734,11 +736,11 @@ public class MultiplayerManager : MonoBehaviour
         Time.timeScale = 0;
         endCanvas.SetActive(true);
 
-        if (!CampaignManager.isInCampaign)
+        if (!CampaignManager.isInCampaign && !finished)   // not again if the opponent's percentage already ended it
         {
             SetEndCanvas();
         }
-        else
+        else if (CampaignManager.isInCampaign)
         {
             if (buildingsCount == destroyedBuildings)
             {
@@ -880,7 +882,8 @@ public class MultiplayerManager : MonoBehaviour
 
             spawnedBuildings.ForEach(building =>
             {
-                Destroy(building.gameObject);
+                // The battle island's own hall stays for the next battle (OnRoomConnected and the campaign look it up).
+                if (!building.CompareTag("BattleHall")) Destroy(building.gameObject);
             });
 
             foreach (Transform dragon in spawnedDefenseDragons.Union(spawnedMultiplayerDragons))
@@ -909,6 +912,7 @@ public class MultiplayerManager : MonoBehaviour
             spawnedBuildings = new List<Transform>();
             spawnedDefenseDragons = new List<Transform>();
             spawnedMultiplayerDragons = new List<Transform>();
+            if (hiddenCastleRuin != null) hiddenCastleRuin.SetActive(true);   // the next battle looks it up by name
 
             Time.timeScale = 1;
             All.soundsManager.SetBackgroundMusic(BackgroundMusic.Normal);

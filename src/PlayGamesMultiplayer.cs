@@ -34,7 +34,7 @@ public class PlayGamesMultiPlayer : RealTimeMultiplayerListener
 
         // One variant per thousand trophies, so 2500 trophies gives variant 2. Automatching pairs
         // only requests that use the same variant.
-        int multiplayerLevel = Mathf.FloorToInt(PlayerPrefs.GetInt("Trophies") / 1000);
+        int multiplayerLevel = Mathf.FloorToInt(int.Parse(PlayerPrefs.GetString("Trophies")) / 1000);
 
         // Different levels have different automatch criterias
         uint variant = (uint)multiplayerLevel;
@@ -58,9 +58,9 @@ public class PlayGamesMultiPlayer : RealTimeMultiplayerListener
     /// </summary>
     public static void CreateQuickGame(int gameVariant)
     {
-        // Precondition: multiplayerManager must already be set by an earlier call, because this
-        // method does not look it up before using it on error.
         sInstance = new PlayGamesMultiPlayer();
+
+        multiplayerManager = GameObject.FindGameObjectWithTag("MultiplayerManager").GetComponent<MultiplayerManager>();
 
         try
         {

@@ -130,8 +130,9 @@ public class TrainingCampManager : MonoBehaviour
 
     public void StartTraining(Dragon dragon, int level, int chose)
     {
-        // With the book active, training costs no coins and the canvases are hidden at once
-        // instead of animated closed.
+        // With the book active, training costs no coins and the camp's canvas is hidden at once;
+        // the training canvas still closes through its CanvasAnimator, which moves back out the
+        // children that OpenTrainDragonCanvas finds directly under it.
         if (PlayerPrefs.GetInt("BookUsed") == 0)
         {
             if (MoneyManager.HasMoney(costs[level]))
@@ -165,7 +166,7 @@ public class TrainingCampManager : MonoBehaviour
         });
 
         trainingCampCanvas.SetActive(false);
-        dragonToTrainCanvas.SetActive(false);
+        dragonToTrainCanvas.GetComponent<CanvasAnimator>().Close();
 
         FindObjectOfType<TrainingCampIdentifier>().StartTraining(dragon, level, chose);
     }

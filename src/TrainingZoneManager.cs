@@ -63,6 +63,9 @@ public class TrainingZoneManager : MonoBehaviour
 
         MultiplayerManager.spawnedBuildings = new List<Transform>();
         MultiplayerManager.selectedDragon = null;
+        // The first drop switched the match timer over; reset, it would run down in the town and end the next battle.
+        FindObjectOfType<MultiplayerManager>().firstTimer = 0;
+        FindObjectOfType<MultiplayerManager>().firstTimerFinished = false;
     }
 
     private void SetDragons()

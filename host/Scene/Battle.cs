@@ -315,8 +315,8 @@ public static partial class Scene
         zone.transform.position = new Vector3(0, 0, 300);
         var ground = Obj("DragonsTrainingGround", zone.transform);
         var box = ground.AddComponent<BoxCollider>();
-        box.center = new Vector3(0, -0.5f, 0);
-        box.size = new Vector3(80, 1, 80);
+        box.center = new Vector3(0, -5, 0);
+        box.size = new Vector3(80, 10, 80);
         for (int i = 0; i < 3; i++)
         {
             var pad = Obj("Pad" + (i + 1), zone.transform);
@@ -405,12 +405,13 @@ public static partial class Scene
 
         var ranks = ranksManager;
         ranks.allRanks.Clear();
-        string[] names = { "Bronze", "Silver", "Gold", "Crystal", "Legend" };
-        int[] limits = { 0, 500, 1000, 2000, 4000, 1000000 };
+        // A first launch starts with 300 trophies, in "Silver I" (SetMoney stores it as the last rank seen).
+        string[] names = { "Bronze", "Silver I", "Silver II", "Gold", "Legend" };
+        int[] limits = { 0, 300, 600, 1000, 2000, 1000000 };
         for (int i = 0; i < names.Length; i++)
             ranks.allRanks.Add(new Rank
             {
-                name = names[i], icon = BattleIcon(names[i] + "RankIcon"), color = Color.white, rewardPerMatch = 5 + 5 * i,
+                name = names[i], icon = BattleIcon(names[i].Replace(" ", "") + "RankIcon"), color = Color.white, rewardPerMatch = 5 + 5 * i,
                 minimumTrophies = limits[i], maximumTrophies = limits[i + 1],
             });
     }
@@ -421,9 +422,9 @@ public static partial class Scene
     {
         var area = Obj("PlayArea");
         area.transform.position = new Vector3(-300, 0, 0);
-        var box = area.AddComponent<BoxCollider>();
-        box.center = new Vector3(0, -0.5f, 0);
-        box.size = new Vector3(80, 1, 80);
+        var box = Obj("Slot", area.transform).AddComponent<BoxCollider>();   // a slot: the skeletons rise on touching one
+        box.center = new Vector3(0, -5, 0);
+        box.size = new Vector3(80, 10, 80);
         Obj("Left", area.transform).transform.localPosition = new Vector3(-10, 0, 0);
         Obj("Right", area.transform).transform.localPosition = new Vector3(10, 0, 0);
 
@@ -454,8 +455,14 @@ public static partial class Scene
     /// <summary>The play area's exit button: what the scene's inspector wiring undoes of LoadPlayArea.</summary>
     static void ExitPlayArea()
     {
-        playAreaManager.KillAll();
-        playAreaManager.StopSimulation();
+        PlayAreaManager.isSimulating = false;
+        foreach (var dragon in Object.FindObjectsOfType<MultiplayerDragon>())
+        {
+            Object.Destroy(dragon.pool);
+            Object.Destroy(dragon.gameObject);
+        }
+        MultiplayerManager.spawnedDefenseDragons = new List<Transform>();
+        MultiplayerManager.spawnedMultiplayerDragons = new List<Transform>();
         foreach (Transform button in playAreaManager.dragonsList.transform) Object.Destroy(button.gameObject);
         playAreaManager.playArea.SetActive(false);
         playAreaCanvas.SetActive(false);

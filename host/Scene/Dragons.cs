@@ -3,7 +3,6 @@
 // (AllDragons, DragopediaManager, DragonSelling, GoldenTreeManager, ExchangeManager, the banana slot).
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static partial class Scene
@@ -42,7 +41,7 @@ public static partial class Scene
         //       identificationName, name, habitat, moving habitats, cost, coins/min, growing min, fight, level, breeding time, elements
         AddDragon("FireDragon", "Fire Dragon", "FireHabitat", new[] { "FireHabitat" }, 100, 6, 1, "Near", 1, 2, "Fire", "Fire");
         AddDragon("WaterDragon", "Water Dragon", "WaterHabitat", new[] { "WaterHabitat" }, 150, 8, 1, "Range", 1, 2, "Water", "Water");
-        AddDragon("SteamDragon", "Steam Dragon", "FireHabitat", new[] { "FireHabitat", "WaterHabitat" }, 600, 20, 2, "Range", 2, 4, "Fire", "Water");
+        AddDragon("SteamDragon", "Steam Dragon", "FireHabitat", new[] { "FireHabitat", "WaterHabitat" }, 600, 20, 2, "Range", 3, 4, "Fire", "Water");
         AddDragon("BananaDragon", "Banana Dragon", "FireHabitat", new[] { "FireHabitat", "WaterHabitat" }, 1000, 15, 1, "Near", 0, 2, "Banana", "Banana");
         AddDragon("GoldenDragon", "Golden Dragon", "FireHabitat", new[] { "FireHabitat", "WaterHabitat" }, 3000, 30, 1, "Near", 0, 0, null, null);
         AddDragon("PhotonicDragon", "Photonic Dragon", "FireHabitat", new[] { "FireHabitat", "WaterHabitat" }, 9300, 13, 0, "Range", 0, 0, "Photonic", "Photonic");
@@ -53,7 +52,7 @@ public static partial class Scene
         // The dragons that the shop sells are unlocked by the levels (DragonsPlacement looks for an Unlock of that name).
         AddUnlock(1, "Fire Dragon");
         AddUnlock(1, "Water Dragon");
-        AddUnlock(2, "Steam Dragon");
+        AddUnlock(3, "Steam Dragon");
 
         dp.floatingText = floatingText;
         dp.allDragons = allDragons;
@@ -123,6 +122,14 @@ public static partial class Scene
         return go;
     }
 
+    /// <summary>The town's sell button on an animated menu, which closes the menu (its contents go back out of "Animator").</summary>
+    static Button MenuSellButton(GameObject menu)
+    {
+        var sell = SellButton(menu.transform);
+        sell.onClick.AddListener(() => menu.GetComponent<CanvasAnimator>().Close());
+        return sell;
+    }
+
     static Button CloseButton(GameObject canvasObject)
     {
         var animator = canvasObject.GetComponent<CanvasAnimator>();
@@ -175,7 +182,7 @@ public static partial class Scene
         Label("CurrentMoney", habitat.transform);
         Label("MaxMoney", habitat.transform);
         Label("MoneyPerMinuteText", habitat.transform);
-        SellButton(habitat.transform);
+        MenuSellButton(habitat);
         CloseButton(habitat);
         menu.habitatCanvas = habitat;
 
@@ -198,7 +205,7 @@ public static partial class Scene
         menu.slot2.gameObject.AddComponent<Image>();
         menu.slot2.gameObject.AddComponent<SlotDrop>();
         Btn("BreedButton", cave.transform, () => menu.StartBreeding());
-        var caveSell = SellButton(cave.transform);
+        var caveSell = MenuSellButton(cave);
         if (tutorialManager.breedingCaveSellButton == null) tutorialManager.breedingCaveSellButton = caveSell.gameObject;
         var caveClose = CloseButton(cave);
         caveClose.onClick.AddListener(() => menu.CloseBreeding());
@@ -239,7 +246,7 @@ public static partial class Scene
             Ui("Grown", icon.transform).AddComponent<Image>();
             Btn("InfoButton", place.transform);
         }
-        SellButton(park.transform);
+        MenuSellButton(park);
         CloseButton(park);
         menu.parkCanvas = park;
 

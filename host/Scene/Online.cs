@@ -325,9 +325,9 @@ public static partial class Scene
         Ui("Image", item.transform).AddComponent<Image>();
         nm.newsPrefab = item;
 
-        // The battle choice that opens only when online.
-        matchCanvas = Ui("MatchCanvas", canvas, false);
-        OnlineClose(matchCanvas);
+        // The battle menu (the battle area's), which CanOpenBattleCanvas opens only when online.
+        var battleMenu = canvas.Find("BattleMenuCanvas");
+        matchCanvas = battleMenu != null ? battleMenu.gameObject : Ui("BattleMenuCanvas", canvas, false);
         nm.matchCanvas = matchCanvas;
     }
 

@@ -4,7 +4,6 @@
 // the builder dragons (BuilderDragonsManager). The buildings themselves come from the town area (buildingPrefabs).
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 public static partial class Scene

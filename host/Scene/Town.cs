@@ -14,7 +14,8 @@
 // "Hall" (tag Hall), "Fire", "Fireworks" (tag Firework); obstacles "Obstacle_1".."Obstacle_4" (tag Obstacle) on
 // Slot21..Slot24; "BridgeRock"; "Terrain_2/Tiles/IslandSlot1..3" (tag Slot, child 0 "Locked" tagged EmptySlot);
 // canvases under "Canvas": ObstacleCanvas, HallCanvas, RemainingTimeCanvas, BuyIslandCanvas, RebuildCastleCanvas,
-// PathCanvas, SellCanvas, BuildCanvas, MoveCanvas, BuildingsCanvas, HabitatsCanvas, DecorationsCanvas.
+// PathCanvas, SellCanvas, BuildCanvas, MoveCanvas, ShopCanvas (opened by the HUD ShopButton) with its tabs, and the
+// lists BuildingsCanvas, HabitatsCanvas, DecorationsCanvas (a "Buy<id>" button and a BuildingsCounting label each).
 // Scene.SellButton(parent) adds a building menu's sell button (OnSell, then the SellCanvas whose ConfirmButton sells).
 using System.Collections.Generic;
 using UnityEngine;
@@ -393,6 +394,11 @@ public static partial class Scene
         Btn("MoveButton", hudCanvas.transform, () => { buildingMovement.StartMoving(); touchCamera.canMove = false; moveCanvas.SetActive(true); });
     }
 
+    static void Tab(GameObject shop, string name, System.Func<GameObject> list)
+    {
+        Btn(name, shop.transform, () => { var shown = list(); if (shown != null) shown.SetActive(true); });
+    }
+
     /// <summary>The shop's building lists: a buy button and a BuildingsCounting label per building.</summary>
     static void BuildShopCanvases()
     {
@@ -414,6 +420,25 @@ public static partial class Scene
             var shown = list;
             Btn("CloseButton", shown.transform, () => shown.GetComponent<CanvasAnimator>().Close());
         }
+        // The shop: the HUD's ShopButton opens its tabs (the dragons and resources tabs open the other areas' canvases).
+        var shop = Ui("ShopCanvas", canvas, false);
+        Tab(shop, "BuildingsTab", () => buildingsCanvas);
+        Tab(shop, "HabitatsTab", () => habitatsCanvas);
+        Tab(shop, "DecorationsTab", () => decorationsCanvas);
+        Tab(shop, "DragonsTab", () => tutorialManager.dragons);
+        Tab(shop, "ResourcesTab", () => resourcesCanvas);
+        Close(shop);
+        tutorialManager.shopButton.GetComponent<Button>().onClick.AddListener(() => shop.SetActive(true));
+        var t = tutorialManager;
+        t.buildings = shop.transform.Find("BuildingsTab").gameObject;
+        t.habitats = shop.transform.Find("HabitatsTab").gameObject;
+        t.resources = shop.transform.Find("ResourcesTab").gameObject;
+        t.fireHabitat = habitatsCanvas.transform.Find("BuyFireHabitat").gameObject;
+        t.waterHabitat = habitatsCanvas.transform.Find("BuyWaterHabitat").gameObject;
+        t.farm = buildingsCanvas.transform.Find("BuyFarm").gameObject;
+        t.breedingCave = buildingsCanvas.transform.Find("BuyBreedingCave").gameObject;
+        t.park = buildingsCanvas.transform.Find("BuyPark").gameObject;
+
         buildingPlacement.buildingsCanvas = buildingsCanvas;
         buildingPlacement.habitatsCanvas = habitatsCanvas;
         buildingPlacement.decorationsCanvas = decorationsCanvas;

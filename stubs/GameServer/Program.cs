@@ -2,7 +2,8 @@
 // same clan database), game-backend.example, gifts.example and promo.example. A small HTTP server on 127.0.0.1
 // that answers <base>/<host>/<page> in the formats the game parses, from what the game posted to it (kept in
 // memory while it runs). News and promo grants come from the operator: files in its data folder.
-// Settings: GAME_SERVER_PORT (default 8080; 0 = any free port), GAME_SERVER_DATA_DIR (default ./server-data):
+// Settings: GAME_SERVER_PORT (default 8080; 0 = any free port), GAME_SERVER_DATA_DIR (default ./server-data);
+// the argument --stdin makes it end when its standard input closes (a test's process that started it ended):
 //   news.txt   one news item a line: <image url>&<text>&<date>
 //   promo.txt  one grant a line: <player name> <gems> (each line is paid once)
 //   images/    files served at <base>/<host>/images/<file> (news pictures)
@@ -50,6 +51,10 @@ public static class GameServer
         var listener = new HttpListener();
         listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
         listener.Start();
+        if (args.Contains("--stdin"))
+        {
+            new System.Threading.Thread(() => { Console.In.ReadToEnd(); Environment.Exit(0); }) { IsBackground = true }.Start();
+        }
         Console.WriteLine("GameServer listening on http://127.0.0.1:" + port + " (data: " + dataDir + ")");
         while (true)
         {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using Xunit;
 
 namespace Game.Tests
 {
@@ -33,7 +34,7 @@ namespace Game.Tests
                 foreach (var command in commands) process.StandardInput.WriteLine(command);
                 process.StandardInput.Close();
                 string output = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
+                Assert.True(process.WaitForExit(120000), "the host did not end");
                 return output + error.Result;
             }
         }

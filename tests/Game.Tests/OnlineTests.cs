@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text.RegularExpressions;
+using System.Threading;
 using Xunit;
 
 namespace Game.Tests
@@ -45,10 +46,12 @@ namespace Game.Tests
                 Assert.Contains("FloatingText: \"Dragons Union created\"", created);
                 Assert.Contains("Coins: \"18310\"", created);
 
-                string joined = bob.Run(Join("red").Concat(new[] { "show SearchSection/Unions", "click TopTab", "wait 1", "show TopUnions", "wait 4", "show Messages", "show DragonsUnionCastle_Ruin" }).ToArray());
+                string joined = bob.Run(new[] { "wait 3", "click SearchTab", "show SearchSection/Unions" }.Concat(Join("red")).Concat(new[] { "click TopTab", "wait 1",
+                    "show TopUnions", "click ChatButton", "click RefreshButton", "wait 4", "show ChatSlider/Panel/UnionChat", "show DragonsUnionCastle_Ruin" }).ToArray());
+                Assert.Matches("UnionButton\\(Clone\\)\\s+Name: \"Red Wings\"", joined);   // the random list
                 Assert.Contains("FloatingText: \"You joined in Red Wings\"", joined);
-                Assert.Contains("Name: \"Red Wings\"", joined);
                 Assert.Matches("TopUnion\\(Clone\\)\\s+Name: \"Red Wings\"\\s+Trophies: \"600\"", joined);
+                Assert.Matches("UnionChat\\s+UnionName: \"Red Wings\"", joined);
                 Assert.Matches("Name: \"Ann\"\\s+Text: \"Hello all\"", joined);
                 Assert.Matches("DragonsUnionCastle_Ruin\\r?\\n  Flag\\r?\\n", joined);   // the clan's flag is up
                 Player.AssertClean(created + joined);
@@ -309,15 +312,27 @@ namespace Game.Tests
         public ServerStandIn()
         {
             Directory.CreateDirectory(DataDir);
-            var start = new ProcessStartInfo("dotnet", Dll()) { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+            var start = new ProcessStartInfo("dotnet", "\"" + Dll() + "\" --stdin")
+            {
+                RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false,
+            };
             start.Environment["GAME_SERVER_PORT"] = "0";
             start.Environment["GAME_SERVER_DATA_DIR"] = DataDir;
+            var listening = new ManualResetEventSlim();
             process = Process.Start(start);
-            string first = process.StandardOutput.ReadLine() ?? "";
-            Url = Regex.Match(first, "http://127\\.0\\.0\\.1:\\d+").Value;
-            Assert.True(Url != "", "the server stand-in did not start: " + first + process.StandardError.ReadToEnd());
-            process.OutputDataReceived += (sender, e) => { if (e.Data != null) lock (log) log.Add(e.Data); };
+            DataReceivedEventHandler received = (sender, e) =>
+            {
+                if (e.Data == null) return;
+                lock (log) log.Add(e.Data);
+                if (e.Data.StartsWith("GameServer listening")) listening.Set();
+            };
+            process.OutputDataReceived += received;
+            process.ErrorDataReceived += received;
             process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+            listening.Wait(TimeSpan.FromSeconds(60));
+            Url = Regex.Match(Log, "http://127\\.0\\.0\\.1:\\d+").Value;
+            Assert.True(Url != "", "the server stand-in did not start");
         }
 
         /// <summary>What the server printed: one line per request.</summary>
@@ -354,7 +369,7 @@ namespace Game.Tests
         public void Dispose()
         {
             if (!process.HasExited) process.Kill();
-            process.WaitForExit();
+            process.WaitForExit(10000);
             process.Dispose();
             if (Directory.Exists(DataDir)) Directory.Delete(DataDir, true);
         }

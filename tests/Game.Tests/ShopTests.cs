@@ -46,6 +46,8 @@ namespace Game.Tests
                 var iap = new GameObject("InAppPurchaseManager").AddComponent<InAppPurchaseManager>();
                 foreach (var field in typeof(InAppPurchaseManager).GetFields())
                     if (field.FieldType == typeof(Text)) field.SetValue(iap, new GameObject(field.Name).AddComponent<Text>());
+                var starterPack = new GameObject("StarterPack");
+                iap.starterPackText.transform.SetParent(starterPack.transform);
                 iap.completedCanvas = new GameObject("Completed");
                 iap.completedCanvas.SetActive(false);
                 iap.levelsManager = new GameObject("Levels").AddComponent<LevelsManager>();
@@ -72,7 +74,7 @@ namespace Game.Tests
                 TestStore.PayNext();
                 iap.BuyStarterPack();
                 Assert.Equal(coins + 20000, Money.MoneyManager.money);
-                Assert.False(iap.starterPackText.transform.parent != null && iap.starterPackText.transform.parent.gameObject.activeSelf);
+                Assert.False(starterPack.activeSelf);
                 iap.BuyGemsStack();                      // PayNext counts once
                 Assert.Equal(gems + 1200, Money.MoneyManager.GetCustomMoney("Gems"));
             }
@@ -120,10 +122,72 @@ namespace Game.Tests
             {
                 var output = game.Run("call BuildingPlacement.InstantiateBuilding Farm", "click BuildCanvas/ConfirmButton",
                     "call PlayerPrefs.SetInt FirstTime 1", "click SettingsCanvas/NotificationsButton",
-                    "call BuildingPlacement.InstantiateBuilding Farm", "click BuildCanvas/ConfirmButton", "call PlayerPrefs.GetInt Notifi", "quit");
+                    "call BuildingPlacement.InstantiateBuilding Park", "click BuildCanvas/ConfirmButton", "call PlayerPrefs.GetInt Notifi",
+                    "show Slot2", "quit");
                 Assert.Contains("= 0", output);
-                Assert.Equal(2, output.Split("FARM_ACHIEVEMENT_ID done").Length - 1);
+                Assert.Contains("FARM_ACHIEVEMENT_ID done", output);
+                Assert.Contains("Park(Clone)", output);
+                Assert.DoesNotContain("error", output);
                 Assert.DoesNotContain("[Notifications] scheduled", output);
+            }
+        }
+
+        // Job 32: a first launch runs the tutorial from text 0 to its end through its buttons and taps.
+        const string Tutorial =
+            "show Dialog/Box/Text|show HUDCanvas/SettingsButton|click Back|" +
+            "click ShopButton|click BuildingsTab|click BuyFarm|click BuildCanvas/ConfirmButton|tap Slot1|click RemainingTimeCanvas/SpeedUpButton|show Dialog/Box/Text|" +
+            "click ShopButton|click HabitatsTab|click BuyFireHabitat|click BuildCanvas/ConfirmButton|tap Slot2|click RemainingTimeCanvas/SpeedUpButton|" +
+            "click ShopButton|click DragonsTab|click FireDragon|tap Slot2|tap Slot2|tap Slot2|click DragonCanvas/DoneButton|show Dialog/Box/Text|" +
+            "tap Hall|click HallCanvas/UpgradeButton|show Dialog/Box/Text|" +
+            "click ShopButton|click HabitatsTab|click BuyWaterHabitat|click BuildCanvas/ConfirmButton|tap Slot3|click RemainingTimeCanvas/SpeedUpButton|" +
+            "click ShopButton|click DragonsTab|click WaterDragon|tap Slot3|tap Slot3|tap Slot3|click DragonCanvas/DoneButton|show Dialog/Box/Text|" +
+            "click ShopButton|click BuildingsTab|click BuyBreedingCave|click BuildCanvas/ConfirmButton|tap Slot4|click RemainingTimeCanvas/SpeedUpButton|" +
+            "tap Slot4|drag BreedingSlot(Clone)/Dragon ParentSlot1|drag BreedingSlot(Clone)/Dragon ParentSlot2|click BreedButton|" +
+            "tap Slot4|click BreedingCanvas/SpeedUpButton|show Dialog/Box/Text|" +
+            "click ShopButton|click BuildingsTab|click BuyPark|click BuildCanvas/ConfirmButton|tap Slot5|click RemainingTimeCanvas/SpeedUpButton|" +
+            "tap Slot4|click HatchButton|show Dialog/Box/Text|" +
+            "click DragopediaButton|click FireType|click DragopediaDragon|click DragonInformation(Clone)/CloseButton|show Dialog/Box/Text|" +
+            "click Back|show Dialog/Box/Text|click Back|call PlayerPrefs.GetInt FirstTime|show HUDCanvas/SettingsButton|show HUDCanvas/ShopButton|quit";
+
+        [Fact]
+        public void TutorialRunsFromStartToEndAndNotAgain()
+        {
+            using (var game = new GameHost())
+            {
+                var output = game.Run(Tutorial.Split('|'));
+                int at = 0;
+                foreach (var expected in new[] { "Text: \"Tutorial 0\"", "SettingsButton (inactive)", "Tutorial 2\"", "Tutorial 4\"",
+                    "Tutorial 5\"", "Tutorial 6\"", "Tutorial 7\"", "Tutorial 8\"", "Tutorial 9\"", "Tutorial 10\"", "= 1", "SettingsButton\n", "ShopButton\n" })
+                {
+                    int found = output.IndexOf(expected, at, StringComparison.Ordinal);
+                    Assert.True(found >= 0, "missing " + expected + " after " + output.Substring(at));
+                    at = found + expected.Length;
+                }
+                Assert.DoesNotContain("error", output);
+                Assert.DoesNotContain("Exception", output);
+
+                output = game.Run("show TutorialCanvas", "show Slot5", "show LevelText", "quit");
+                Assert.Contains("TutorialCanvas (inactive)", output);
+                Assert.Contains("Dialog (inactive)", output);
+                Assert.Contains("FireDragon(Clone)", output);   // the hatched dragon in the park
+                Assert.Contains("LevelText: \"2\"", output);
+            }
+        }
+
+        // The tutorial's gates: the hall stays shut before its step; only the tutorial's slot takes the building.
+        [Fact]
+        public void TutorialKeepsTheHallShutAndTakesOnlyItsSlot()
+        {
+            using (var game = new GameHost())
+            {
+                var output = game.Run("tap Hall", "show HallCanvas", "click Back", "click ShopButton", "click BuildingsTab", "click BuyFarm",
+                    "tap Slot6", "click BuildCanvas/ConfirmButton", "show BuildCanvas", "show Slot6",
+                    "tap Slot1", "click BuildCanvas/ConfirmButton", "show BuildCanvas", "show Slot1", "quit");
+                Assert.Contains("HallCanvas (inactive)", output);
+                Assert.Contains("BuildCanvas\n", output);                        // refused on Slot6: the build panel stays open
+                Assert.Contains("Slot6\n>", output);
+                Assert.Contains("BuildCanvas (inactive)", output);
+                Assert.Contains("Slot1\n  Farm(Clone)", output);
             }
         }
     }
