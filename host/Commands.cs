@@ -70,7 +70,8 @@ public static class Commands
         }
         catch (Exception e)
         {
-            Console.WriteLine("error: " + (e.InnerException ?? e).Message);
+            var cause = e.InnerException ?? e;
+            Console.WriteLine("error: " + cause.Message + " " + (cause.StackTrace ?? "").Split('\n')[0].Trim());
         }
         return true;
     }

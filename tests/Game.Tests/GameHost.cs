@@ -11,7 +11,7 @@ namespace Game.Tests
     {
         public readonly string DataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 
-        /// <summary>Settings for the host process (GAME_SERVER_URL, GAME_PLAYER_NAME ...).</summary>
+        /// <summary>Settings for the host process (GAME_SERVER_URL, GAME_PLAYER_NAME ...); null leaves one unset.</summary>
         public readonly Dictionary<string, string> Settings = new Dictionary<string, string>();
 
         public string SavePath { get { return Path.Combine(DataDir, "data/data/com.valdalix.cuddlydragons/files/SaveGame.dat"); } }
@@ -27,7 +27,9 @@ namespace Game.Tests
                 UseShellExecute = false,
             };
             start.Environment["GAME_DATA_DIR"] = DataDir;
-            foreach (var setting in Settings) start.Environment[setting.Key] = setting.Value;
+            foreach (var setting in Settings)
+                if (setting.Value == null) start.Environment.Remove(setting.Key);
+                else start.Environment[setting.Key] = setting.Value;
             using (var process = Process.Start(start))
             {
                 var error = process.StandardError.ReadToEndAsync();

@@ -235,50 +235,30 @@ namespace Game.Tests
         }
     }
 
-    /// <summary>One player: the host process with its own data folder and name, pointed at the server stand-in (null = offline).</summary>
+    /// <summary>One player: the host with its own data folder and name, pointed at the server stand-in (null = offline).</summary>
     sealed class Player : IDisposable
     {
-        readonly string dataDir = Path.Combine(Path.GetTempPath(), "game-online-" + Guid.NewGuid().ToString("N"));
-        readonly ServerStandIn server;
-        readonly string name;
-        readonly bool christmas;
+        readonly GameHost host = new GameHost();
         bool started;
 
         public Player(ServerStandIn server, string name, bool christmas = false)
         {
-            this.server = server;
-            this.name = name;
-            this.christmas = christmas;
+            host.Settings["GAME_PLAYER_NAME"] = name;
+            host.Settings["GAME_SERVER_URL"] = server == null ? null : server.Url;
+            host.Settings["GAME_CHRISTMAS"] = christmas ? "1" : "0";
         }
 
         /// <summary>Starts the game, types the commands, returns what it printed. The first start ends the tutorial first.</summary>
         public string Run(params string[] commands)
         {
-            var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll"))
-            {
-                RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false,
-            };
-            start.Environment["GAME_DATA_DIR"] = dataDir;
-            start.Environment["GAME_PLAYER_NAME"] = name;
-            start.Environment.Remove("GAME_SERVER_URL");
-            if (server != null) start.Environment["GAME_SERVER_URL"] = server.Url;
-            start.Environment["GAME_CHRISTMAS"] = christmas ? "1" : "0";
-            using (var process = Process.Start(start))
-            {
-                var error = process.StandardError.ReadToEndAsync();
-                if (!started) process.StandardInput.WriteLine("call TutorialManager.FinishedTutorial");
-                started = true;
-                foreach (var command in commands) process.StandardInput.WriteLine(command);
-                process.StandardInput.Close();
-                string output = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-                return output + error.Result;
-            }
+            if (!started) commands = new[] { "call TutorialManager.FinishedTutorial" }.Concat(commands).ToArray();
+            started = true;
+            return host.Run(commands);
         }
 
         public void SetTrophies(string trophies)
         {
-            string prefs = Path.Combine(dataDir, "AdvancedPrefs.json");
+            string prefs = Path.Combine(host.DataDir, "AdvancedPrefs.json");
             File.WriteAllText(prefs, Regex.Replace(File.ReadAllText(prefs), "\"Trophies\"\\s*:\\s*\"\\d+\"", "\"Trophies\":\"" + trophies + "\""));
         }
 
@@ -297,7 +277,7 @@ namespace Game.Tests
 
         public void Dispose()
         {
-            if (Directory.Exists(dataDir)) Directory.Delete(dataDir, true);
+            host.Dispose();
         }
     }
 
@@ -347,23 +327,13 @@ namespace Game.Tests
                 client.PostAsync(Url + "/" + page, new FormUrlEncodedContent(form)).Result.EnsureSuccessStatusCode();
         }
 
-        /// <summary>stubs/GameServer's build output for this configuration; built first if missing.</summary>
+        /// <summary>stubs/GameServer's build output for this configuration (the test project builds it).</summary>
         static string Dll()
         {
             var dir = new DirectoryInfo(AppContext.BaseDirectory);
             string configuration = dir.Parent.Name;   // .../bin/<configuration>/net10.0/
             while (dir != null && !File.Exists(Path.Combine(dir.FullName, "Game.slnx"))) dir = dir.Parent;
-            string project = Path.Combine(dir.FullName, "stubs", "GameServer");
-            string dll = Path.Combine(project, "bin", configuration, "net10.0", "GameServer.dll");
-            if (!File.Exists(dll))
-            {
-                using (var build = Process.Start(new ProcessStartInfo("dotnet", "build \"" + project + "\" -c " + configuration) { UseShellExecute = false, RedirectStandardOutput = true }))
-                {
-                    build.StandardOutput.ReadToEnd();
-                    build.WaitForExit();
-                }
-            }
-            return dll;
+            return Path.Combine(dir.FullName, "stubs", "GameServer", "bin", configuration, "net10.0", "GameServer.dll");
         }
 
         public void Dispose()

@@ -80,6 +80,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheShopsGemsRefusalComesFromTheLocalizationData()
+        {
+            using (var game = new GameHost())
+            {
+                game.Run("call PlayerPrefs.SetInt FirstTime 1", "call PlayerPrefs.SetInt Level 4");
+                string output = game.Run("call Money.MoneyManager.SetCustomMoney Gems 5", "call BuildingPlacement.InstantiateBuilding ResearchFacility", "show FloatingText");
+
+                Assert.Contains("FloatingText: \"Not enough gems\"", output);
+            }
+        }
+
+        [Fact]
         public void LinksOpenTheirUrlsAndRateUsIsRemembered()
         {
             using (var game = new GameHost())
