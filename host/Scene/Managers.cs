@@ -183,7 +183,7 @@ public static partial class Scene
     {
         var t = tutorialManager;
         t.tutorialCanvas = Ui("TutorialCanvas", canvas, false);
-        t.tutorialDialog = Ui("Dialog", t.tutorialCanvas.transform, false);
+        t.tutorialDialog = Ui("Dialog", canvas, false);
         var box = Ui("Box", t.tutorialDialog.transform);
         Label("Text", box.transform);
         Btn("Back", box.transform, () => tutorialManager.DialogClick());

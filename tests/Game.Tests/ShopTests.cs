@@ -166,7 +166,7 @@ namespace Game.Tests
                 Assert.DoesNotContain("error", output);
                 Assert.DoesNotContain("Exception", output);
 
-                output = game.Run("show TutorialCanvas", "show Slot5", "show LevelText", "quit");
+                output = game.Run("show TutorialCanvas", "show Canvas/Dialog", "show Slot5", "show LevelText", "quit");
                 Assert.Contains("TutorialCanvas (inactive)", output);
                 Assert.Contains("Dialog (inactive)", output);
                 Assert.Contains("FireDragon(Clone)", output);   // the hatched dragon in the park

@@ -11,7 +11,7 @@ namespace Game.Tests
         {
             using (var game = new GameHost())
             {
-                string output = game.Run("show HUDCanvas", "show TutorialCanvas/Dialog");
+                string output = game.Run("show HUDCanvas", "show Canvas/Dialog");
 
                 Assert.Contains("Coins: \"28310\"", output);
                 Assert.Contains("Gems: \"117\"", output);
