@@ -505,7 +505,17 @@ public static partial class Scene
         var ranksCanvas = ranksManager.content.parent.gameObject;
         Btn("RanksButton", menu, () => { battleMenuCanvas.SetActive(false); ranksCanvas.SetActive(true); });
         if (ranksCanvas.transform.Find("CloseButton") == null) BattleClose(ranksCanvas);
-        Btn("PlayAreaButton", menu, () => { battleMenuCanvas.SetActive(false); playAreaManager.LoadPlayArea(); });
+        Btn("PlayAreaButton", menu, () =>
+        {
+            battleMenuCanvas.SetActive(false);
+            playAreaManager.LoadPlayArea();
+            // The healer's button gets a name of its own, so a click can pick it out of the list (the others keep the prefab's).
+            foreach (Transform button in playAreaManager.dragonsList.transform)
+            {
+                var sprite = button.Find("Image").GetComponent<Image>().sprite;
+                if (sprite != null && sprite.name == "HealerDragonIcon") button.name = "HealerDragonButton";
+            }
+        });
         BattleClose(battleMenuCanvas);
     }
 

@@ -45,6 +45,9 @@ public static partial class Scene
         AddDragon("BananaDragon", "Banana Dragon", "FireHabitat", new[] { "FireHabitat", "WaterHabitat" }, 1000, 15, 1, "Near", 0, 2, "Banana", "Banana");
         AddDragon("GoldenDragon", "Golden Dragon", "FireHabitat", new[] { "FireHabitat", "WaterHabitat" }, 3000, 30, 1, "Near", 0, 0, null, null);
         AddDragon("PhotonicDragon", "Photonic Dragon", "FireHabitat", new[] { "FireHabitat", "WaterHabitat" }, 9300, 13, 0, "Range", 0, 0, "Photonic", "Photonic");
+        // A healer: its bullets add their damage to allies' health (MultiplayerDragon, BulletController); no habitat of
+        // the town's, so no dragopedia group counts it and no shop sells it.
+        AddDragon("HealerDragon", "Healer Dragon", "EarthHabitat", new[] { "EarthHabitat" }, 50, 5, 1, "Healer", 0, 0, null, null);
         AddDragon("SantaDragon", "Santa Dragon", "FireHabitat", new[] { "FireHabitat", "WaterHabitat" }, 3000, 20, 1, "Near", 0, 0, null, null);
         var sleigh = Obj("Sleigh", dragonPrefabs["SantaDragon"].transform, false);   // DragonMover moves child 0 of a Santa
         sleigh.AddComponent<MeshRenderer>();
@@ -78,7 +81,7 @@ public static partial class Scene
         identifier.attackDistance = fight == "Near" ? 3 : 15;
         identifier.attackDelay = 1;
         identifier.attackSpeed = 20;
-        identifier.attackType = fight == "Near" ? AttackType.Near : AttackType.Range;
+        identifier.attackType = fight == "Near" ? AttackType.Near : fight == "Healer" ? AttackType.Healer : AttackType.Range;
         prefab.AddComponent<DragonMover>();
         prefab.AddComponent<Animator>().runtimeAnimatorController = dragonController;
         dragonPrefabs[id] = prefab;

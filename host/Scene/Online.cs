@@ -261,6 +261,7 @@ public static partial class Scene
         var requestButton = Btn("RequestButton", chat.transform, () => m.SendRequest(request));
         requestButton.gameObject.AddComponent<RequestButtonController>();
         Btn("RefreshButton", chat.transform, () => m.RefreshChat());
+        Btn("ClanBattleButton", chat.transform, () => m.SendBattle());
         m.antiInteraction = Ui("AntiInteraction", chat.transform).AddComponent<Image>();
 
         var normal = OnlinePrefab("MessageButton");

@@ -211,6 +211,26 @@ namespace Game.Tests
                 Assert.DoesNotContain("Exception", output);
             }
         }
+        // Healing: an attacking Fire Dragon bitten by a defender is healed by an attacking Healer Dragon's bullets back to
+        // full health once the defender is dead (its health bar, shown while it is below full, goes; nothing else heals).
+        [Fact]
+        public void AHealerHealsADamagedAlly()
+        {
+            using (var game = new GameHost())
+            {
+                var output = game.Run("call TutorialManager.FinishedTutorial", "wait 3", "click HUDCanvas/BattleButton",
+                    "click BattleMenuCanvas/PlayAreaButton", "click PlayAreaCanvas/DragonsList/SpawnButton(Clone)", "tap PlayArea",
+                    "click PlayAreaCanvas/DragonsList/HealerDragonButton", "tap PlayArea/Right", "click PlayAreaCanvas/SwitchTeamButton",
+                    "click PlayAreaCanvas/DragonsList/SpawnButton(Clone)", "tap PlayArea/Left", "wait 3", "show FireDragon",
+                    "wait 10", "show FireDragon", "quit").Replace("\r", "");
+
+                Assert.Contains("[Analytics] dragonUsed {Name: =Healer Dragon}", output);
+                Assert.Contains("> show FireDragon\nFireDragon\n  HealthBar\n    Bar\n> wait 10\n", output);
+                Assert.Contains("> show FireDragon\nFireDragon\n  HealthBar\n    Bar (inactive)\n", output);
+                Assert.DoesNotContain("Exception", output);
+            }
+        }
+
         // Job 20: a quick match (after a campaign battle), an invitation match and one from the inbox, one after the
         // other against the loopback's mirror of the base. "Percentage" sent by the test comes back as the opponent's.
         [Fact]

@@ -58,6 +58,26 @@ namespace Game.Tests
             }
         }
 
+        // The clan battle (job 25 with job 20): the call to battle is posted to the clan's chat and opens a quick game with
+        // its number; once the room is connected the call is taken down.
+        [Fact]
+        public void ClanBattleCallOpensAQuickMatchAndIsTakenDown()
+        {
+            using (var server = new ServerStandIn())
+            using (var ann = new Player(server, "Ann"))
+            {
+                string output = ann.Run(BuildFireHabitatWithADragon.Concat(CreateClan("Red Wings"))
+                    .Concat(new[] { "click ClanBattleButton", "wait 1", "show BattleCanvas/Timer" }).ToArray());
+
+                string number = Regex.Match(server.Log, "sender=Ann message=(\\d+) type=Battle").Groups[1].Value;
+                Assert.NotEqual("", number);
+                Assert.Contains("[PlayGames] room 1: quick game, variant " + number + ", opponent Mirror", output);
+                Assert.Matches("Timer: \"\\d+s\"", output);
+                Assert.Contains("RemoveBattle.php name=Ann", server.Log);
+                Player.AssertClean(output);
+            }
+        }
+
         [Fact]
         public void OwnerUpdatesTrophiesEditsKicksAndLeaves()
         {
