@@ -163,9 +163,6 @@ public static partial class Scene
         dp.allDragonsCanvas = allDragonsCanvas;
         dp.dragonCanvas = Ui("DragonCanvas", canvas, false);
         Btn("DoneButton", dp.dragonCanvas.transform, () => dp.StopDragon());
-        if (tutorialManager.fireDragon == null) tutorialManager.fireDragon = allDragonsCanvas.transform.Find("FireDragon").gameObject;
-        if (tutorialManager.waterDragon == null) tutorialManager.waterDragon = allDragonsCanvas.transform.Find("WaterDragon").gameObject;
-        if (tutorialManager.dragons == null) tutorialManager.dragons = allDragonsCanvas;
 
         // Habitat: title, icon, space, three dragon buttons (icon with a breeding mark, move button), money.
         var habitat = AnimatedCanvas("HabitatCanvas");
@@ -208,12 +205,10 @@ public static partial class Scene
         menu.slot2.gameObject.AddComponent<Image>();
         menu.slot2.gameObject.AddComponent<SlotDrop>();
         Btn("BreedButton", cave.transform, () => menu.StartBreeding());
-        var caveSell = MenuSellButton(cave);
-        if (tutorialManager.breedingCaveSellButton == null) tutorialManager.breedingCaveSellButton = caveSell.gameObject;
+        MenuSellButton(cave);
         var caveClose = CloseButton(cave);
         caveClose.onClick.AddListener(() => menu.CloseBreeding());
         menu.breedingCaveCanvas = cave;
-        if (tutorialManager.breedingCaveCloseButton == null) tutorialManager.breedingCaveCloseButton = caveClose.gameObject;
 
         var slotPrefab = Engine.Prefab("BreedingSlot");
         slotPrefab.AddComponent<Image>();
@@ -318,7 +313,6 @@ public static partial class Scene
         pedia.dragonInformationPrefab = info;
         var dragopediaButton = tutorialManager.dragopediaButton.GetComponent<Button>();
         dragopediaButton.onClick.AddListener(() => { dragopediaCanvas.SetActive(true); pedia.SetTotalUnlockedDragons(); });
-        if (tutorialManager.dragopedia == null) tutorialManager.dragopedia = dragopediaCanvas;
 
         // Selling dragons and the two daily requests.
         dragonSelling = Obj("DragonSelling").AddComponent<DragonSelling>();
@@ -419,7 +413,6 @@ public static partial class Scene
                 if (cave.spawnPos.Length < 2) cave.spawnPos = Places(2);
                 cave.hearthPrefab = hearthPrefab;
                 dragopediaManager.breedingCave = prefab;
-                if (tutorialManager.breedingCave == null) tutorialManager.breedingCave = prefab;
             }
             var park = prefab.GetComponent<ParkIdentifier>();
             if (park != null)

@@ -16,8 +16,6 @@ public static partial class Scene
     {
         BuildPurchases();
         notificationManager = Obj("NotificationManager").AddComponent<NotificationManager>();
-        // PlaceBuilding shows this and, in the tutorial, hides its child "ShopButton": the HUD that holds the shop button.
-        buildingPlacement.shopButton = hudCanvas;
         WireTutorial();
     }
 

@@ -375,7 +375,7 @@ public static partial class Scene
         p.floatingText = floatingText;
         p.levelsManager = levelsManager;
         p.soundsManager = soundsManager;
-        p.shopButton = tutorialManager.shopButton;
+        p.shopButton = hudCanvas;   // PlaceBuilding shows it and, in the tutorial, hides its child "ShopButton"
         p.specialOfferCanvas = saveManager.specialOfferCanvas;
         buildCanvas = Ui("BuildCanvas", canvas, false);
         Btn("ConfirmButton", buildCanvas.transform, () => buildingPlacement.PlaceBuilding());
@@ -429,15 +429,6 @@ public static partial class Scene
         Tab(shop, "ResourcesTab", () => resourcesCanvas);
         Close(shop);
         tutorialManager.shopButton.GetComponent<Button>().onClick.AddListener(() => shop.SetActive(true));
-        var t = tutorialManager;
-        t.buildings = shop.transform.Find("BuildingsTab").gameObject;
-        t.habitats = shop.transform.Find("HabitatsTab").gameObject;
-        t.resources = shop.transform.Find("ResourcesTab").gameObject;
-        t.fireHabitat = habitatsCanvas.transform.Find("BuyFireHabitat").gameObject;
-        t.waterHabitat = habitatsCanvas.transform.Find("BuyWaterHabitat").gameObject;
-        t.farm = buildingsCanvas.transform.Find("BuyFarm").gameObject;
-        t.breedingCave = buildingsCanvas.transform.Find("BuyBreedingCave").gameObject;
-        t.park = buildingsCanvas.transform.Find("BuyPark").gameObject;
 
         buildingPlacement.buildingsCanvas = buildingsCanvas;
         buildingPlacement.habitatsCanvas = habitatsCanvas;

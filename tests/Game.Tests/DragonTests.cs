@@ -227,7 +227,7 @@ namespace Game.Tests
                 string output = game.Run("click DragopediaButton", "show DragopediaCanvas", "click DragopediaCanvas/FireType",
                     "show DragopediaCanvas/Content", "click DragopediaCanvas/Content/DragopediaDragon", "show DragonInformationCanvas");
 
-                Assert.Contains("Title: \"Dragopedia <size=17>1/7</size>\"", output);
+                Assert.Contains("Title: \"Dragopedia <size=17>1/8</size>\"", output);
                 Assert.Contains("FireType\n    Count: \"1/2\"", output.Replace("\r", ""));
                 Assert.Contains("LegendaryType\n    Count: \"0/4\"", output.Replace("\r", ""));
                 Assert.Contains("Text: \"Fire Dragon\"", output);
