@@ -12,9 +12,6 @@ namespace GooglePlayGames.BasicApi.Multiplayer
         void OnRoomSetupProgress(float percent);
         void OnRoomConnected(bool success);
         void OnLeftRoom();
-        void OnParticipantLeft(Participant participant);
-        void OnPeersConnected(string[] participantIds);
-        void OnPeersDisconnected(string[] participantIds);
         void OnRealTimeMessageReceived(bool isReliable, string senderId, byte[] data);
     }
 
@@ -39,7 +36,6 @@ namespace GooglePlayGames.BasicApi.Multiplayer
         void AcceptFromInbox(RealTimeMultiplayerListener listener);
         void AcceptInvitation(string invitationId, RealTimeMultiplayerListener listener);
         void SendMessageToAll(bool reliable, byte[] data);
-        void SendMessage(bool reliable, string participantId, byte[] data);
         void ShowWaitingRoomUI();
         List<Participant> GetConnectedParticipants();
         Participant GetSelf();
@@ -103,12 +99,7 @@ namespace GooglePlayGames.BasicApi.Multiplayer
 
         public void SendMessageToAll(bool reliable, byte[] data)
         {
-            SendMessage(reliable, OpponentId, data);
-        }
-
-        public void SendMessage(bool reliable, string participantId, byte[] data)
-        {
-            if (!connected || participantId != OpponentId) return;
+            if (!connected) return;
             int thisRoom = room;
             byte[] copy = data == null ? null : (byte[])data.Clone();
             Engine.After(0f, () =>

@@ -4,12 +4,10 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Advertisements
 {
-    public enum ShowResult { Failed, Skipped, Finished }
+    public enum ShowResult { Failed, Finished }
 
     public interface IUnityAdsListener
     {
-        void OnUnityAdsReady(string placementId);
-        void OnUnityAdsDidError(string message);
         void OnUnityAdsDidStart(string placementId);
         void OnUnityAdsDidFinish(string placementId, ShowResult showResult);
     }

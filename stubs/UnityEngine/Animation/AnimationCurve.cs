@@ -26,17 +26,8 @@ namespace UnityEngine
 
         public AnimationCurve(params Keyframe[] keys)
         {
-            this.keys = keys;
-        }
-
-        public Keyframe[] keys
-        {
-            get { return (Keyframe[])points.Clone(); }
-            set
-            {
-                points = value == null ? new Keyframe[0] : (Keyframe[])value.Clone();
-                Array.Sort(points, (a, b) => a.time.CompareTo(b.time));
-            }
+            points = keys == null ? new Keyframe[0] : (Keyframe[])keys.Clone();
+            Array.Sort(points, (a, b) => a.time.CompareTo(b.time));
         }
 
         /// <summary>0 for no keys; the end values outside the keys; linear in between.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Animator: records triggers, bools and the played state; animates nothing.
+// Stand-in for Unity's UnityEngine.Animator: records triggers and bools; animates nothing.
 // Animation events: the host names, per trigger, the methods that the clip started by that trigger
 // calls (AddEvent); they are sent to this GameObject after their delay of game time.
 using System;
@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+    public enum AnimatorUpdateMode { UnscaledTime }
 
     public class AnimatorControllerParameter
     {
@@ -43,12 +43,9 @@ namespace UnityEngine
         [NonSerialized] string state = "";
         [NonSerialized] bool entered;
 
-        /// <summary>Host-facing: every trigger set on this animator, in order.</summary>
-        [NonSerialized] public readonly List<string> triggerHistory = new List<string>();
-
         /// <summary>
-        /// Host-facing: the clip that <paramref name="trigger"/> starts (or the state of that name
-        /// given to Play; "" = the entry state, started on the animator's first live frame) calls
+        /// Host-facing: the clip that <paramref name="trigger"/> starts ("" = the entry state,
+        /// started on the animator's first live frame) calls
         /// <paramref name="method"/> on this GameObject after <paramref name="delay"/> seconds.
         /// </summary>
         public void AddEvent(string trigger, string method, float delay = 0f)
@@ -73,7 +70,6 @@ namespace UnityEngine
         public void SetTrigger(string name)
         {
             triggers.Add(name);
-            triggerHistory.Add(name);
             Fire(name);
         }
 
@@ -93,12 +89,6 @@ namespace UnityEngine
             bool value;
             if (bools.TryGetValue(name, out value)) return value;
             return triggers.Contains(name);
-        }
-
-        public void Play(string stateName)
-        {
-            state = stateName;
-            Fire(stateName);
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)

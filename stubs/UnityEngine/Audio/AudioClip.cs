@@ -1,13 +1,11 @@
-// Stand-in for Unity's UnityEngine.AudioClip: an asset with a name and a length; holds no samples.
+// Stand-in for Unity's UnityEngine.AudioClip: an asset with a name; holds no samples.
 namespace UnityEngine
 {
     public sealed class AudioClip : Object
     {
-        public float length { get; private set; }
-
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
+            return new AudioClip { name = name };
         }
     }
 }

@@ -6,8 +6,6 @@ namespace UnityEngine
 {
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-
     public static class Application
     {
         public static string persistentDataPath
@@ -16,14 +14,6 @@ namespace UnityEngine
         }
 
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static bool isMobilePlatform { get { return true; } }
-        public static string version { get { return "1.0"; } }
-        public static int targetFrameRate { get; set; } = 60;
-
-        public static NetworkReachability internetReachability
-        {
-            get { return Environment.GetEnvironmentVariable("GAME_SERVER_URL") == null ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork; }
-        }
 
         public static void OpenURL(string url) { Console.WriteLine("OpenURL: " + url); }
 

@@ -27,7 +27,7 @@ namespace UnityEngine
             public MonoBehaviour owner;
             public string method;
             public Action action;
-            public float at, repeat;
+            public float at;
         }
 
         /// <summary>Set by Application.Quit; the host ends after it.</summary>
@@ -371,14 +371,14 @@ namespace UnityEngine
             coroutines.Remove(co);
         }
 
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
+        internal static void AddInvoke(MonoBehaviour owner, string method, float time)
         {
-            timers.Add(new Timer { owner = owner, method = method, at = Time.time + time, repeat = repeat });
+            timers.Add(new Timer { owner = owner, method = method, at = Time.time + time });
         }
 
         internal static void After(float seconds, Action action)
         {
-            timers.Add(new Timer { action = action, at = Time.time + seconds, repeat = -1f });
+            timers.Add(new Timer { action = action, at = Time.time + seconds });
         }
 
         internal static void CancelInvokes(MonoBehaviour owner, string method)
@@ -386,18 +386,12 @@ namespace UnityEngine
             timers.RemoveAll(t => t.owner == (object)owner && (method == null || t.method == method));
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return timers.Any(t => t.owner == (object)owner && (method == null || t.method == method));
-        }
-
         static void RunTimers()
         {
             foreach (var t in timers.OrderBy(t => t.at).ToArray())
             {
                 if (t.at > Time.time + 1e-5f || !timers.Contains(t)) continue;
-                if (t.repeat > 0f) t.at += t.repeat;
-                else timers.Remove(t);
+                timers.Remove(t);
                 if (t.action != null)
                 {
                     try { t.action(); }

@@ -15,7 +15,6 @@ namespace UnityEngine
 
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-        public bool isStatic { get; set; }
 
         public GameObject() : this("New Game Object") { }
 
@@ -107,11 +106,6 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            return components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type);
-        }
-
         public T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
 
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
@@ -142,18 +136,7 @@ namespace UnityEngine
             return default(T);
         }
 
-        public T[] GetComponentsInParent<T>()
-        {
-            var list = new List<T>();
-            for (var t = ownTransform; t != null; t = t.parentT) list.AddRange(t.gameObject.GetComponents<T>());
-            return list.ToArray();
-        }
-
         public bool CompareTag(string tag) { return this.tag == tag; }
-
-        public void SendMessage(string methodName) { Engine.SendMessageTo(this, methodName); }
-        public void SendMessage(string methodName, object value) { Engine.SendMessageTo(this, methodName, value); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { Engine.SendMessageTo(this, methodName, value); }
 
         public static GameObject Find(string name) { return Engine.Find(name); }
         public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }

@@ -1,7 +1,7 @@
 // Stand-in for Unity's UnityEngine.Touch and TouchPhase: one finger's position and phase.
 namespace UnityEngine
 {
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Ended }
 
     public struct Touch
     {

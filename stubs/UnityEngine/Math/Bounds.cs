@@ -1,6 +1,5 @@
 // Stand-in for Unity's UnityEngine.Bounds: an axis-aligned box (center and size) with the tests the physics uses.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -16,17 +15,10 @@ namespace UnityEngine
             m_Extents = size * 0.5f;
         }
 
-        public Vector3 center { get { return m_Center; } set { m_Center = value; } }
-        public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
-        public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
+        public Vector3 center { get { return m_Center; } }
+        public Vector3 size { get { return m_Extents * 2f; } }
         public Vector3 min { get { return m_Center - m_Extents; } }
         public Vector3 max { get { return m_Center + m_Extents; } }
-
-        public bool Contains(Vector3 point)
-        {
-            Vector3 lo = min, hi = max;
-            return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-        }
 
         /// <summary>True when the boxes overlap or touch.</summary>
         public bool Intersects(Bounds bounds)
@@ -45,19 +37,11 @@ namespace UnityEngine
             return dx * dx + dy * dy + dz * dz;
         }
 
-        /// <summary>Where the ray enters the box (0 when it starts inside).</summary>
-        public bool IntersectRay(Ray ray, out float distance)
-        {
-            Vector3 normal;
-            return IntersectRay(ray, out distance, out normal);
-        }
-
-        // Slab test; normal is the face the ray enters through.
-        internal bool IntersectRay(Ray ray, out float distance, out Vector3 normal)
+        // Where the ray enters the box (0 when it starts inside). Slab test.
+        internal bool IntersectRay(Ray ray, out float distance)
         {
             Vector3 o = ray.origin, d = ray.direction, lo = min, hi = max;
             float tNear = float.NegativeInfinity, tFar = float.PositiveInfinity;
-            normal = Vector3.zero;
             distance = 0f;
             for (int axis = 0; axis < 3; axis++)
             {
@@ -71,27 +55,16 @@ namespace UnityEngine
                     continue;
                 }
                 float t1 = (la - oa) / da, t2 = (ha - oa) / da;
-                float sign = -1f;
                 if (t1 > t2)
                 {
                     float tmp = t1; t1 = t2; t2 = tmp;
-                    sign = 1f;
                 }
-                if (t1 > tNear)
-                {
-                    tNear = t1;
-                    normal = new Vector3(axis == 0 ? sign : 0f, axis == 1 ? sign : 0f, axis == 2 ? sign : 0f);
-                }
+                if (t1 > tNear) tNear = t1;
                 if (t2 < tFar) tFar = t2;
                 if (tNear > tFar || tFar < 0f) return false;
             }
             distance = Math.Max(tNear, 0f);
             return true;
-        }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "Center: {0}, Extents: {1}", m_Center, m_Extents);
         }
     }
 }

@@ -1,11 +1,10 @@
-// Stand-in for Unity's Mobile Notifications (Unity.Notifications.Android): records and prints the
+// Stand-in for Unity's Mobile Notifications (Unity.Notifications.Android): prints the
 // channels and the scheduled and cancelled notifications; nothing is shown.
 using System;
-using System.Collections.Generic;
 
 namespace Unity.Notifications.Android
 {
-    public enum Importance { None = 0, Low = 2, Default = 3, High = 4 }
+    public enum Importance { High = 4 }
 
     public struct AndroidNotificationChannel
     {
@@ -26,21 +25,16 @@ namespace Unity.Notifications.Android
 
     public static class AndroidNotificationCenter
     {
-        internal static readonly Dictionary<string, AndroidNotificationChannel> channels = new Dictionary<string, AndroidNotificationChannel>();
-        /// <summary>Notifications scheduled and not cancelled, by id.</summary>
-        internal static readonly Dictionary<int, AndroidNotification> scheduled = new Dictionary<int, AndroidNotification>();
         static int lastId;
 
         public static void RegisterNotificationChannel(AndroidNotificationChannel channel)
         {
-            channels[channel.Id] = channel;
             UnityEngine.Debug.Log("[Notifications] channel " + channel.Id + " \"" + channel.Name + "\" (" + channel.Importance + ")");
         }
 
         public static int SendNotification(AndroidNotification notification, string channelId)
         {
             int id = ++lastId;
-            scheduled[id] = notification;
             UnityEngine.Debug.Log("[Notifications] scheduled " + id + " on " + channelId + ": \"" + notification.Title + "\" \"" +
                 notification.Text + "\" at " + notification.FireTime.ToString("yyyy-MM-dd HH:mm:ss"));
             return id;
@@ -48,7 +42,6 @@ namespace Unity.Notifications.Android
 
         public static void CancelScheduledNotification(int id)
         {
-            scheduled.Remove(id);
             UnityEngine.Debug.Log("[Notifications] cancelled " + id);
         }
     }

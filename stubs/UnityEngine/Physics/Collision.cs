@@ -7,8 +7,6 @@ namespace UnityEngine
 
         internal Collision(Collider other) { m_Collider = other; }
 
-        public Collider collider { get { return m_Collider; } }
-        public GameObject gameObject { get { return m_Collider.gameObject; } }
         public Transform transform { get { return m_Collider.transform; } }
     }
 }

@@ -1,11 +1,8 @@
-// Stand-in for Unity's UnityEngine.ForceMode: how Rigidbody.AddForce applies its vector.
+// Stand-in for Unity's UnityEngine.ForceMode: how Rigidbody.AddForce applies its vector (only Force is used).
 namespace UnityEngine
 {
     public enum ForceMode
     {
-        Force = 0,
-        Acceleration = 5,
-        Impulse = 1,
-        VelocityChange = 2
+        Force = 0
     }
 }

@@ -77,7 +77,7 @@ namespace UnityEngine
 
             public MinMaxCurve(float constant) { m_Constant = constant; }
 
-            public float constant { get { return m_Constant; } set { m_Constant = value; } }
+            public float constant { get { return m_Constant; } }
 
             public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
         }

@@ -13,7 +13,7 @@ namespace UnityEngine
         // Unity's "Ignore Raycast" layer: rays pass through objects on it.
         const int IgnoreRaycastLayer = 2;
 
-        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+        public static Vector3 gravity { get; } = new Vector3(0f, -9.81f, 0f);
 
         // ---------------- rays ----------------
 
@@ -42,9 +42,8 @@ namespace UnityEngine
                 Bounds b = c.bounds;
                 if (StrictlyInside(b, origin)) continue;
                 float distance;
-                Vector3 normal;
-                if (!b.IntersectRay(ray, out distance, out normal) || distance > maxDistance) continue;
-                hits.Add(new RaycastHit(c, ray.GetPoint(distance), normal, distance));
+                if (!b.IntersectRay(ray, out distance) || distance > maxDistance) continue;
+                hits.Add(new RaycastHit(c, ray.GetPoint(distance), distance));
             }
             return hits.OrderBy(h => h.distance).ToArray();
         }

@@ -15,13 +15,11 @@ namespace UnityEngine
         bool m_IsKinematic;
         RigidbodyConstraints m_Constraints;
 
-        // Forces (ForceMode.Force) and accelerations added since the last step; used up by the next one.
+        // Forces added since the last step; used up by the next one.
         [NonSerialized] Vector3 pendingForce;
-        [NonSerialized] Vector3 pendingAcceleration;
 
         public Vector3 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
         public Vector3 angularVelocity { get { return m_AngularVelocity; } set { m_AngularVelocity = value; } }
-        public float mass { get { return m_Mass; } set { m_Mass = Math.Max(value, 1E-07f); } }
         public float drag { get { return m_Drag; } set { m_Drag = value; } }
         public float angularDrag { get { return m_AngularDrag; } set { m_AngularDrag = value; } }
         public bool useGravity { get { return m_UseGravity; } set { m_UseGravity = value; } }
@@ -34,13 +32,7 @@ namespace UnityEngine
 
         public void AddForce(Vector3 force, ForceMode mode)
         {
-            switch (mode)
-            {
-                case ForceMode.Force: pendingForce += force; break;
-                case ForceMode.Acceleration: pendingAcceleration += force; break;
-                case ForceMode.Impulse: m_Velocity += force / m_Mass; break;
-                case ForceMode.VelocityChange: m_Velocity += force; break;
-            }
+            pendingForce += force;
         }
 
         public void AddTorque(Vector3 torque) { m_AngularVelocity += torque / m_Mass * Time.fixedDeltaTime; }
@@ -66,9 +58,8 @@ namespace UnityEngine
         // One fixed step: forces, gravity and drag change the velocity, which moves the body.
         internal void Step(float dt)
         {
-            Vector3 acceleration = pendingForce / m_Mass + pendingAcceleration;
+            Vector3 acceleration = pendingForce / m_Mass;
             pendingForce = Vector3.zero;
-            pendingAcceleration = Vector3.zero;
             if (m_IsKinematic) return;
             if (m_UseGravity) acceleration += Physics.gravity;
             m_Velocity += acceleration * dt;

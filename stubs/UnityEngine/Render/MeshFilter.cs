@@ -6,7 +6,6 @@ namespace UnityEngine
     {
         Mesh assigned;
 
-        public Mesh sharedMesh { get { return assigned; } set { assigned = value; } }
         public Mesh mesh { get { return assigned; } set { assigned = value; } }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.Social: the local user is signed in; reported achievements and
-// scores are recorded and printed, and the callback is told success.
+// scores are printed, and the callback is told success.
 using System;
 using UnityEngine.SocialPlatforms;
 

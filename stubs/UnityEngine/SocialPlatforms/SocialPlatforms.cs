@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.SocialPlatforms: the signed-in local user (named by the
-// GAME_PLAYER_NAME setting, default "Player") and the record of reported achievements and scores.
+// GAME_PLAYER_NAME setting, default "Player") and the log of reported achievements and scores.
 using System;
 using System.Collections.Generic;
 
@@ -8,13 +8,10 @@ namespace UnityEngine.SocialPlatforms
     public interface IUserProfile
     {
         string userName { get; }
-        string id { get; }
     }
 
     public interface ILocalUser : IUserProfile
     {
-        void Authenticate(Action<bool> callback);
-        void Authenticate(Action<bool, string> callback);
         bool authenticated { get; }
     }
 
@@ -32,25 +29,17 @@ namespace UnityEngine.SocialPlatforms
             }
         }
 
-        public string id { get { return "local-" + userName; } }
-
         public bool authenticated { get { return true; } }
-
-        public void Authenticate(Action<bool> callback) { if (callback != null) callback(true); }
-
-        public void Authenticate(Action<bool, string> callback) { if (callback != null) callback(true, ""); }
     }
 
-    /// <summary>What was reported to the social platform (Social or Google Play Games), printed as it comes.</summary>
+    /// <summary>What was reported to the social platform (Social or Google Play Games), printed as it comes;
+    /// achievement steps are summed.</summary>
     internal static class SocialRecord
     {
-        internal static readonly Dictionary<string, double> achievements = new Dictionary<string, double>();
         internal static readonly Dictionary<string, int> achievementSteps = new Dictionary<string, int>();
-        internal static readonly Dictionary<string, long> scores = new Dictionary<string, long>();
 
         internal static void Progress(string achievementID, double progress)
         {
-            achievements[achievementID] = progress;
             Debug.Log("[Social] achievement " + achievementID + " progress " + progress);
         }
 
@@ -64,7 +53,6 @@ namespace UnityEngine.SocialPlatforms
 
         internal static void Score(long score, string board)
         {
-            scores[board] = score;
             Debug.Log("[Social] score " + score + " on " + board);
         }
     }

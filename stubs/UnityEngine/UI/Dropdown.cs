@@ -22,7 +22,7 @@ namespace UnityEngine.UI
         List<OptionData> m_Options = new List<OptionData>();
         int m_Value;
 
-        public List<OptionData> options { get { return m_Options; } set { m_Options = value; } }
+        public List<OptionData> options { get { return m_Options; } }
 
         // As in Unity, the index is kept within the options.
         public int value

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.EventSystems.BaseEventData and PointerEventData: what a UI
-// event handler is given (the pointer position and the dragged object).
+// event handler is given (the pointer position).
 namespace UnityEngine.EventSystems
 {
     public class BaseEventData
@@ -12,6 +12,5 @@ namespace UnityEngine.EventSystems
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
         public Vector2 position { get; set; }
-        public GameObject pointerDrag { get; set; }
     }
 }

@@ -1,6 +1,6 @@
-// Stand-in for Unity's UnityEngine.EventSystems.EventSystem: the current event system, the
-// "is the pointer over the UI" question and the selected object. There is no UI raycasting:
-// the host says whether the pointer is over the UI (PointerOverUI) and runs drags (Drag).
+// Stand-in for Unity's UnityEngine.EventSystems.EventSystem: the current event system and the
+// "is the pointer over the UI" question. There is no UI raycasting: the pointer is never over
+// the UI, and the host runs drags (Drag).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,12 +11,7 @@ namespace UnityEngine.EventSystems
     {
         static EventSystem s_Current;
 
-        // Host-facing: true while the host's tap lands on a UI element, false for a tap on the world.
-        public static bool PointerOverUI;
-
-        GameObject m_CurrentSelected;
-
-        // The set one, or else the first live EventSystem of the scene (null when there is none).
+        // The first live EventSystem of the scene (null when there is none).
         public static EventSystem current
         {
             get
@@ -24,15 +19,11 @@ namespace UnityEngine.EventSystems
                 if (s_Current == null) s_Current = Engine.Live<EventSystem>().FirstOrDefault();
                 return s_Current;
             }
-            set { s_Current = value; }
         }
 
-        public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
+        public void SetSelectedGameObject(GameObject selected) { }
 
-        public void SetSelectedGameObject(GameObject selected) { m_CurrentSelected = selected; }
-
-        public bool IsPointerOverGameObject() { return PointerOverUI; }
-        public bool IsPointerOverGameObject(int pointerId) { return PointerOverUI; }
+        public bool IsPointerOverGameObject(int pointerId) { return false; }
 
         // Host-facing: a whole drag and drop of a UI element, in Unity's order: OnBeginDrag and
         // OnDrag on the dragged object's handlers, then OnDrop on the drop target's (or its
@@ -43,7 +34,6 @@ namespace UnityEngine.EventSystems
             if (dragHandler == null) return;
             var data = new PointerEventData(current);
             data.position = dragHandler.transform.position;
-            data.pointerDrag = dragHandler;
             Execute<IBeginDragHandler>(dragHandler, h => h.OnBeginDrag(data));
             if (dropTarget != null) data.position = dropTarget.transform.position;
             Execute<IDragHandler>(dragHandler, h => h.OnDrag(data));

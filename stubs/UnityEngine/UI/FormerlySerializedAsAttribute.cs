@@ -1,15 +1,8 @@
-// Stand-in for Unity's UnityEngine.Serialization.FormerlySerializedAs: a field's former name; does nothing here.
+// Stand-in for Unity's UnityEngine.Serialization namespace: src only names it in a using line, so
+// this empty FormerlySerializedAs attribute type is all there is.
 using System;
 
 namespace UnityEngine.Serialization
 {
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true, Inherited = false)]
-    public class FormerlySerializedAsAttribute : Attribute
-    {
-        readonly string m_OldName;
-
-        public FormerlySerializedAsAttribute(string oldName) { m_OldName = oldName; }
-
-        public string oldName { get { return m_OldName; } }
-    }
+    public class FormerlySerializedAsAttribute : Attribute { }
 }

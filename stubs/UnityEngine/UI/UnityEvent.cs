@@ -10,9 +10,7 @@ namespace UnityEngine.Events
 
     public enum UnityEventCallState
     {
-        Off = 0,
-        EditorAndRuntime = 1,
-        RuntimeOnly = 2
+        Off = 0
     }
 
     [Serializable]
@@ -33,7 +31,6 @@ namespace UnityEngine.Events
         List<UnityAction> Listeners { get { return listeners ?? (listeners = new List<UnityAction>()); } }
 
         public void AddListener(UnityAction call) { Listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { Listeners.Remove(call); }
         public void RemoveAllListeners() { Listeners.Clear(); }
 
         public void Invoke()
@@ -54,7 +51,6 @@ namespace UnityEngine.Events
         List<UnityAction<T0>> Listeners { get { return listeners ?? (listeners = new List<UnityAction<T0>>()); } }
 
         public void AddListener(UnityAction<T0> call) { Listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { Listeners.Remove(call); }
         public void RemoveAllListeners() { Listeners.Clear(); }
 
         public void Invoke(T0 arg0)
