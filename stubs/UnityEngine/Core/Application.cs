@@ -8,9 +8,16 @@ namespace UnityEngine
 
     public static class Application
     {
+        static string dataSetting, dataPath;
+
         public static string persistentDataPath
         {
-            get { return Path.GetFullPath(Environment.GetEnvironmentVariable("GAME_DATA_DIR") ?? "data"); }
+            get
+            {
+                string setting = Environment.GetEnvironmentVariable("GAME_DATA_DIR") ?? "data";
+                if (setting != dataSetting) dataPath = Path.GetFullPath(dataSetting = setting);
+                return dataPath;
+            }
         }
 
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
