@@ -44,13 +44,6 @@ public static partial class Scene
 
     // ---- small helpers ----
 
-    static Sprite BattleIcon(string name)
-    {
-        var sprite = Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero);
-        sprite.name = name;
-        return sprite;
-    }
-
     /// <summary>A particle effect prefab (it plays when made).</summary>
     static GameObject BattleFx(string name)
     {
@@ -84,12 +77,6 @@ public static partial class Scene
         building.explosionParticlesPrefab = battleExplosion;
         building.fracturedBuilding = battleFractured;
         return building;
-    }
-
-    static void BattleClose(GameObject c)
-    {
-        var animator = c.GetComponent<CanvasAnimator>();
-        Btn("CloseButton", c.transform, () => { if (animator != null) animator.Close(); else c.SetActive(false); });
     }
 
     // ---- the battle island ----
@@ -187,8 +174,8 @@ public static partial class Scene
         Ui("Image", battleSpawnButton.transform).AddComponent<Image>();
         Label("Text", battleSpawnButton.transform);
         m.spawnButtonPrefab = battleSpawnButton;
-        m.supplyDropIcon = BattleIcon("SupplyDropIcon");
-        m.battleStandardIcon = BattleIcon("BattleStandardIcon");
+        m.supplyDropIcon = Icon("SupplyDropIcon");
+        m.battleStandardIcon = Icon("BattleStandardIcon");
 
         // The bars over a fighter: a world canvas whose child 0 is the filled image.
         foreach (var bar in new[] { "HealthBar", "ShieldBar" })
@@ -218,12 +205,12 @@ public static partial class Scene
 
         var lost = Ui("LostLastMatchCanvas", canvas, false);
         Label("Text", lost.transform);
-        BattleClose(lost);
+        CloseButton(lost);
         m.lostLastMatchCanvas = lost;
         var newRank = Ui("NewRankCanvas", canvas, false);
         Ui("Image", newRank.transform).AddComponent<Image>();
         Label("Text", newRank.transform);
-        BattleClose(newRank);
+        CloseButton(newRank);
         m.newRankCanvas = newRank;
         m.antiInteraction = Ui("AntiInteraction", canvas).AddComponent<Image>();
     }
@@ -237,8 +224,8 @@ public static partial class Scene
         c.battleCanvas = battleCanvas;
         c.endCanvas = battleEndCanvas;
         c.spawnButtonPrefab = battleSpawnButton;
-        c.battleIcon = BattleIcon("BattleIcon");
-        c.trophiesIcon = BattleIcon("TrophiesIcon");
+        c.battleIcon = Icon("BattleIcon");
+        c.trophiesIcon = Icon("TrophiesIcon");
 
         // Child 0 "AntiInteract", child 1 "Animator" (CanvasAnimator), then what OpenCanvas finds.
         campaignCanvas = Ui("CampaignCanvas", canvas, false);
@@ -250,7 +237,7 @@ public static partial class Scene
         Btn("BattleButton", campaignCanvas.transform, () => campaignManager.EnterCampaign());
         Label("BattlePoints", campaignCanvas.transform).gameObject.AddComponent<BattlePointsText>();
         Label("Level100", campaignCanvas.transform, "All levels done", false);
-        BattleClose(campaignCanvas);
+        CloseButton(campaignCanvas);
         c.campaignCanvas = campaignCanvas;
 
         // The village (a building), its goblins (defenders), and the habitats whose dragons defend them. A building's
@@ -366,13 +353,13 @@ public static partial class Scene
             Label("Text", button.transform, name + ": " + item.cost);
             Btn("Info", button.transform);
         }
-        BattleClose(battleShopCanvas);
+        CloseButton(battleShopCanvas);
         s.battleShopCanvas = battleShopCanvas;
 
         battleShopConfirmCanvas = Ui("BattleShopConfirmCanvas", canvas, false);
         Label("Text", battleShopConfirmCanvas.transform);
         Btn("ConfirmButton", battleShopConfirmCanvas.transform);
-        BattleClose(battleShopConfirmCanvas);
+        CloseButton(battleShopConfirmCanvas);
         s.confirmCanvas = battleShopConfirmCanvas;
     }
 
@@ -394,8 +381,8 @@ public static partial class Scene
             r.rewards[i] = reward.gameObject;
         }
         r.refreshingText = Label("RefreshingText", rewardsCanvas.transform);
-        r.brokenAxeIcon = BattleIcon("BrokenAxeIcon");
-        BattleClose(rewardsCanvas);
+        r.brokenAxeIcon = Icon("BrokenAxeIcon");
+        CloseButton(rewardsCanvas);
 
         // The mark on the HUD's battle button while a won battle's reward waits.
         var mark = Ui("NewReward", tutorialManager.battleButton.transform);
@@ -411,7 +398,7 @@ public static partial class Scene
         for (int i = 0; i < names.Length; i++)
             ranks.allRanks.Add(new Rank
             {
-                name = names[i], icon = BattleIcon(names[i].Replace(" ", "") + "RankIcon"), color = Color.white, rewardPerMatch = 5 + 5 * i,
+                name = names[i], icon = Icon(names[i].Replace(" ", "") + "RankIcon"), color = Color.white, rewardPerMatch = 5 + 5 * i,
                 minimumTrophies = limits[i], maximumTrophies = limits[i + 1],
             });
     }
@@ -504,7 +491,7 @@ public static partial class Scene
         Btn("BattleShopButton", menu, () => { battleMenuCanvas.SetActive(false); battleShopCanvas.SetActive(true); });
         var ranksCanvas = ranksManager.content.parent.gameObject;
         Btn("RanksButton", menu, () => { battleMenuCanvas.SetActive(false); ranksCanvas.SetActive(true); });
-        if (ranksCanvas.transform.Find("CloseButton") == null) BattleClose(ranksCanvas);
+        if (ranksCanvas.transform.Find("CloseButton") == null) CloseButton(ranksCanvas);
         Btn("PlayAreaButton", menu, () =>
         {
             battleMenuCanvas.SetActive(false);
@@ -516,7 +503,7 @@ public static partial class Scene
                 if (sprite != null && sprite.name == "HealerDragonIcon") button.name = "HealerDragonButton";
             }
         });
-        BattleClose(battleMenuCanvas);
+        CloseButton(battleMenuCanvas);
     }
 
     // ---- the battle parts of the other areas' prefabs ----

@@ -108,39 +108,12 @@ public static partial class Scene
         target.whatToUnlock.Add(new Unlock { name = name, icon = Icon(name.Replace(" ", "") + "Icon") });
     }
 
-    static Sprite Icon(string name)
-    {
-        var sprite = Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero);
-        sprite.name = name;
-        return sprite;
-    }
-
-    /// <summary>A canvas that CanvasAnimator opens and closes: child 0 the backdrop, child 1 the animated container.</summary>
-    static GameObject AnimatedCanvas(string name)
-    {
-        var go = Ui(name, canvas, false);
-        Ui("AntiInteract", go.transform).AddComponent<Image>();
-        Ui("Animator", go.transform).AddComponent<Animator>();
-        go.AddComponent<CanvasAnimator>();
-        return go;
-    }
-
     /// <summary>The town's sell button on an animated menu, which closes the menu (its contents go back out of "Animator").</summary>
     static Button MenuSellButton(GameObject menu)
     {
         var sell = SellButton(menu.transform);
         sell.onClick.AddListener(() => menu.GetComponent<CanvasAnimator>().Close());
         return sell;
-    }
-
-    static Button CloseButton(GameObject canvasObject)
-    {
-        var animator = canvasObject.GetComponent<CanvasAnimator>();
-        return Btn("CloseButton", canvasObject.transform, () =>
-        {
-            if (animator != null) animator.Close();
-            else canvasObject.SetActive(false);
-        });
     }
 
     // ---- the canvases ----

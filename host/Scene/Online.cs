@@ -29,27 +29,6 @@ public static partial class Scene
 
     // ---- helpers (named for this area) ----
 
-    /// <summary>A canvas that CanvasAnimator opens and closes: child 0 <paramref name="first"/> (or the backdrop),
-    /// child 1 the animated container; later children move into the container while it is open.</summary>
-    static GameObject OnlineAnimatedCanvas(string name, Transform parent, string first = "AntiInteract")
-    {
-        var go = Ui(name, parent, false);
-        Ui(first, go.transform);
-        Ui("Animator", go.transform).AddComponent<Animator>();
-        go.AddComponent<CanvasAnimator>();
-        return go;
-    }
-
-    static Button OnlineClose(GameObject canvasObject)
-    {
-        return Btn("CloseButton", canvasObject.transform, () =>
-        {
-            var animator = canvasObject.GetComponent<CanvasAnimator>();
-            if (animator != null) animator.Close();
-            else canvasObject.SetActive(false);
-        });
-    }
-
     static InputField OnlineField(string name, Transform parent)
     {
         return Ui(name, parent).AddComponent<InputField>();
@@ -79,13 +58,6 @@ public static partial class Scene
         return prefab;
     }
 
-    static Sprite OnlineSprite(string name)
-    {
-        var sprite = Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero);
-        sprite.name = name;
-        return sprite;
-    }
-
     static Transform OnlineScroll(string name, Transform parent)
     {
         var scroll = Ui(name, parent);
@@ -105,7 +77,7 @@ public static partial class Scene
                 name = flag.ToString(),
                 mesh = new Mesh { name = flag + "Flag" },
                 material = new Material((Shader)null) { name = flag + "Flag" },
-                icon = OnlineSprite(flag + "FlagIcon"),
+                icon = Icon(flag + "FlagIcon"),
             });
         }
     }
@@ -117,14 +89,14 @@ public static partial class Scene
         dragonsUnionManager = Obj("DragonsUnionManager").AddComponent<DragonsUnionManager>();
         var m = dragonsUnionManager;
         foreach (BackColor color in Enum.GetValues(typeof(BackColor)))
-            m.allColors.Add(new SpriteColor { color = color.ToString(), sprite = OnlineSprite(color + "Background") });
+            m.allColors.Add(new SpriteColor { color = color.ToString(), sprite = Icon(color + "Background") });
         string[] locations = Enum.GetNames(typeof(Location));
         string[] flags = Enum.GetNames(typeof(Flag));
         string[] colors = Enum.GetNames(typeof(BackColor)).Where(c => !c.Contains("Premium")).ToArray();
 
         noConnectionCanvas = Ui("NoConnectionCanvas", canvas, false);
         Label("Text", noConnectionCanvas.transform, "No connection");
-        OnlineClose(noConnectionCanvas);
+        CloseButton(noConnectionCanvas);
         m.noConnectionCanvas = noConnectionCanvas;
         buildingMenu.noConnectionCanvas = noConnectionCanvas;
 
@@ -165,7 +137,7 @@ public static partial class Scene
         Btn("SearchTab", tabs, () => { show(search); m.SpawnUnionsButtons(); });
         Btn("TopTab", tabs, () => { show(top); m.SpawnTopUnions(); });
         Btn("CreateTab", tabs, () => show(create));
-        OnlineClose(dragonsUnionCanvas);
+        CloseButton(dragonsUnionCanvas);
 
         // A clan's page (filled by OpenUnionCanvas): its button joins, or leaves one's own clan.
         unionCanvas = Ui("UnionCanvas", dragonsUnionCanvas.transform, false);
@@ -179,10 +151,10 @@ public static partial class Scene
         m.membersContent = OnlineScroll("Members", unionCanvas.transform);
 
         // Joining a clan with a password: the field stays child 0, out of the animated container.
-        var password = OnlineAnimatedCanvas("PasswordCanvas", canvas, "PasswordField");
+        var password = AnimatedCanvas("PasswordCanvas", canvas, "PasswordField");
         password.transform.Find("PasswordField").gameObject.AddComponent<InputField>();
         Btn("ConfirmButton", password.transform);
-        OnlineClose(password);
+        CloseButton(password);
         m.passwordCanvas = password;
 
         var edit = Ui("EditCanvas", canvas, false);
@@ -192,23 +164,23 @@ public static partial class Scene
         m.editorFlagSelector = OnlineDropdown("FlagSelector", edit.transform, flags);
         m.editorColorSelector = OnlineDropdown("ColorSelector", edit.transform, colors);
         Btn("ConfirmButton", edit.transform, () => { m.Edit(); edit.SetActive(false); });
-        OnlineClose(edit);
+        CloseButton(edit);
         m.editCanvas = edit;
 
-        var kick = OnlineAnimatedCanvas("KickCanvas", canvas);
+        var kick = AnimatedCanvas("KickCanvas", canvas);
         Label("Title", kick.transform);
         Btn("ConfirmButton", kick.transform, () => m.Kick());
-        OnlineClose(kick);
+        CloseButton(kick);
         m.kickCanvas = kick;
 
         m.gotKickCanvas = Ui("GotKickCanvas", canvas, false);
         Label("Text", m.gotKickCanvas.transform, "You were removed from your Dragons Union");
-        OnlineClose(m.gotKickCanvas);
+        CloseButton(m.gotKickCanvas);
 
-        var donate = OnlineAnimatedCanvas("DonateDragonCanvas", canvas);
+        var donate = AnimatedCanvas("DonateDragonCanvas", canvas);
         m.donateDragonsContent = OnlineScroll("Dragons", donate.transform);
         Btn("DonateButton", donate.transform, () => m.DonateDragon());
-        OnlineClose(donate);
+        CloseButton(donate);
         m.donateDragonCanvas = donate;
 
         // The lists' prefabs.
@@ -287,14 +259,14 @@ public static partial class Scene
         var im = invitesManager;
 
         // The invite canvas: the player's code, "I was invited" (opens the friend's code canvas) and close.
-        inviteCanvas = OnlineAnimatedCanvas("InviteCanvas", canvas);
+        inviteCanvas = AnimatedCanvas("InviteCanvas", canvas);
         Label("Code", inviteCanvas.transform);
-        var invited = OnlineAnimatedCanvas("InvitedCanvas", canvas);
+        var invited = AnimatedCanvas("InvitedCanvas", canvas);
         im.codeField = OnlineField("CodeField", invited.transform);
         Btn("ConfirmButton", invited.transform, () => im.CompleteFriendInvite());
-        OnlineClose(invited);
+        CloseButton(invited);
         Btn("InvitedButton", inviteCanvas.transform, () => invited.SetActive(true));
-        OnlineClose(inviteCanvas);
+        CloseButton(inviteCanvas);
         im.inviteCanvas = inviteCanvas;
         im.inviteButton = Btn("InviteButton", hudCanvas.transform, () => { inviteCanvas.SetActive(true); im.OpenInviteCanvas(); }).gameObject;
 
@@ -317,7 +289,7 @@ public static partial class Scene
         newsCanvas = Ui("NewsCanvas", canvas, false);
         nm.newsContent = OnlineScroll("News", newsCanvas.transform);
         Btn("FollowButton", newsCanvas.transform, () => nm.OpenURL("https://news.example/"));
-        OnlineClose(newsCanvas);
+        CloseButton(newsCanvas);
         nm.newsCanvas = newsCanvas;
         nm.noConnectionCanvas = noConnectionCanvas;
         var item = OnlinePrefab("NewsItem");
@@ -359,7 +331,7 @@ public static partial class Scene
         cm.merchantIsland = merchantIsland.transform;
         var merchantCanvas = Ui("MerchantCanvas", canvas, false);
         cm.offerButton = Btn("ChristmasOfferButton", merchantCanvas.transform).gameObject;
-        OnlineClose(merchantCanvas);
+        CloseButton(merchantCanvas);
         buildingMenu.merchantCanvas = merchantCanvas;
 
         christmasTreeIsland = Obj("ChristmasTreeIsland", null, false);
@@ -373,13 +345,13 @@ public static partial class Scene
         var treeCanvas = Ui("ChristmasTreeCanvas", canvas, false);
         Btn("SendCoinsButton", treeCanvas.transform, () => cm.SendGift(0));
         Btn("SendGemsButton", treeCanvas.transform, () => cm.SendGift(1));
-        OnlineClose(treeCanvas);
+        CloseButton(treeCanvas);
         cm.christmasTreeCanvas = treeCanvas;
         buildingMenu.christmasTreeCanvas = treeCanvas;
         cm.randomGiftCanvas = Ui("RandomGiftCanvas", canvas, false);
         Label("Text", Ui("Coins", cm.randomGiftCanvas.transform, false).transform, "5000 coins");
         Label("Text", Ui("Gems", cm.randomGiftCanvas.transform, false).transform, "10 gems");
-        OnlineClose(cm.randomGiftCanvas);
+        CloseButton(cm.randomGiftCanvas);
 
         // The snow paints every slot: each slot needs a renderer with a material.
         foreach (var slot in Engine.AllSceneGameObjects().Where(g => g.CompareTag("Slot")).ToList())

@@ -43,7 +43,7 @@ public static partial class Scene
             prefab.AddComponent<Animator>();
             builderDragonsManager.builderDragons.Add(new BuilderDragon
             {
-                name = names[i], prefab = prefab, buildingSpeed = 1f - 0.1f * i, icon = ProdIcon(names[i].Replace(" ", "") + "Icon"),
+                name = names[i], prefab = prefab, buildingSpeed = 1f - 0.1f * i, icon = Icon(names[i].Replace(" ", "") + "Icon"),
             });
         }
     }
@@ -63,7 +63,7 @@ public static partial class Scene
         var producing = Ui("Producing", factory.transform).transform;
         sm.spellProducingContent = Ui("Content", Ui("Viewport", producing).transform);
         Label("Text", Btn("SpeedUpButton", producing, () => spellsManager.SpeedUpSpells(), false).transform, "x");
-        ProdClose(factory);
+        CloseButton(factory);
         buildingMenu.spellFactoryCanvas = factory;
 
         var info = Ui("SpellInformationCanvas", canvas, false);
@@ -71,7 +71,7 @@ public static partial class Scene
         Ui("Image", info.transform).AddComponent<Image>();
         Label("Description", info.transform);
         Ui("Lock", info.transform, false).AddComponent<Image>();
-        ProdClose(info);
+        CloseButton(info);
         sm.spellInformationCanvas = info;
 
         producingSpellPrefab = Engine.Prefab("ProducingSpell");
@@ -118,7 +118,7 @@ public static partial class Scene
         spellsManager.allSpells.Add(new Spell
         {
             name = name, cost = cost, productionTime = seconds, unlocksAtLevel = level, prefab = prefab,
-            icon = ProdIcon(type + "SpellIcon"), description = description,
+            icon = Icon(type + "SpellIcon"), description = description,
         });
     }
 
@@ -137,7 +137,7 @@ public static partial class Scene
         // The facility's menu: CanvasAnimator (Close when a research starts); its content sits in "Animator", where
         // OpenResearch looks: the list, the Reward panel (Requirements, Unlocks, one panel per research), the
         // ResearchButton and the NoSelect text.
-        var facility = ProdCanvas("ResearchFacilityCanvas");
+        var facility = AnimatedCanvas("ResearchFacilityCanvas");
         var animator = facility.transform.Find("Animator");
         var list = Ui("Researches", animator).transform;
         researchManager.content = Ui("Content", list).transform;
@@ -152,13 +152,13 @@ public static partial class Scene
         }
         Label("Text", Btn("ResearchButton", animator).transform, "Research");
         Label("NoSelect", animator, "Select a research");
-        ProdClose(facility, animator);
+        CloseButton(facility, animator);
         buildingMenu.researchFacilityCanvas = facility;
 
         var progress = Ui("ResearchCanvas", canvas, false);
         Label("RemainingTime", progress.transform);
         Label("Text", Btn("SpeedUpButton", progress.transform, () => { buildingMenu.SpeedUpResearch(); progress.SetActive(false); }).transform);
-        ProdClose(progress);
+        CloseButton(progress);
         buildingMenu.researchCanvas = progress;
 
         // The altar: once every habitat type is owned its effect shows; a tap on the effect offers the facility, and
@@ -176,7 +176,7 @@ public static partial class Scene
         var buy = Ui("BuyResearchFacilityCanvas", canvas, false);
         Label("Title", buy.transform, "Research Facility");
         Btn("BuyButton", buy.transform, () => { buy.SetActive(false); buildingPlacement.InstantiateBuilding("ResearchFacility"); });
-        ProdClose(buy);
+        CloseButton(buy);
         buildingMenu.buyResearchFacilityCanvas = buy;
 
         // What flies from each spent dragon to the facility: named "Research<name>" by BuildingMenu; its kinematic
@@ -207,7 +207,7 @@ public static partial class Scene
         tm.trainTypes.Add(new TrainType { name = "Near", levels = TrainLevels(BoostType.Damage, 5, BoostType.Health, 50) });
         tm.trainTypes.Add(new TrainType { name = "Range", levels = TrainLevels(BoostType.AttackSpeed, 0.1f, BoostType.Healing, 5) });
         var icons = new List<Sprite>();
-        foreach (BoostType boost in System.Enum.GetValues(typeof(BoostType))) icons.Add(ProdIcon(boost + "Icon"));
+        foreach (BoostType boost in System.Enum.GetValues(typeof(BoostType))) icons.Add(Icon(boost + "Icon"));
         tm.boostsIcons = icons.ToArray();
         buildingMenu.trainingCampManager = tm;
 
@@ -219,7 +219,7 @@ public static partial class Scene
         animator.AddComponent<Animator>();
         camp.AddComponent<CanvasAnimator>();
         buildingMenu.dragonsToTrainContent = Ui("Content", Ui("Viewport", Ui("Scroll", animator.transform).transform).transform).transform;
-        ProdClose(camp, animator.transform);
+        CloseButton(camp, animator.transform);
         tm.trainingCampCanvas = camp;
         buildingMenu.trainingCampCanvas = camp;
 
@@ -232,7 +232,7 @@ public static partial class Scene
         buildingMenu.dragonTrainingButtonPrefab = trainButton;
 
         // One dragon type's training: title, levels, cost (struck through while the book is on) and the two choices.
-        var train = ProdCanvas("DragonToTrainCanvas");
+        var train = AnimatedCanvas("DragonToTrainCanvas");
         Label("Title", train.transform);
         Label("Level", train.transform);
         Label("Cost", train.transform);
@@ -245,14 +245,14 @@ public static partial class Scene
             Ui("Image", choice.transform).AddComponent<Image>();
             Label("Value", choice.transform);
         }
-        ProdClose(train);
+        CloseButton(train);
         tm.dragonToTrainCanvas = train;
 
         var training = Ui("TrainingDragonsCanvas", canvas, false);
         Label("Title", training.transform);
         Label("RemainingTime", training.transform);
         Label("Text", Btn("SpeedUpButton", training.transform, () => { buildingMenu.SpeedUpTraining(); training.SetActive(false); }).transform);
-        ProdClose(training);
+        CloseButton(training);
         buildingMenu.trainingDragonsCanvas = training;
     }
 
@@ -289,7 +289,7 @@ public static partial class Scene
             new Reward { rewardType = RewardType.Builder, amount = 2, min = 0f, max = 1f });
 
         // The platform's menu: the shop of drops and the orders (the drops bought, waiting to be deployed).
-        var dropCanvas = ProdCanvas("SupplyDropCanvas");
+        var dropCanvas = AnimatedCanvas("SupplyDropCanvas");
         var animator = dropCanvas.transform.Find("Animator");
         Label("Text", Btn("SwitchButton", animator, () => buildingMenu.SwitchSupplyDropView()).transform, "Orders");
         var shop = Ui("Content", Ui("SupplyDrops", animator).transform).transform;
@@ -302,7 +302,7 @@ public static partial class Scene
             price.gameObject.AddComponent<SupplyDropText>().supplyDropName = name;
             Btn("Info", button.transform, () => buildingMenu.OpenSupplyDropProbabilityCanvas(name));
         }
-        ProdClose(dropCanvas, animator);
+        CloseButton(dropCanvas, animator);
         buildingMenu.supplyDropCanvas = dropCanvas;
 
         var probability = Ui("SupplyDropProbabilityCanvas", canvas, false);
@@ -314,7 +314,7 @@ public static partial class Scene
                 lines.Add(reward.rewardType + " " + reward.amount + ": " + Mathf.RoundToInt((reward.max - reward.min) * 100) + "%");
             Label(drop.name, drops, string.Join(", ", lines));
         }
-        ProdClose(probability);
+        CloseButton(probability);
         buildingMenu.supplyDropProbabilityCanvas = probability;
 
         // The reward canvases in RewardType order: coins, gems, time bonus, empty, builder.
@@ -324,7 +324,7 @@ public static partial class Scene
             var panel = Ui(kind + "RewardCanvas", canvas, false);
             Label("Description", panel.transform, kind == "Empty" ? "The supply drop was empty" : "");
             if (kind == "Builder") Ui("Image", panel.transform).AddComponent<Image>();
-            ProdClose(panel);
+            CloseButton(panel);
             rewards.Add(panel);
         }
         buildingMenu.supplyDropRewardCanvas = rewards.ToArray();
@@ -389,34 +389,6 @@ public static partial class Scene
     }
 
     // ---- helpers ----
-
-    static Sprite ProdIcon(string name)
-    {
-        var sprite = Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero);
-        sprite.name = name;
-        return sprite;
-    }
-
-    /// <summary>A canvas that CanvasAnimator opens and closes: child 0 the backdrop, child 1 "Animator".</summary>
-    static GameObject ProdCanvas(string name)
-    {
-        var go = Ui(name, canvas, false);
-        Ui("AntiInteract", go.transform).AddComponent<Image>();
-        Ui("Animator", go.transform).AddComponent<Animator>();
-        go.AddComponent<CanvasAnimator>();
-        return go;
-    }
-
-    /// <summary>The close button (under parent, or the canvas): animated close when the canvas has a CanvasAnimator.</summary>
-    static Button ProdClose(GameObject canvasObject, Transform parent = null)
-    {
-        return Btn("CloseButton", parent ?? canvasObject.transform, () =>
-        {
-            var animator = canvasObject.GetComponent<CanvasAnimator>();
-            if (animator != null) animator.Close();
-            else canvasObject.SetActive(false);
-        });
-    }
 
     static T ProdNeed<T>(GameObject go) where T : Component
     {

@@ -76,4 +76,34 @@ public static partial class Scene
         if (onClick != null) button.onClick.AddListener(onClick);
         return button;
     }
+
+    /// <summary>A placeholder sprite with that name.</summary>
+    public static Sprite Icon(string name)
+    {
+        var sprite = Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero);
+        sprite.name = name;
+        return sprite;
+    }
+
+    /// <summary>A canvas that CanvasAnimator opens and closes: child 0 the backdrop (<paramref name="first"/>), child 1
+    /// "Animator", the animated container; later children move into it while it is open.</summary>
+    public static GameObject AnimatedCanvas(string name, Transform parent = null, string first = "AntiInteract")
+    {
+        var go = Ui(name, parent ?? canvas, false);
+        Ui(first, go.transform);
+        Ui("Animator", go.transform).AddComponent<Animator>();
+        go.AddComponent<CanvasAnimator>();
+        return go;
+    }
+
+    /// <summary>A close button (under parent, or the canvas): the animated close where the canvas has a CanvasAnimator.</summary>
+    public static Button CloseButton(GameObject canvasObject, Transform parent = null)
+    {
+        return Btn("CloseButton", parent ?? canvasObject.transform, () =>
+        {
+            var animator = canvasObject.GetComponent<CanvasAnimator>();
+            if (animator != null) animator.Close();
+            else canvasObject.SetActive(false);
+        });
+    }
 }

@@ -286,16 +286,6 @@ public static partial class Scene
 
     // ---- canvases ----
 
-    /// <summary>A canvas that CanvasAnimator opens and closes: child 0 "AntiInteract", child 1 "Animator", then the rest.</summary>
-    static GameObject TownAnimatedCanvas(string name)
-    {
-        var c = Ui(name, canvas, false);
-        Ui("AntiInteract", c.transform);
-        Ui("Animator", c.transform).AddComponent<Animator>();
-        c.AddComponent<CanvasAnimator>();
-        return c;
-    }
-
     static void Close(GameObject c)
     {
         Btn("CloseButton", c.transform, () => c.SetActive(false));
@@ -311,14 +301,14 @@ public static partial class Scene
     {
         var m = buildingMenu;
 
-        obstacleCanvas = TownAnimatedCanvas("ObstacleCanvas");
+        obstacleCanvas = AnimatedCanvas("ObstacleCanvas");
         var remove = Btn("RemoveButton", obstacleCanvas.transform, () =>
         {
             buildingMenu.RemoveObstacle();
             obstacleCanvas.GetComponent<CanvasAnimator>().Close();
         });
         Label("Text", remove.transform, "Remove");
-        Btn("CloseButton", obstacleCanvas.transform, () => obstacleCanvas.GetComponent<CanvasAnimator>().Close());
+        CloseButton(obstacleCanvas);
         m.obstacleCanvas = obstacleCanvas;
 
         hallCanvas = Ui("HallCanvas", canvas, false);
@@ -402,9 +392,9 @@ public static partial class Scene
     /// <summary>The shop's building lists: a buy button and a BuildingsCounting label per building.</summary>
     static void BuildShopCanvases()
     {
-        buildingsCanvas = TownAnimatedCanvas("BuildingsCanvas");
-        habitatsCanvas = TownAnimatedCanvas("HabitatsCanvas");
-        decorationsCanvas = TownAnimatedCanvas("DecorationsCanvas");
+        buildingsCanvas = AnimatedCanvas("BuildingsCanvas");
+        habitatsCanvas = AnimatedCanvas("HabitatsCanvas");
+        decorationsCanvas = AnimatedCanvas("DecorationsCanvas");
         foreach (var b in buildingPlacement.allBuildsType)
         {
             string id = b.identificationName;
@@ -418,7 +408,7 @@ public static partial class Scene
         foreach (var list in new[] { buildingsCanvas, habitatsCanvas, decorationsCanvas })
         {
             var shown = list;
-            Btn("CloseButton", shown.transform, () => shown.GetComponent<CanvasAnimator>().Close());
+            CloseButton(shown);
         }
         // The shop: the HUD's ShopButton opens its tabs (the dragons and resources tabs open the other areas' canvases).
         var shop = Ui("ShopCanvas", canvas, false);
