@@ -31,15 +31,15 @@ public static class Commands
                     Engine.Frame(Step);
                     break;
                 case "click":
-                    Need(rest[0]).GetComponent<Button>().onClick.Invoke();
+                    Pressable(rest[0]).GetComponent<Button>().onClick.Invoke();
                     Engine.Frame(Step);
                     break;
                 case "drag":
-                    EventSystem.Drag(Need(rest[0]), Need(rest[1]));
+                    EventSystem.Drag(Pressable(rest[0]), Need(rest[1]));
                     Engine.Frame(Step);
                     break;
                 case "type":
-                    Need(rest[0]).GetComponent<InputField>().text = string.Join(" ", rest.Skip(1));
+                    Pressable(rest[0]).GetComponent<InputField>().text = string.Join(" ", rest.Skip(1));
                     break;
                 case "key":
                     Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest[0], true));
@@ -116,6 +116,16 @@ public static class Commands
         return go;
     }
 
+    /// <summary>A UI object that a player could press: shown, and interactable where it is a selectable.</summary>
+    static GameObject Pressable(string path)
+    {
+        var go = Need(path);
+        if (!go.activeInHierarchy) throw new InvalidOperationException(path + " is not shown");
+        var selectable = go.GetComponent<Selectable>();
+        if (selectable != null && !selectable.interactable) throw new InvalidOperationException(path + " is not interactable");
+        return go;
+    }
+
     static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
 
     static void Call(string target, string[] args)
@@ -157,6 +167,8 @@ public static class Commands
         var go = t.gameObject;
         var line = new StringBuilder(new string(' ', depth * 2) + go.name);
         if (!go.activeSelf) line.Append(" (inactive)");
+        var selectable = go.GetComponent<Selectable>();
+        if (selectable != null && !selectable.interactable) line.Append(" (not interactable)");
         var text = go.GetComponent<Text>();
         if (text != null) line.Append(": \"" + text.text + "\"");
         var field = go.GetComponent<InputField>();

@@ -133,7 +133,9 @@ public static partial class Scene
         var ruin = Obj("DragonsUnionCastle_Ruin_Battle");
         ruin.transform.position = new Vector3(-45, 5, -285);
         BattleMesh(ruin, new Vector3(6, 4, 6));
-        Obj("Flag", ruin.transform, false);
+        var flagMesh = Obj("FlagMesh", Obj("Flag", ruin.transform, false).transform);   // ChangeFlag sets its mesh
+        flagMesh.AddComponent<MeshFilter>();
+        flagMesh.AddComponent<MeshRenderer>();
         Obj("SupplyBox", ruin.transform, false);
         var castle = ruin.AddComponent<DragonsUnionCastleIdentifer>();
         castle.rebuiltMesh = new Mesh { name = "Castle" };
@@ -340,7 +342,7 @@ public static partial class Scene
         s.allBattleItems.Add(new BattleItem { name = "Dragons Book", cost = 15 });
         s.allBattleItems.Add(new BattleItem { name = "Battle Standard", cost = 5 });
         s.allBattleItems.Add(new BattleItem { name = "Chicken Dragon", cost = 100, permanent = true });
-        s.allBattleItems.Add(new BattleItem { name = "Battle Statue", cost = 50 });
+        s.allBattleItems.Add(new BattleItem { name = "Battle Statue", cost = 5000 });
         s.allBattleItems.Add(new BattleItem { name = "Fire Hall", cost = 200, permanent = true });
 
         battleShopCanvas = Ui("BattleShopCanvas", canvas, false);
@@ -374,8 +376,9 @@ public static partial class Scene
         {
             int id = i;
             var reward = Btn("Reward" + i, rewardsCanvas.transform, () => rewardsManager.GetReward(id));
+            reward.interactable = false;   // as RefreshRewards leaves a chest not won yet
             reward.gameObject.AddComponent<Animator>();
-            var icon = Ui("Icon", reward.transform);
+            var icon = Ui("Icon", reward.transform, false);
             icon.AddComponent<Image>();
             if (i == 2) Ui("Icon", icon.transform).AddComponent<Image>();
             r.rewards[i] = reward.gameObject;
@@ -481,7 +484,7 @@ public static partial class Scene
         battleMenuCanvas = Ui("BattleMenuCanvas", canvas, false);
         var menu = battleMenuCanvas.transform;
         var battleButton = tutorialManager.battleButton;
-        battleButton.GetComponent<Button>().onClick.AddListener(() => battleMenuCanvas.SetActive(true));
+        battleButton.GetComponent<Button>().onClick.AddListener(() => newsManager.CanOpenBattleCanvas());   // online only
         if (battleButton.GetComponent<Animator>() == null) battleButton.AddComponent<Animator>();   // the tutorial's end enables it
         Btn("CampaignButton", menu, () => { battleMenuCanvas.SetActive(false); campaignCanvas.SetActive(true); campaignManager.OpenCanvas(); });
         Btn("CompetitiveButton", menu, () => multiplayerManager.CreateCompetitiveRoom());

@@ -12,7 +12,7 @@ public static partial class Scene
     public static DragonSelling dragonSelling;
     public static GoldenTreeManager goldenTreeManager;
     public static ExchangeManager exchangeManager;
-    public static GameObject allDragonsCanvas, dragopediaCanvas, dragonSellingCanvas, exchangeCanvas;
+    public static GameObject allDragonsCanvas, dragopediaCanvas, dragonSellingCanvas;
 
     static RuntimeAnimatorController dragonController, smallDragonController;
     static GameObject hearthPrefab;
@@ -338,15 +338,14 @@ public static partial class Scene
         em.soundsManager = soundsManager;
         em.allExchanges.Add(new Exchange { identificationName = "SmallExchange", costInGems = 10, earningInCoins = 1000 });
         em.allExchanges.Add(new Exchange { identificationName = "BigExchange", costInGems = 100, earningInCoins = 12000 });
-        exchangeCanvas = Ui("ExchangeCanvas", canvas, false);
-        var resources = Ui("Resources", Ui("Panel", exchangeCanvas.transform).transform);
+        // Its buttons stand in the shop's resources panel (the shop area moves this panel there).
+        var resources = Ui("Exchanges", Ui("ExchangePanel").transform);
         em.resourcesCanvas = (RectTransform)resources.transform;
         foreach (var exchange in em.allExchanges)
         {
             string id = exchange.identificationName;
             Label("Text", Btn(id, resources.transform, () => em.ExecuteExchange(id)).transform, exchange.costInGems + " gems: " + exchange.earningInCoins + " coins");
         }
-        CloseButton(exchangeCanvas);
         var confirmExchange = Ui("ConfirmExchangeCanvas", canvas, false);
         Label("Title", confirmExchange.transform);
         Btn("ConfirmButton", confirmExchange.transform, () => { em.ConfirmExchange(); confirmExchange.SetActive(false); });

@@ -136,6 +136,7 @@ public static partial class Scene
         Label("Text", Btn("WatchVideoCoins", content, iap.ShowRewardedVideoCoins).transform, "200 coins");
         Label("Text", Btn("WatchVideoGems", content, iap.ShowRewardedVideoGems).transform, "30 gems");
         Btn("RestoreButton", content, iap.RestorePurchases);
+        exchangeManager.resourcesCanvas.parent.SetParent(content, false);   // the exchanges (made by the dragons area)
         Btn("CloseButton", content, () => resourcesCanvas.SetActive(false));
 
         // The offers' canvases (made by the base scene) get their buy buttons.

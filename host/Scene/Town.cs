@@ -386,7 +386,8 @@ public static partial class Scene
 
     static void Tab(GameObject shop, string name, System.Func<GameObject> list)
     {
-        Btn(name, shop.transform, () => { var shown = list(); if (shown != null) shown.SetActive(true); });
+        // The tab hands over to its list: the shop closes, as the list does when a building's preview starts.
+        Btn(name, shop.transform, () => { shop.SetActive(false); var shown = list(); if (shown != null) shown.SetActive(true); });
     }
 
     /// <summary>The shop's building lists: a buy button and a BuildingsCounting label per building.</summary>

@@ -34,6 +34,14 @@ namespace Game.Tests
             return all.ToArray();
         }
 
+        /// <summary>A game whose server answers, so that the HUD's battle button opens the battle menu.</summary>
+        static GameHost Online(ServerStandIn server)
+        {
+            var game = new GameHost();
+            game.Settings["GAME_SERVER_URL"] = server.Url;
+            return game;
+        }
+
         static void SetPrefs(GameHost game, string kind, string key, JsonNode value)
         {
             string path = Path.Combine(game.DataDir, "AdvancedPrefs.json");
@@ -47,11 +55,12 @@ namespace Game.Tests
         [Fact]
         public void TwoCampaignBattlesInARowAreWonAndPaid()
         {
-            using (var game = new GameHost())
+            using (var server = new ServerStandIn())
+            using (var game = Online(server))
             {
                 game.Run(Town);
                 var output = game.Run(Join(
-                    "click HUDCanvas/BattleButton", "click BattleMenuCanvas/CampaignButton", "show CampaignCanvas/LevelAndReward",
+                    "wait 3", "click HUDCanvas/BattleButton", "click BattleMenuCanvas/CampaignButton", "show CampaignCanvas/LevelAndReward",
                     "click CampaignCanvas/BattleButton", "wait 1", "show CampaignContainer", Attack, "wait 45",
                     "show BattleCanvas/Destruction", "show EndCanvas", "click EndCanvas/ExitButton", "wait 160",
                     "show BattleCanvas/Timer", "show EndCanvas", "show HUDCanvas/BattlePoints",
@@ -107,7 +116,9 @@ namespace Game.Tests
             using (var game = new GameHost())
             {
                 game.Run(Town);
-                var output = game.Run("wait 3", "click TrainingCampCanvas/TrainingZoneButton", "wait 1",
+                game.Run("call PlayerPrefs.SetInt Level 3", "quit");   // the camp's level
+                var output = game.Run("wait 3", "call BuildingPlacement.InstantiateBuilding TrainingCamp", "click BuildCanvas/ConfirmButton",
+                    "wait 130", "tap TrainingCamp(Clone)", "click TrainingCampCanvas/TrainingZoneButton", "wait 1",
                     "click TrainingZoneCanvas/Dragons/Content/SpawnButton(Clone)",
                     "tap TrainingZone/Pad2/Slot", "wait 0.5", "tap TrainingZone/Pad2/Slot", "wait 0.5", "tap TrainingZone/Pad2/Slot",
                     "click TrainingZoneCanvas/Dragons/Content/SpawnButton(Clone)",
@@ -119,7 +130,7 @@ namespace Game.Tests
                 Assert.Contains("Text: \"Damage: 11\"", output);
                 Assert.Contains("Text: \"D/Second: ", output);
                 Assert.Contains("TrainingZoneCanvas (inactive)", output);
-                Assert.Contains("LevelText: \"1\"", output);
+                Assert.Contains("LevelText: \"3\"", output);
                 Assert.DoesNotContain("WaterDragon\n  HealthBar", output);   // the dropped dragons are gone
                 Assert.DoesNotContain("Exception", output);
             }
@@ -130,7 +141,8 @@ namespace Game.Tests
         [Fact]
         public void BattleShopSellsForBattlePointsAndRefusesWithout()
         {
-            using (var game = new GameHost())
+            using (var server = new ServerStandIn())
+            using (var game = Online(server))
             {
                 var refused = game.Run("call TutorialManager.FinishedTutorial", "click HUDCanvas/BattleButton",
                     "click BattleMenuCanvas/BattleShopButton", "click BattleShopCanvas/ItemList/Content/CoinsButton",
@@ -138,22 +150,29 @@ namespace Game.Tests
                 Assert.Contains("Coins for 10?", refused);
                 Assert.Contains("FloatingText: \"Not enough battle points\"", refused);
 
-                SetPrefs(game, "Int", "BattlePoints", 1000);
-                var items = new System.Collections.Generic.List<string> { "wait 3" };
-                foreach (var item in new[] { "Coins", "Gems", "DragonsBook", "BattleStandard", "ChickenDragon", "FireHall", "BattleStatue" })
+                SetPrefs(game, "Int", "BattlePoints", 4999);
+                var items = new System.Collections.Generic.List<string> { "wait 3", "click HUDCanvas/BattleButton", "click BattleMenuCanvas/BattleShopButton" };
+                foreach (var item in new[] { "Coins", "Gems", "DragonsBook", "BattleStandard", "ChickenDragon", "FireHall" })
                     items.AddRange(new[] { "click BattleShopCanvas/ItemList/Content/" + item + "Button", "click BattleShopConfirmCanvas/ConfirmButton" });
-                items.AddRange(new[] { "wait 3", "show HUDCanvas", "show BuildCanvas", "quit" });
+                // The Fire Hall closes the shop; the statue takes 5000 points, refused at 4644 and placed at 5644.
+                items.AddRange(new[] { "click HUDCanvas/BattleButton", "click BattleMenuCanvas/BattleShopButton",
+                    "click BattleShopCanvas/ItemList/Content/BattleStatueButton", "click BattleShopConfirmCanvas/ConfirmButton",
+                    "show FloatingText", "call PlayerPrefs.SetInt BattlePoints 5644",
+                    "click BattleShopCanvas/ItemList/Content/BattleStatueButton", "click BattleShopConfirmCanvas/ConfirmButton",
+                    "click BuildCanvas/ConfirmButton" });
+                items.AddRange(new[] { "wait 3", "show HUDCanvas", "quit" });
                 var output = game.Run(items.ToArray());
                 var prefs = File.ReadAllText(Path.Combine(game.DataDir, "AdvancedPrefs.json"));
 
                 Assert.Contains("Coins: \"31310\"", output);   // 28310 + 3000
                 Assert.Contains("Gems: \"137\"", output);
-                Assert.Contains("\"BattlePoints\":645", prefs);  // 1000 - 10 - 25 - 15 - 5 - 100 - 200
+                Assert.Contains("\"BattlePoints\":644", prefs);  // 4999 - 10 - 25 - 15 - 5 - 100 - 200, then 5644 - 5000
+                Assert.Contains("FloatingText: \"Not enough battle points\"", output);
                 Assert.Contains("\"DragonsBook\":1", prefs);
                 Assert.Contains("\"BattleStandard\":1", prefs);
                 Assert.Contains("\"SpecialOfferChicken\":1", prefs);
                 Assert.Contains("\"FireHall\":1", prefs);
-                Assert.Contains("BuildCanvas\n", output.Replace("\r", ""));
+                Assert.Contains("\"BattleStatue\":1", prefs);
                 Assert.DoesNotContain("Exception", output);
             }
         }
@@ -163,17 +182,19 @@ namespace Game.Tests
         [Fact]
         public void DailyRewardsPayByRankOnceADay()
         {
-            using (var game = new GameHost())
+            using (var server = new ServerStandIn())
+            using (var game = Online(server))
             {
                 game.Run("call TutorialManager.FinishedTutorial", "call RewardsManager.OpenRewards", "quit");
                 SetPrefs(game, "Int", "BattleWon", 2);
                 SetPrefs(game, "String", "Trophies", "1200");
                 var output = game.Run("wait 3", "click HUDCanvas/BattleButton", "click BattleMenuCanvas/RewardsButton",
-                    "click RewardsCanvas/Reward0", "click RewardsCanvas/Reward1", "show RewardsCanvas/RefreshingText",
+                    "click RewardsCanvas/Reward0", "click RewardsCanvas/Reward1", "show RewardsCanvas/Reward2", "show RewardsCanvas/RefreshingText",
                     "click RewardsCanvas/CloseButton", "click HUDCanvas/BattleButton", "click BattleMenuCanvas/RanksButton",
                     "show RanksCanvas", "wait 3", "show HUDCanvas/BattlePoints", "quit").Replace("\r", "");
                 string path = Path.Combine(game.DataDir, "AdvancedPrefs.json");
 
+                Assert.Contains("Reward2 (not interactable)\n  Icon (inactive)", output);   // the third chest is not won yet
                 Assert.Contains("RefreshingText: \"Rewards <size=20>refreshing in 23h 59m</size>\"", output);
                 Assert.Contains("Name: \"Gold\"\n      Reward: \"20 per match\"\n      Trophies: \"1000 - 2000\"", output);
                 Assert.Contains("BattlePoints: \"40\"", output);
@@ -193,7 +214,8 @@ namespace Game.Tests
         [Fact]
         public void PlayAreaSimulationWritesItsReport()
         {
-            using (var game = new GameHost())
+            using (var server = new ServerStandIn())
+            using (var game = Online(server))
             {
                 var output = game.Run("call TutorialManager.FinishedTutorial", "wait 3", "click HUDCanvas/BattleButton",
                     "click BattleMenuCanvas/PlayAreaButton", "click PlayAreaCanvas/SwitchTeamButton", "show PlayAreaCanvas/DefendersText",
@@ -216,7 +238,8 @@ namespace Game.Tests
         [Fact]
         public void AHealerHealsADamagedAlly()
         {
-            using (var game = new GameHost())
+            using (var server = new ServerStandIn())
+            using (var game = Online(server))
             {
                 var output = game.Run("call TutorialManager.FinishedTutorial", "wait 3", "click HUDCanvas/BattleButton",
                     "click BattleMenuCanvas/PlayAreaButton", "click PlayAreaCanvas/DragonsList/SpawnButton(Clone)", "tap PlayArea",
@@ -236,7 +259,8 @@ namespace Game.Tests
         [Fact]
         public void MatchesAgainstTheMirrorBaseEndInVictoryDefeatAndDraw()
         {
-            using (var game = new GameHost())
+            using (var server = new ServerStandIn())
+            using (var game = Online(server))
             {
                 game.Run(Town);
                 var output = game.Run(Join("wait 3", "call CampaignManager.EnterCampaign", "click BattleCanvas/SurrenderButton",

@@ -187,7 +187,7 @@ namespace Game.Tests
             {
                 Town(game, new[] { "FireHabitat", "WaterHabitat" }, "FireDragon", "FireDragon", "WaterDragon");
                 string sell = "click DragonSellingCanvas/Scroll/Viewport/Content/SellingDragon(Clone)";
-                string output = game.Run("click SellDragonsButton", sell, "show SellDragonCanvas/Text",
+                string output = game.Run("wait 3", "click SellDragonsButton", sell, "show SellDragonCanvas/Text",
                     "click SellDragonCanvas/ConfirmButton", "wait 0.5", "call PlayerPrefs.GetInt Money", sell, "show SellDragonCanvas/Text",
                     "click SellDragonCanvas/ConfirmButton", "wait 0.5", "call PlayerPrefs.GetInt Money", sell,
                     "click SellDragonCanvas/ConfirmButton", "wait 0.5", "show DragonSellingCanvas/RequestCompleted",
@@ -224,7 +224,7 @@ namespace Game.Tests
             using (var game = new GameHost())
             {
                 Town(game, new[] { "FireHabitat" }, "FireDragon");
-                string output = game.Run("click DragopediaButton", "show DragopediaCanvas", "click DragopediaCanvas/FireType",
+                string output = game.Run("wait 3", "click DragopediaButton", "show DragopediaCanvas", "click DragopediaCanvas/FireType",
                     "show DragopediaCanvas/Content", "click DragopediaCanvas/Content/DragopediaDragon", "show DragonInformationCanvas");
 
                 Assert.Contains("Title: \"Dragopedia <size=17>1/8</size>\"", output);
@@ -281,10 +281,11 @@ namespace Game.Tests
             using (var game = new GameHost())
             {
                 game.Run("call TutorialManager.FinishedTutorial");
-                string output = game.Run("call ExchangeManager.ExecuteExchange SmallExchange", "show ConfirmExchangeCanvas/Title",
+                // The exchanges stand in the shop's resources panel.
+                string output = game.Run("wait 3", "click ShopButton", "click ResourcesTab", "click SmallExchange", "show ConfirmExchangeCanvas/Title",
                     "click ConfirmExchangeCanvas/ConfirmButton", "call PlayerPrefs.GetInt Gems", "call PlayerPrefs.GetInt Money",
-                    "call ExchangeManager.ExecuteExchange BigExchange", "click ConfirmExchangeCanvas/ConfirmButton",
-                    "call ExchangeManager.ExecuteExchange SmallExchange", "show Canvas/FloatingText", "show ConfirmExchangeCanvas",
+                    "click BigExchange", "click ConfirmExchangeCanvas/ConfirmButton",
+                    "click SmallExchange", "show Canvas/FloatingText", "show ConfirmExchangeCanvas",
                     "call PlayerPrefs.GetInt Gems");
 
                 Assert.Contains("Confirm exchanging\n10 gems for 1000 coins?", output.Replace("\r", ""));

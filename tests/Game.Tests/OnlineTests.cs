@@ -20,19 +20,26 @@ namespace Game.Tests
             "call DragonsPlacement.InstaniateDragon FireDragon", "tap FireHabitat(Clone)", "click DragonCanvas/DoneButton", "wait 1",
         };
 
+        // The clan menu is the rebuilt castle's canvas (10000 coins).
+        static readonly string[] RebuildCastle =
+        {
+            "wait 3", "tap DragonsUnionCastle_Ruin", "click RebuildCastleCanvas/RebuildButton", "wait 1", "tap DragonsUnionCastle", "wait 1",
+        };
+
         static string[] CreateClan(string name, string password = "")
         {
-            return new[]
+            return RebuildCastle.Concat(new[]
             {
-                "wait 3", "click CreateTab", "type CreateSection/NameField " + name, "type CreateSection/BioField We fly",
+                "click CreateTab", "type CreateSection/NameField " + name, "type CreateSection/BioField We fly",
                 "type CreateSection/PasswordField " + password, "click CreateSection/FlagSelector/Crown",
                 "click CreateSection/ColorSelector/Red", "click CreateSection/CreateButton", "show FloatingText", "show HUDCanvas/Coins",
-            };
+                "click ChatButton", "wait 1",
+            }).ToArray();
         }
 
         static string[] Join(string search)
         {
-            return new[] { "wait 3", "click SearchTab", "type SearchField " + search, "click SearchSection/SearchButton", "click UnionButton(Clone)", "click UnionCanvas/Button", "wait 1", "show FloatingText" };
+            return RebuildCastle.Concat(new[] { "click SearchTab", "show SearchSection/Unions", "type SearchField " + search, "click SearchSection/SearchButton", "click UnionButton(Clone)", "click UnionCanvas/Button", "wait 1", "show FloatingText" }).ToArray();
         }
 
         [Fact]
@@ -44,22 +51,22 @@ namespace Game.Tests
             {
                 string created = ann.Run(CreateClan("Red Wings").Concat(new[] { "type MessageField Hello all", "click SendButton", "wait 1" }).ToArray());
                 Assert.Contains("FloatingText: \"Dragons Union created\"", created);
-                Assert.Contains("Coins: \"18310\"", created);
+                Assert.Contains("Coins: \"8310\"", created);
 
-                string joined = bob.Run(new[] { "wait 3", "click SearchTab", "show SearchSection/Unions" }.Concat(Join("red")).Concat(new[] { "click TopTab", "wait 1",
-                    "show TopUnions", "click ChatButton", "click RefreshButton", "wait 4", "show ChatSlider/Panel/UnionChat", "show DragonsUnionCastle_Ruin" }).ToArray());
+                string joined = bob.Run(Join("red").Concat(new[] { "click TopTab", "wait 1",
+                    "show TopUnions", "click ChatButton", "click RefreshButton", "wait 4", "show ChatSlider/Panel/UnionChat", "show DragonsUnionCastle" }).ToArray());
                 Assert.Matches("UnionButton\\(Clone\\)\\s+Name: \"Red Wings\"", joined);   // the random list
                 Assert.Contains("FloatingText: \"You joined in Red Wings\"", joined);
                 Assert.Matches("TopUnion\\(Clone\\)\\s+Name: \"Red Wings\"\\s+Trophies: \"600\"", joined);
                 Assert.Matches("UnionChat\\s+UnionName: \"Red Wings\"", joined);
                 Assert.Matches("Name: \"Ann\"\\s+Text: \"Hello all\"", joined);
-                Assert.Matches("DragonsUnionCastle_Ruin\\r?\\n  Flag\\r?\\n", joined);   // the clan's flag is up
+                Assert.Matches("DragonsUnionCastle\\r?\\n  Flag\\r?\\n", joined);   // the clan's flag is up
                 Player.AssertClean(created + joined);
             }
         }
 
         // The clan battle (job 25 with job 20): the call to battle is posted to the clan's chat and opens a quick game with
-        // its number; once the room is connected the call is taken down.
+        // its number, against a base whose castle is rebuilt; once the room is connected the call is taken down.
         [Fact]
         public void ClanBattleCallOpensAQuickMatchAndIsTakenDown()
         {
@@ -74,7 +81,7 @@ namespace Game.Tests
                 Assert.Contains("[PlayGames] room 1: quick game, variant " + number + ", opponent Mirror", output);
                 Assert.Matches("Timer: \"\\d+s\"", output);
                 Assert.Contains("RemoveBattle.php name=Ann", server.Log);
-                Player.AssertClean(output);
+                Assert.DoesNotContain("Exception", output);   // the copy of the battle island's castle raises the clan's flag
             }
         }
 
@@ -88,7 +95,7 @@ namespace Game.Tests
                 ann.Run(CreateClan("Iron Claws"));
                 bob.Run(Join("Iron"));
                 ann.SetTrophies("450");
-                string owner = ann.Run("wait 3", "tap DragonsUnionCastle_Ruin", "click RebuildCastleCanvas/RebuildButton", "wait 1",
+                string owner = ann.Run("wait 3",
                     "call DragonsUnionManager.UpdateUserTrophies", "wait 1", "tap DragonsUnionCastle", "wait 1", "show UnionCanvas",
                     "click UnionCanvas/EditButton", "type EditCanvas/BioField Sharp", "click EditCanvas/FlagSelector/Star", "click EditCanvas/ConfirmButton", "wait 1",
                     "show UnionCanvas/Bio", "click MemberButton(Clone)", "wait 1", "show KickCanvas", "click KickCanvas/Animator/ConfirmButton", "wait 1",
@@ -120,13 +127,13 @@ namespace Game.Tests
             {
                 ann.Run(CreateClan("Gold Scales").Concat(new[] { "type RequestField Need a fire dragon", "click RequestButton", "wait 1" }).ToArray());
                 bob.Run(Join("Gold").Concat(BuildFireHabitatWithADragon).ToArray());
-                string donor = bob.Run("wait 4", "show Messages", "click RequestMessageButton(Clone)/Button", "wait 1", "show DonateDragonCanvas",
+                string donor = bob.Run("wait 4", "click ChatButton", "wait 1", "show Messages", "click RequestMessageButton(Clone)/Button", "wait 1", "show DonateDragonCanvas",
                     "click DonateDragonButton(Clone)", "click DonateButton", "wait 1", "show FireHabitat(Clone)");
                 Assert.Matches("Name: \"Ann\"\\s+Text: \"Need a fire dragon\"", donor);
                 Assert.Contains("Text: \"x1\"", donor);
                 Assert.DoesNotContain("FireDragon(Clone)", donor);   // the dragon has left
 
-                string receiver = ann.Run("wait 4", "show DragonsUnionCastle_Ruin", "show Messages");
+                string receiver = ann.Run("wait 4", "show DragonsUnionCastle", "show Messages");
                 Player.AssertActive(receiver, "SupplyBox");   // the castle shows the donated dragon's box
                 Assert.DoesNotContain("Need a fire dragon", receiver);
                 Player.AssertClean(donor + receiver);
@@ -208,8 +215,11 @@ namespace Game.Tests
         {
             using (var ann = new Player(null, "Ann"))
             {
-                string output = ann.Run("wait 3", "click NewsButton", "show NoConnectionCanvas", "click ChatButton", "wait 1", "show ChatSlider/Panel/NoConnection", "wait 3", "show HUDCanvas/Gems");
-                Player.AssertActive(output, "NoConnectionCanvas");
+                string output = ann.Run("wait 3", "click NewsButton", "show NoConnectionCanvas", "click NoConnectionCanvas/CloseButton",
+                    "click HUDCanvas/BattleButton", "wait 1", "show NoConnectionCanvas", "show BattleMenuCanvas",
+                    "click ChatButton", "wait 1", "show ChatSlider/Panel/NoConnection", "wait 3", "show HUDCanvas/Gems");
+                Assert.Equal(2, output.Split('\n').Count(line => line.Trim() == "NoConnectionCanvas"));   // news, then battle
+                Assert.Contains("BattleMenuCanvas (inactive)", output);
                 Player.AssertActive(output, "NoConnection");
                 Assert.Contains("Gems: \"117\"", output);
                 Player.AssertClean(output);

@@ -59,7 +59,7 @@ namespace Game.Tests
                 NewTown(game, 6);
                 string output = Run(game, Build("SpellFactory"), new[]
                 {
-                    "call SpellsManager.ProduceSpell \"Fire Spell\"", "call SpellsManager.ProduceSpell \"Shield Spell\"",
+                    "tap SpellFactory(Clone)", "click Spells/FireSpell", "click Spells/ShieldSpell",
                     "wait 1", "show HUDCanvas/Coins", "show SpellFactoryCanvas/Producing",
                     "click SpellFactoryCanvas/Producing/SpeedUpButton", "wait 1", "show SpellFactoryCanvas/Producing", "show SpellFactory(Clone)",
                 });
@@ -84,14 +84,17 @@ namespace Game.Tests
                 NewTown(game, 3);
                 string output = Run(game, Build("SpellFactory"), new[]
                 {
-                    "call SpellsManager.ProduceSpell \"Fire Spell\"", "call SpellsManager.ProduceSpell \"Shield Spell\"", "show Canvas/FloatingText",
-                    "call SpellsManager.GetSpellInformation \"Black Hole Spell\"", "show SpellInformationCanvas",
+                    "tap SpellFactory(Clone)", "click Spells/FireSpell", "click Spells/ShieldSpell", "show Canvas/FloatingText",
+                    "click BlackHoleSpell/Info", "show SpellInformationCanvas", "show Spells/BlackHoleSpell", "click SpellInformationCanvas/CloseButton",
                     "click Content/ProducingSpell(Clone)/Remove", "wait 1", "show HUDCanvas/Coins",
-                    "call SpellsManager.ProduceSpell \"Fire Spell\"",
+                    "click Spells/FireSpell", "click Spells/BlackHoleSpell", "show HUDCanvas/Coins",
                 });
                 Assert.Contains("FloatingText: \"No more space available\"", output);   // level 3: one at a time
                 Assert.Contains("Description: \"\"\n  Lock\n", output);                  // unlocks at level 8
                 Assert.Contains("Coins: \"25310\"", output);                              // the full cost back
+                Assert.Contains("BlackHoleSpell (not interactable)", output);             // locked: a click is refused
+                Assert.Contains("error: Spells/BlackHoleSpell is not interactable", output);
+                Assert.Contains("Coins: \"25010\"", output);                              // only the Fire Spell taken
 
                 EditSave(game, data => data.allSpellFactories[0].identifier.lastTime = DateTime.UtcNow.AddHours(-1));
                 output = game.Run("wait 1", "tap SpellFactory(Clone)", "show SpellFactoryCanvas/Producing").Replace("\r", "");

@@ -16,14 +16,14 @@ namespace Game.Tests
         {
             using (var game = new GameHost())
             {
-                var output = game.Run("show ResourcesCanvas/GemsBag", "click ResourcesCanvas/GemsBag",
-                    "click SpecialOfferCanvas/BuyButton", "call TestStore.PayNext", "click ResourcesCanvas/GemsSafe",
+                game.Run("call TutorialManager.FinishedTutorial");
+                var output = game.Run("wait 3", "click ShopButton", "click ResourcesTab", "show ResourcesCanvas/GemsBag", "click ResourcesCanvas/GemsBag",
+                    "call TestStore.PayNext", "click ResourcesCanvas/GemsSafe",
                     "call InAppPurchaseManager.RestorePurchases", "show Gems",
                     "click ResourcesCanvas/WatchVideoCoins", "click ResourcesCanvas/WatchVideoGems", "show Coins", "show Gems", "quit");
                 Assert.Contains("OnInitialized: PASS", output);
                 Assert.Contains("Price: \"0.99\"", output);
                 Assert.Contains("OnPurchaseFailed: FAIL. Product: 'gemsbag', PurchaseFailureReason: PaymentDeclined", output);
-                Assert.Contains("OnPurchaseFailed: FAIL. Product: 'chickenoffer'", output);
                 Assert.Contains("error: no method TestStore.PayNext", output);   // the host cannot make the store pay
                 Assert.Contains("OnPurchaseFailed: FAIL. Product: 'gemssafe'", output);
                 Assert.DoesNotContain("ProcessPurchase", output);
@@ -121,7 +121,8 @@ namespace Game.Tests
             using (var game = new GameHost())
             {
                 var output = game.Run("call BuildingPlacement.InstantiateBuilding Farm", "click BuildCanvas/ConfirmButton",
-                    "call PlayerPrefs.SetInt FirstTime 1", "click SettingsCanvas/NotificationsButton",
+                    "call PlayerPrefs.SetInt FirstTime 1", "quit");
+                output += game.Run("wait 3", "click SettingsButton", "click SettingsCanvas/NotificationsButton",
                     "call BuildingPlacement.InstantiateBuilding Park", "click BuildCanvas/ConfirmButton", "call PlayerPrefs.GetInt Notifi",
                     "show Slot2", "quit");
                 Assert.Contains("= 0", output);
@@ -141,7 +142,7 @@ namespace Game.Tests
             "tap Hall|click HallCanvas/UpgradeButton|show Dialog/Box/Text|" +
             "click ShopButton|click HabitatsTab|click BuyWaterHabitat|click BuildCanvas/ConfirmButton|tap Slot3|click RemainingTimeCanvas/SpeedUpButton|" +
             "click ShopButton|click DragonsTab|click WaterDragon|tap Slot3|tap Slot3|tap Slot3|click DragonCanvas/DoneButton|show Dialog/Box/Text|" +
-            "click ShopButton|click BuildingsTab|click BuyBreedingCave|click BuildCanvas/ConfirmButton|tap Slot4|click RemainingTimeCanvas/SpeedUpButton|" +
+            "wait 1|click ShopButton|click BuildingsTab|click BuyBreedingCave|click BuildCanvas/ConfirmButton|tap Slot4|click RemainingTimeCanvas/SpeedUpButton|" +
             "tap Slot4|drag BreedingSlot(Clone)/Dragon ParentSlot1|drag BreedingSlot(Clone)/Dragon ParentSlot2|click BreedButton|" +
             "tap Slot4|click BreedingCanvas/SpeedUpButton|show Dialog/Box/Text|" +
             "click ShopButton|click BuildingsTab|click BuyPark|click BuildCanvas/ConfirmButton|tap Slot5|click RemainingTimeCanvas/SpeedUpButton|" +

@@ -54,7 +54,8 @@ namespace Game.Tests
         {
             using (var game = new GameHost())
             {
-                game.Run("call TutorialManager.FinishedTutorial", "click SettingsCanvas/MusicButton", "click SettingsCanvas/BatterySavingButton");
+                game.Run("call TutorialManager.FinishedTutorial");
+                game.Run("wait 3", "click SettingsButton", "click SettingsCanvas/MusicButton", "click SettingsCanvas/BatterySavingButton");
                 string output = game.Run("show SettingsCanvas", "show AmbientParticles");
 
                 Assert.Contains("MusicSlider [value 0]", output);
@@ -96,7 +97,8 @@ namespace Game.Tests
         {
             using (var game = new GameHost())
             {
-                string output = game.Run("click SettingsCanvas/UpdateButton", "click SettingsCanvas/FeedbackButton", "click SettingsCanvas/RateUsButton");
+                game.Run("call TutorialManager.FinishedTutorial");
+                string output = game.Run("wait 3", "click SettingsButton", "click SettingsCanvas/UpdateButton", "click SettingsCanvas/FeedbackButton", "click SettingsCanvas/RateUsButton");
 
                 Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=com.example.cuddlydragons", output);
                 Assert.Contains("OpenURL: https://telegram.me/ExampleSupport", output);

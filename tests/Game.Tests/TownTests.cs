@@ -42,13 +42,15 @@ namespace Game.Tests
             using (var game = new GameHost())
             {
                 Start(game, 2);
-                string output = game.Run(new[] { "click ShopButton", "click BuildingsTab", "click BuyFarm", "tap Slot2",
-                    "click BuildCanvas/ConfirmButton", "call PlayerPrefs.GetInt Money", "show Slot2", "wait 61", "show Slot2",
+                string output = game.Run(new[] { "wait 3", "click ShopButton", "click BuildingsTab", "click BuyFarm", "show ShopCanvas", "tap Slot2",
+                    "click BuildCanvas/ConfirmButton", "click BuildCanvas/ConfirmButton", "call PlayerPrefs.GetInt Money", "show Slot2", "wait 61", "show Slot2",
                     "call BuildingPlacement.InstantiateBuilding GemsExtractor", "click BuildCanvas/ConfirmButton", "tap GemsExtractor(Clone)",
                     "show RemainingTimeCanvas", "click RemainingTimeCanvas/SpeedUpButton", "wait 0.1", "show Slot1",
                     "call Money.MoneyManager.GetCustomMoney Gems", "call BuildingPlacement.InstantiateBuilding Park",
                     "click BuildCanvas/CancelButton", "call PlayerPrefs.GetInt Money", "show Park(Clone)" });
-                Assert.Equal(new[] { "28260", "116", "23260" }, Values(output));
+                Assert.Equal(new[] { "28260", "116", "23260" }, Values(output));   // a hidden confirm is not pressed again
+                Assert.Contains("ShopCanvas (inactive)", output);                     // closed while the preview waits
+                Assert.Contains("error: BuildCanvas/ConfirmButton is not shown", output);
                 Assert.Contains("Farm(Clone)\n    Scaffolding", After(output, "show Slot2"));
                 Assert.DoesNotContain("Scaffolding", After(output, "show Slot2", 1));
                 Assert.Contains("Remaining Time: 0h 2m", After(output, "show RemainingTimeCanvas"));
