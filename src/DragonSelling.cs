@@ -271,6 +271,7 @@ public class DragonSelling : MonoBehaviour
         {
             habitatButton.interactable = false;
             habitatButton.transform.GetChild(0).gameObject.SetActive(false);
+            habitatButton.transform.GetChild(1).gameObject.SetActive(false);
         }
 
         PlayerPrefs.SetInt(dragon.dragonName + " Request", 1);

@@ -77,6 +77,12 @@ namespace Game.Tests
                 Assert.Equal("1", values[2]);
                 Assert.Contains("Space: 1 / 3", output);
                 Assert.Contains("FireDragon(Clone)", game.Run("show FireHabitat(Clone)"));
+
+                // Given for the day's request from its habitat menu: its button keeps no Move button.
+                output = game.Run("tap FireHabitat(Clone)", "wait 0.1", "click Dragons/Dragon0", "click SellDragonCanvas/ConfirmButton", "wait 0.5",
+                    "show Dragons/Dragon0");
+                Assert.Contains("[Analytics] dragonTrade {Dragon: =Fire Dragon}", output);
+                Assert.Contains("MoveButton (inactive)", output);
             }
         }
 
