@@ -33,8 +33,7 @@ public class PlayAreaManager : MonoBehaviour
     Dictionary<string, List<SimulatedBattle>> allSimulations = new Dictionary<string, List<SimulatedBattle>>();
     public static bool isSimulating;
     /// <summary>
-    /// Pair indices into allDragonsType, advanced one duel per empty frame; the last type is never
-    /// used as either fighter because both stop at Count - 1.
+    /// Pair indices into allDragonsType, advanced one duel per empty frame.
     /// </summary>
     int firstDragon, enemyDragon;
 
@@ -51,16 +50,16 @@ public class PlayAreaManager : MonoBehaviour
             // spawned.
             if(dragonsInSimulation.Count == 0)
             {
-                int last = dragonsPlacement.allDragonsType.Count - 1;
+                int count = dragonsPlacement.allDragonsType.Count;
 
-                // When the enemy index reaches the last type, the row is done: move to the next
+                // When the enemy index passes the last type, the row is done: move to the next
                 // first fighter and restart enemies at 0.
-                if(enemyDragon == last)
+                if(enemyDragon == count)
                 {
                     firstDragon++;
                     enemyDragon = 0;
                 }
-                if(firstDragon == last)
+                if(firstDragon == count)
                 {
                     StopSimulation();
                     return;
@@ -92,24 +91,20 @@ public class PlayAreaManager : MonoBehaviour
                     // inspecting the dead ones.
                     dragonsInSimulation = new List<GameObject>();
 
-                    if (allSimulations.ContainsKey(drag1.transform.name))
+                    if (!allSimulations.ContainsKey(drag1.transform.name))
                     {
-                        SimulatedBattle sim = new SimulatedBattle();
-
-                        sim.enemy = drag2.transform.name;
-                        // Integer percentage of health left, e.g. 30 of 120 gives 25; negative
-                        // health gives a negative value.
-                        sim.remainingHealth = (int)(drag1.currentHealth / drag1.maxHealth * 100);
-                        sim.enemyRemainingHealth = (int)(drag2.currentHealth / drag2.maxHealth * 100);
-
-                        allSimulations[drag1.transform.name].Add(sim);
-                    }
-                    else
-                    {
-                        // The first duel for a given name only creates the list and is not
-                        // recorded, so each fighter loses its first result.
                         allSimulations.Add(drag1.transform.name, new List<SimulatedBattle>());
                     }
+
+                    SimulatedBattle sim = new SimulatedBattle();
+
+                    sim.enemy = drag2.transform.name;
+                    // Integer percentage of health left, e.g. 30 of 120 gives 25; negative
+                    // health gives a negative value.
+                    sim.remainingHealth = (int)(drag1.currentHealth / drag1.maxHealth * 100);
+                    sim.enemyRemainingHealth = (int)(drag2.currentHealth / drag2.maxHealth * 100);
+
+                    allSimulations[drag1.transform.name].Add(sim);
 
                     // Zeroes health on every unit in the scene, not only the two duellists.
                     KillAll();
@@ -138,6 +133,38 @@ public class PlayAreaManager : MonoBehaviour
         SetSupplyDropButton();
         SetBattleStandardButton();
         SetSpellsButtons();
+    }
+
+    /// <summary>
+    /// The exit button: undoes LoadPlayArea, stops the simulation and removes the fighters and
+    /// the spawn buttons.
+    /// </summary>
+    public void ExitPlayArea()
+    {
+        isSimulating = false;
+        foreach (MultiplayerDragon dragon in FindObjectsOfType<MultiplayerDragon>())
+        {
+            Destroy(dragon.pool);
+            Destroy(dragon.gameObject);
+        }
+        MultiplayerManager.spawnedDefenseDragons = new List<Transform>();
+        MultiplayerManager.spawnedMultiplayerDragons = new List<Transform>();
+        foreach (Transform button in dragonsList.transform)
+        {
+            Destroy(button.gameObject);
+        }
+
+        playArea.SetActive(false);
+        battleCanvas.SetActive(false);
+        HUDCanvas.SetActive(true);
+        isInPlayArea = false;
+        defenders = false;
+        MultiplayerManager.selectedDragon = null;
+        MultiplayerManager.selectedSpell = null;
+
+        FindObjectOfType<Camera>().gameObject.transform.position = new Vector3(0, 50, 0);
+        FindObjectOfType<Camera>().orthographicSize = 30;
+        FindObjectOfType<Camera>().GetComponent<TouchCamera>().enabled = true;
     }
 
     private void SetDragonsButtons()

@@ -433,34 +433,10 @@ public static partial class Scene
         Btn("StartSimulationButton", playAreaCanvas.transform, () => playAreaManager.StartSimulation());
         Btn("StopSimulationButton", playAreaCanvas.transform, () => playAreaManager.StopSimulation());
         Btn("KillAllButton", playAreaCanvas.transform, () => playAreaManager.KillAll());
-        Btn("ExitButton", playAreaCanvas.transform, ExitPlayArea);
+        Btn("ExitButton", playAreaCanvas.transform, () => playAreaManager.ExitPlayArea());
         p.battleCanvas = playAreaCanvas;
         // The clans' canvas (which opens the play area) is made by the online area, after this one: linked on wake.
         area.AddComponent<PlayAreaLinks>();
-    }
-
-    /// <summary>The play area's exit button: what the scene's inspector wiring undoes of LoadPlayArea.</summary>
-    static void ExitPlayArea()
-    {
-        PlayAreaManager.isSimulating = false;
-        foreach (var dragon in Object.FindObjectsOfType<MultiplayerDragon>())
-        {
-            Object.Destroy(dragon.pool);
-            Object.Destroy(dragon.gameObject);
-        }
-        MultiplayerManager.spawnedDefenseDragons = new List<Transform>();
-        MultiplayerManager.spawnedMultiplayerDragons = new List<Transform>();
-        foreach (Transform button in playAreaManager.dragonsList.transform) Object.Destroy(button.gameObject);
-        playAreaManager.playArea.SetActive(false);
-        playAreaCanvas.SetActive(false);
-        hudCanvas.SetActive(true);
-        PlayAreaManager.isInPlayArea = false;
-        PlayAreaManager.defenders = false;
-        MultiplayerManager.selectedDragon = null;
-        MultiplayerManager.selectedSpell = null;
-        mainCamera.transform.position = new Vector3(0, 50, 0);
-        mainCamera.orthographicSize = 30;
-        touchCamera.enabled = true;
     }
 
     /// <summary>Sets PlayAreaManager.dragonsUnionCanvas to the clans' canvas once the whole scene is built.</summary>

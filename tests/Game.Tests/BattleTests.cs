@@ -189,7 +189,8 @@ namespace Game.Tests
             }
         }
 
-        // Job 24: dragons dropped on either team duel; the simulation writes its report; the exit restores the town.
+        // Job 24: dragons dropped on either team duel; the simulation fights every type against every type (the first duel
+        // and the last type included) and writes its report; the exit restores the town.
         [Fact]
         public void PlayAreaSimulationWritesItsReport()
         {
@@ -199,14 +200,16 @@ namespace Game.Tests
                     "click BattleMenuCanvas/PlayAreaButton", "click PlayAreaCanvas/SwitchTeamButton", "show PlayAreaCanvas/DefendersText",
                     "click PlayAreaCanvas/DragonsList/SpawnButton(Clone)", "tap PlayArea/Left", "click PlayAreaCanvas/SwitchTeamButton",
                     "tap PlayArea/Right", "wait 5", "click PlayAreaCanvas/KillAllButton", "wait 4",
-                    "click PlayAreaCanvas/StartSimulationButton", "wait 40", "click PlayAreaCanvas/StopSimulationButton",
-                    "show SimulationCanvas", "click PlayAreaCanvas/ExitButton", "wait 1", "show HUDCanvas/LevelText", "quit").Replace("\r", "");
+                    "click PlayAreaCanvas/StartSimulationButton", "wait 500", "show SimulationCanvas", "click PlayAreaCanvas/ExitButton", "wait 1", "show HUDCanvas/LevelText", "quit").Replace("\r", "");
                 var report = File.ReadAllText(Path.Combine(game.DataDir, "Simulation.txt"));
 
                 Assert.Contains("DefendersText: \"Defenders\"", output);
                 Assert.Contains("[Analytics] dragonUsed {Name: =Fire Dragon}", output);
-                Assert.Contains("  FireDragon (inactive)\n    WaterDragon\n", output);
+                Assert.Contains("  FireDragon (inactive)\n    FireDragon\n    WaterDragon\n", output);
                 Assert.Contains("FireDragon vs WaterDragon: ", report);
+                Assert.Contains("WaterDragon vs FireDragon: ", report);
+                Assert.Contains("FireDragon vs SantaDragon: ", report);
+                Assert.Contains("SantaDragon vs WaterDragon: ", report);
                 Assert.Contains("LevelText: \"1\"", output);
                 Assert.DoesNotContain("Exception", output);
             }
