@@ -61,6 +61,7 @@ public class MultiplayerManager : MonoBehaviour
 
     bool finished = false;
     GameObject hiddenCastleRuin;   // the battle island's castle ruin, hidden while the opponent's rebuilt castle stands
+    GameObject hiddenHall;   // the battle island's hall, hidden while its copy is fought
 
     private static bool isAutoMatch;
 
@@ -284,7 +285,10 @@ public class MultiplayerManager : MonoBehaviour
         SendRemovedObstacles();
         SendDragonBoosts();
         SendDragons();
-        spawnedBuildings.Add(GameObject.FindGameObjectWithTag("BattleHall").transform);
+        hiddenHall = GameObject.FindGameObjectWithTag("BattleHall");
+        spawnedBuildings.Add(Instantiate(hiddenHall).transform);
+        buildingsCount += 1;
+        hiddenHall.SetActive(false);
 
         //camera config
         Camera.main.transform.GetComponent<TouchCamera>().target = new Vector3(0, 0, -300);
@@ -882,8 +886,7 @@ public class MultiplayerManager : MonoBehaviour
 
             spawnedBuildings.ForEach(building =>
             {
-                // The battle island's own hall stays for the next battle (OnRoomConnected and the campaign look it up).
-                if (!building.CompareTag("BattleHall")) Destroy(building.gameObject);
+                Destroy(building.gameObject);
             });
 
             foreach (Transform dragon in spawnedDefenseDragons.Union(spawnedMultiplayerDragons))
@@ -913,6 +916,7 @@ public class MultiplayerManager : MonoBehaviour
             spawnedDefenseDragons = new List<Transform>();
             spawnedMultiplayerDragons = new List<Transform>();
             if (hiddenCastleRuin != null) hiddenCastleRuin.SetActive(true);   // the next battle looks it up by name
+            if (hiddenHall != null) hiddenHall.SetActive(true);   // OnRoomConnected and the campaign look it up by tag
 
             Time.timeScale = 1;
             All.soundsManager.SetBackgroundMusic(BackgroundMusic.Normal);

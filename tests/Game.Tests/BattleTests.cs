@@ -291,22 +291,27 @@ namespace Game.Tests
                 Assert.Contains("Trophies: \"200\"", next);
             }
         }
-        // A mirror base with a rebuilt clans' castle: its copy takes the ruin's place for the match; the exit shows the
-        // ruin again, which the campaign then looks up.
+        // A mirror base with a rebuilt clans' castle: its copy takes the ruin's place for the match; the hall counts as one of
+        // the three buildings and falls; the exit shows the ruin and the hall again, which the campaign then looks up.
         [Fact]
-        public void AMatchWithARebuiltCastleLeavesTheIslandForTheCampaign()
+        public void AMatchWithARebuiltCastleAndAFallenHallLeavesTheIslandForTheCampaign()
         {
             using (var game = new GameHost())
             {
                 game.Run(Town);
                 var output = game.Run("wait 3", "tap CastleSlot/DragonsUnionCastle_Ruin", "click RebuildCastleCanvas/RebuildButton",
                     "call MultiplayerManager.CreateCompetitiveRoom", "wait 0.5", "show ClonedCastle", "show DragonsUnionCastle_Ruin_Battle",
-                    "click BattleCanvas/SurrenderButton", "wait 3", "click EndCanvas/ExitButton", "wait 1",
+                    "click BattleCanvas/Dragons/Content/SpawnButton(Clone)", "tap BattleTerrain/C1/Slot", "tap BattleTerrain/D1/Slot",
+                    "tap BattleTerrain/E1/Slot", "click BattleCanvas/Dragons/Content/SpawnButton(Clone)", "tap BattleTerrain/C2/Slot",
+                    "tap BattleTerrain/D2/Slot", "wait 12", "show BattleCanvas/Destruction",
+                    "click BattleCanvas/SurrenderButton", "wait 3", "click EndCanvas/ExitButton", "wait 1", "show BattleHall",
                     "show DragonsUnionCastle_Ruin_Battle", "call CampaignManager.EnterCampaign", "wait 1", "show CampaignContainer", "quit");
 
                 Assert.Contains("ClonedCastle\n", output.Replace("\r", ""));
                 Assert.Contains("DragonsUnionCastle_Ruin_Battle (inactive)", output);
                 Assert.Contains("DragonsUnionCastle_Ruin_Battle\n", output.Replace("\r", ""));
+                Assert.Contains("Destruction: \"33%\"", output);
+                Assert.Contains("BattleHall\n", output.Replace("\r", ""));
                 Assert.Contains("GoblinVillage(Clone)", output);
                 Assert.DoesNotContain("error:", output);
             }
