@@ -827,6 +827,10 @@ public class DragonsUnionManager : MonoBehaviour
     }
     public IEnumerator UpdateUserTrophies()
     {
+        if (PlayerPrefs.GetString("Clan") == "")
+        {
+            yield break;
+        }
         string id = PlayerPrefs.GetString("Clan");
         WWWForm form = new WWWForm();
         form.AddField("name", id);

@@ -212,7 +212,11 @@ namespace Game.Tests
                 Player.AssertActive(output, "NoConnectionCanvas");
                 Player.AssertActive(output, "NoConnection");
                 Assert.Contains("Gems: \"117\"", output);
-                Player.AssertClean(output);
+
+                // A match's end, for a player in no clan.
+                string match = ann.Run(BuildFireHabitatWithADragon.Concat(new[] { "call MultiplayerManager.CreateCompetitiveRoom", "wait 0.5",
+                    "click BattleCanvas/SurrenderButton", "wait 3", "click EndCanvas/ExitButton", "wait 1" }).ToArray());
+                Player.AssertClean(output + match);
             }
         }
 
