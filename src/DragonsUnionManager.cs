@@ -317,6 +317,7 @@ public class DragonsUnionManager : MonoBehaviour
             if (password != "")
             {
                 passwordCanvas.SetActive(value: true);
+                passwordCanvas.transform.Find("ConfirmButton").GetComponent<Button>().onClick.RemoveAllListeners();
                 passwordCanvas.transform.Find("ConfirmButton").GetComponent<Button>().onClick.AddListener(delegate
                 {
                     JoinPassword(id, password);

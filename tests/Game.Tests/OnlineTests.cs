@@ -153,6 +153,14 @@ namespace Game.Tests
                 Assert.DoesNotContain("SendMessage.php", server.Log);
                 Assert.Contains("id=FULL000001", server.Log);
                 Assert.DoesNotContain("EditClan.php", server.Log);   // nobody was added
+
+                // The password prompt closed and opened again: one confirm adds the player once.
+                output = bob.Run("wait 3", "tap DragonsUnionCastle_Ruin", "click RebuildCastleCanvas/RebuildButton", "wait 1", "tap DragonsUnionCastle",
+                    "wait 1", "click SearchTab", "type SearchField Secret", "click SearchSection/SearchButton", "wait 1", "click UnionButton(Clone)",
+                    "wait 1", "click UnionCanvas/Button", "wait 1", "click PasswordCanvas/Animator/CloseButton", "wait 1", "click UnionCanvas/Button",
+                    "wait 1", "type PasswordCanvas/PasswordField drake", "click PasswordCanvas/Animator/ConfirmButton", "wait 2", "click MyClanTab",
+                    "wait 1", "show UnionCanvas/Count");
+                Assert.Contains("Count: \"Members: 2/20\"", output);
             }
         }
 
