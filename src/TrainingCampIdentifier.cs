@@ -107,18 +107,18 @@ public class TrainingCampIdentifier : MonoBehaviour
         // seconds.
         remainingTime = FindObjectOfType<TrainingCampManager>().trainingTimes[level] * 60;
 
-        // The notification text drops " Dragon" from the type name.
-        GetComponent<IsABuilding>().notificationIdentifier = NotificationManager.SendNotification("Training Camp", dragon.name.Replace(" Dragon", "") + " Type has been trained 💪🏻", DateTime.UtcNow.AddSeconds(remainingTime));
-
         // When the book is used, training finishes at once and the book is used up.
         if (PlayerPrefs.GetInt("BookUsed") == 1)
         {
             transform.Find("DragonsBook").gameObject.SetActive(false);
             PlayerPrefs.SetInt("BookUsed", 0);
+            remainingTime = 0;
             trainFinished = true;
         }
         else
         {
+            // The notification text drops " Dragon" from the type name.
+            GetComponent<IsABuilding>().notificationIdentifier = NotificationManager.SendNotification("Training Camp", dragon.name.Replace(" Dragon", "") + " Type has been trained 💪🏻", DateTime.UtcNow.AddSeconds(remainingTime));
             transform.GetChild(0).GetComponent<ParticleSystem>().Play();
         }
     }

@@ -186,9 +186,11 @@ namespace Game.Tests
                 string output = Run(game, Build("FireHabitat", "TrainingCamp"), PlaceDragon("FireDragon", "FireHabitat(Clone)"), new[]
                 {
                     "tap TrainingCamp(Clone)", "click TrainingCampCanvas/BookButton", "show TrainingCamp(Clone)", "show HUDCanvas/Coins",
-                }, ChooseFireDragon, new[]
+                }, ChooseFireDragon, new[] { "show HUDCanvas/Coins" });
+                // Quit before the camp is tapped: the training is done after a restart too.
+                output += Run(game, new[]
                 {
-                    "show HUDCanvas/Coins", "tap TrainingCamp(Clone)", "show Canvas/FloatingText",
+                    "wait 1", "tap TrainingCamp(Clone)", "show Canvas/FloatingText",
                     "tap TrainingCamp(Clone)", "wait 0.1", "click Content/DragonTrainingButton(Clone)", "show DragonToTrainCanvas",
                 });
 
@@ -197,6 +199,7 @@ namespace Game.Tests
                 Assert.Equal(2, Count(output, "Coins: \"25610\""));       // nothing paid for the training
                 Assert.Contains("FloatingText: \"Fire Dragon is now level 2\"", output);
                 Assert.Contains("Level: \"Level 2 → Level 3\"", output);   // the next training opens too
+                Assert.DoesNotContain("has been trained", output);
             }
         }
 
