@@ -126,7 +126,7 @@ public class SpellFactoryIdentifier : MonoBehaviour
         }
 
         // A finished count higher than the last tick's count means a spell just finished, so the
-        // display is rebuilt. Once set, allSpellsFinsihed stops this check.
+        // display is rebuilt. Once every spell has finished, allSpellsFinsihed stops this check.
         if (!allSpellsFinsihed)
         {
             int count = 0;
@@ -139,7 +139,7 @@ public class SpellFactoryIdentifier : MonoBehaviour
             }
             if (count > beforeFinishedSpells)
             {
-                allSpellsFinsihed = true;
+                allSpellsFinsihed = count == spellsInProduction.Count;
                 StartCoroutine(StartSpellsCoroutine());
             }
             beforeFinishedSpells = count;

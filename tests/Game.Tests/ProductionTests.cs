@@ -70,9 +70,11 @@ namespace Game.Tests
                 Assert.Equal(2, Count(output, "Text: \"Ready\""));
                 Assert.Contains("SpellFactory(Clone)\n  Spell\n  Spell\n", output);
 
-                output = game.Run("wait 3", "show HUDCanvas/Gems", "show SpellFactory(Clone)").Replace("\r", "");
+                output = game.Run("wait 3", "show HUDCanvas/Gems", "show SpellFactory(Clone)", "tap SpellFactory(Clone)", "wait 0.1",
+                    "click SpellFactoryCanvas/Spells/FireSpell", "click SpellFactoryCanvas/Spells/FireSpell", "wait 124", "show SpellFactory(Clone)").Replace("\r", "");
                 Assert.Contains("Gems: \"115\"", output);
                 Assert.Contains("SpellFactory(Clone)\n  Spell\n  Spell\n", output);
+                Assert.Contains("SpellFactory(Clone)\n  Spell\n  Spell\n  Spell\n  Spell\n", output);   // each drawn as it finishes
             }
         }
 
