@@ -200,7 +200,8 @@ namespace Game.Tests
                     "click BattleMenuCanvas/PlayAreaButton", "click PlayAreaCanvas/SwitchTeamButton", "show PlayAreaCanvas/DefendersText",
                     "click PlayAreaCanvas/DragonsList/SpawnButton(Clone)", "tap PlayArea/Left", "click PlayAreaCanvas/SwitchTeamButton",
                     "tap PlayArea/Right", "wait 5", "click PlayAreaCanvas/KillAllButton", "wait 4",
-                    "click PlayAreaCanvas/StartSimulationButton", "wait 500", "show SimulationCanvas", "click PlayAreaCanvas/ExitButton", "wait 1", "show HUDCanvas/LevelText", "quit").Replace("\r", "");
+                    "click PlayAreaCanvas/StartSimulationButton", "wait 500", "show SimulationCanvas",
+                    "click PlayAreaCanvas/ExitButton", "wait 1", "show HUDCanvas/LevelText", "quit").Replace("\r", "");
                 var report = File.ReadAllText(Path.Combine(game.DataDir, "Simulation.txt"));
 
                 Assert.Contains("DefendersText: \"Defenders\"", output);
