@@ -317,6 +317,7 @@ public class DragonsUnionManager : MonoBehaviour
             if (password != "")
             {
                 passwordCanvas.SetActive(value: true);
+                passwordCanvas.transform.Find("ConfirmButton").GetComponent<Button>().onClick.RemoveAllListeners();
                 passwordCanvas.transform.Find("ConfirmButton").GetComponent<Button>().onClick.AddListener(delegate
                 {
                     JoinPassword(id, password);
@@ -827,6 +828,10 @@ public class DragonsUnionManager : MonoBehaviour
     }
     public IEnumerator UpdateUserTrophies()
     {
+        if (PlayerPrefs.GetString("Clan") == "")
+        {
+            yield break;
+        }
         string id = PlayerPrefs.GetString("Clan");
         WWWForm form = new WWWForm();
         form.AddField("name", id);

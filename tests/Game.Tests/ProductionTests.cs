@@ -70,9 +70,11 @@ namespace Game.Tests
                 Assert.Equal(2, Count(output, "Text: \"Ready\""));
                 Assert.Contains("SpellFactory(Clone)\n  Spell\n  Spell\n", output);
 
-                output = game.Run("wait 3", "show HUDCanvas/Gems", "show SpellFactory(Clone)").Replace("\r", "");
+                output = game.Run("wait 3", "show HUDCanvas/Gems", "show SpellFactory(Clone)", "tap SpellFactory(Clone)", "wait 0.1",
+                    "click SpellFactoryCanvas/Spells/FireSpell", "click SpellFactoryCanvas/Spells/FireSpell", "wait 124", "show SpellFactory(Clone)").Replace("\r", "");
                 Assert.Contains("Gems: \"115\"", output);
                 Assert.Contains("SpellFactory(Clone)\n  Spell\n  Spell\n", output);
+                Assert.Contains("SpellFactory(Clone)\n  Spell\n  Spell\n  Spell\n  Spell\n", output);   // each drawn as it finishes
             }
         }
 
@@ -189,9 +191,11 @@ namespace Game.Tests
                 string output = Run(game, Build("FireHabitat", "TrainingCamp"), PlaceDragon("FireDragon", "FireHabitat(Clone)"), new[]
                 {
                     "tap TrainingCamp(Clone)", "click TrainingCampCanvas/BookButton", "show TrainingCamp(Clone)", "show HUDCanvas/Coins",
-                }, ChooseFireDragon, new[]
+                }, ChooseFireDragon, new[] { "show HUDCanvas/Coins" });
+                // Quit before the camp is tapped: the training is done after a restart too.
+                output += Run(game, new[]
                 {
-                    "show HUDCanvas/Coins", "tap TrainingCamp(Clone)", "show Canvas/FloatingText",
+                    "wait 1", "tap TrainingCamp(Clone)", "show Canvas/FloatingText",
                     "tap TrainingCamp(Clone)", "wait 0.1", "click Content/DragonTrainingButton(Clone)", "show DragonToTrainCanvas",
                 });
 
@@ -200,6 +204,7 @@ namespace Game.Tests
                 Assert.Equal(2, Count(output, "Coins: \"25610\""));       // nothing paid for the training
                 Assert.Contains("FloatingText: \"Fire Dragon is now level 2\"", output);
                 Assert.Contains("Level: \"Level 2 → Level 3\"", output);   // the next training opens too
+                Assert.DoesNotContain("has been trained", output);
             }
         }
 
