@@ -162,8 +162,7 @@ namespace Game.Tests
                 Assert.DoesNotContain("EditClan.php", server.Log);   // nobody was added
 
                 // The password prompt closed and opened again: one confirm adds the player once.
-                output = bob.Run("wait 3", "tap DragonsUnionCastle_Ruin", "click RebuildCastleCanvas/RebuildButton", "wait 1", "tap DragonsUnionCastle",
-                    "wait 1", "click SearchTab", "type SearchField Secret", "click SearchSection/SearchButton", "wait 1", "click UnionButton(Clone)",
+                output = bob.Run("wait 3", "tap DragonsUnionCastle", "wait 1", "click SearchTab", "type SearchField Secret", "click SearchSection/SearchButton", "wait 1", "click UnionButton(Clone)",
                     "wait 1", "click UnionCanvas/Button", "wait 1", "click PasswordCanvas/Animator/CloseButton", "wait 1", "click UnionCanvas/Button",
                     "wait 1", "type PasswordCanvas/PasswordField drake", "click PasswordCanvas/Animator/ConfirmButton", "wait 2", "click MyClanTab",
                     "wait 1", "show UnionCanvas/Count");
