@@ -30,12 +30,12 @@ public static partial class Scene
         t.habitats = Child(shopCanvas, "HabitatsTab");
         t.dragons = Child(shopCanvas, "DragonsTab");
         t.resources = Child(shopCanvas, "ResourcesTab");
-        // The dragons tab is a tab, as the others: the tutorial shows and hides it; it opens the dragons' list.
+        // The dragons tab is a tab, as the others: the tutorial shows and hides it; it hands over to the dragons' list.
         if (t.dragons != null)
         {
             var dragonsTab = t.dragons.GetComponent<Button>();
             dragonsTab.onClick.RemoveAllListeners();
-            dragonsTab.onClick.AddListener(() => dragonsPlacement.allDragonsCanvas.SetActive(true));
+            dragonsTab.onClick.AddListener(() => { shopCanvas.SetActive(false); dragonsPlacement.allDragonsCanvas.SetActive(true); });
         }
         Step(t.shopButton, t.FirstShop);
         Step(t.buildings, t.FirstBuildings);
