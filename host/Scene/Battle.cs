@@ -133,14 +133,7 @@ public static partial class Scene
         var ruin = Obj("DragonsUnionCastle_Ruin_Battle");
         ruin.transform.position = new Vector3(-45, 5, -285);
         BattleMesh(ruin, new Vector3(6, 4, 6));
-        var flagMesh = Obj("FlagMesh", Obj("Flag", ruin.transform, false).transform);   // ChangeFlag sets its mesh
-        flagMesh.AddComponent<MeshFilter>();
-        flagMesh.AddComponent<MeshRenderer>();
-        Obj("SupplyBox", ruin.transform, false);
-        var castle = ruin.AddComponent<DragonsUnionCastleIdentifer>();
-        castle.rebuiltMesh = new Mesh { name = "Castle" };
-        castle.rebuiltMaterial = new Material((Shader)null) { name = "Castle" };
-        castle.fireworks = BattleFx("BattleCastleFireworks");
+        CastleParts(ruin, BattleFx("BattleCastleFireworks"));
 
         Obj("BattleShip").AddComponent<Animator>();
         Obj("Target1").transform.position = new Vector3(40, 4, -300);

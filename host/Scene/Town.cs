@@ -273,15 +273,21 @@ public static partial class Scene
         ruin.AddComponent<BoxCollider>().size = new Vector3(8, 2, 8);
         ruin.AddComponent<MeshFilter>().mesh = new Mesh { name = "CastleRuin" };
         ruin.AddComponent<MeshRenderer>().material = new Material((Shader)null) { name = "CastleRuin" };
-        var flag = Obj("Flag", ruin.transform, false);
-        var flagMesh = Obj("FlagMesh", flag.transform);
+        CastleParts(ruin, ParticlesPrefab("CastleFireworks"));
+    }
+
+    /// <summary>A clans' castle ruin's parts (the town's and the battle island's): the flag with the mesh that ChangeFlag
+    /// sets, the supply box and the castle's identifier.</summary>
+    static void CastleParts(GameObject ruin, GameObject fireworks)
+    {
+        var flagMesh = Obj("FlagMesh", Obj("Flag", ruin.transform, false).transform);
         flagMesh.AddComponent<MeshFilter>();
         flagMesh.AddComponent<MeshRenderer>();
         Obj("SupplyBox", ruin.transform, false);
         var castle = ruin.AddComponent<DragonsUnionCastleIdentifer>();
         castle.rebuiltMesh = new Mesh { name = "Castle" };
         castle.rebuiltMaterial = new Material((Shader)null) { name = "Castle" };
-        castle.fireworks = ParticlesPrefab("CastleFireworks");
+        castle.fireworks = fireworks;
     }
 
     // ---- canvases ----
