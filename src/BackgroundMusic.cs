@@ -2,5 +2,5 @@ public enum BackgroundMusic
 {
     Main,
     Battle,
-    Normal
+    Normal = Main
 }

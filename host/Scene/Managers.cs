@@ -157,6 +157,7 @@ public static partial class Scene
         s.mainMixer = new AudioMixer();
         s.backgroundMusic = AudioClip.Create("MainMusic", 1, 1, 44100, false);
         s.battleMusic = AudioClip.Create("BattleMusic", 1, 1, 44100, false);
+        s.backgroundSource.clip = s.backgroundMusic;
 
         settingsCanvas = Ui("SettingsCanvas", canvas, false);
         Btn("SettingsButton", hudCanvas.transform, () => settingsCanvas.SetActive(true));
