@@ -161,13 +161,8 @@ public static partial class Scene
         m.HUDCanvas = hudCanvas;
 
         // The spawn button: its image, its count; a DragonButton keeps the count.
-        battleSpawnButton = Engine.Prefab("SpawnButton");
-        battleSpawnButton.AddComponent<RectTransform>();
-        battleSpawnButton.AddComponent<Image>();
-        battleSpawnButton.AddComponent<Button>();
+        battleSpawnButton = DragonButtonPrefab("SpawnButton");
         battleSpawnButton.AddComponent<DragonButton>();
-        Ui("Image", battleSpawnButton.transform).AddComponent<Image>();
-        Label("Text", battleSpawnButton.transform);
         m.spawnButtonPrefab = battleSpawnButton;
         m.supplyDropIcon = Icon("SupplyDropIcon");
         m.battleStandardIcon = Icon("BattleStandardIcon");

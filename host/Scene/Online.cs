@@ -202,12 +202,7 @@ public static partial class Scene
         Label("Name", topUnion.transform);
         Label("Trophies", topUnion.transform);
         m.topUnionPrefab = topUnion;
-        var donateButton = OnlinePrefab("DonateDragonButton");
-        donateButton.AddComponent<Image>();
-        donateButton.AddComponent<Button>();
-        Ui("Image", donateButton.transform).AddComponent<Image>();
-        Label("Text", donateButton.transform);
-        m.donateDragonButtonPrefab = donateButton;
+        m.donateDragonButtonPrefab = DragonButtonPrefab("DonateDragonButton");
     }
 
     // ---- the chat (a slider on the HUD) ----

@@ -223,13 +223,7 @@ public static partial class Scene
         tm.trainingCampCanvas = camp;
         buildingMenu.trainingCampCanvas = camp;
 
-        var trainButton = Engine.Prefab("DragonTrainingButton");
-        trainButton.AddComponent<RectTransform>();
-        trainButton.AddComponent<Image>();
-        trainButton.AddComponent<Button>();
-        Ui("Image", trainButton.transform).AddComponent<Image>();
-        Label("Text", trainButton.transform);
-        buildingMenu.dragonTrainingButtonPrefab = trainButton;
+        buildingMenu.dragonTrainingButtonPrefab = DragonButtonPrefab("DragonTrainingButton");
 
         // One dragon type's training: title, levels, cost (struck through while the book is on) and the two choices.
         var train = AnimatedCanvas("DragonToTrainCanvas");

@@ -48,6 +48,18 @@ public static partial class Scene
         return go;
     }
 
+    /// <summary>A dragon's button prefab (spawn, donation, training): its image, the dragon's picture and a text.</summary>
+    static GameObject DragonButtonPrefab(string name)
+    {
+        var prefab = Engine.Prefab(name);
+        prefab.AddComponent<RectTransform>();
+        prefab.AddComponent<Image>();
+        prefab.AddComponent<Button>();
+        Ui("Image", prefab.transform).AddComponent<Image>();
+        Label("Text", prefab.transform);
+        return prefab;
+    }
+
     static void Place(GameObject go, Transform parent, bool active)
     {
         if (parent == null)
