@@ -95,9 +95,9 @@ public class SaveManager : MonoBehaviour
             dat = (SavingData)bf.Deserialize(file);
             file.Close();
 
-            DestroyObstacles();
             if (dat.obstaclesToDestroy != null)
             {
+                DestroyObstacles();
                 obstaclesToDestroy = dat.obstaclesToDestroy;
             }
             if (dat.lastTime != default(DateTime))

@@ -38,7 +38,7 @@ namespace Game.Tests
             return game.Run(parts.SelectMany(p => p).ToArray()).Replace("\r", "");
         }
 
-        static void EditSave(GameHost game, Action<SavingData> edit)
+        internal static void EditSave(GameHost game, Action<SavingData> edit)
         {
             var formatter = new BinaryFormatter();
             SavingData data;

@@ -46,6 +46,9 @@ namespace Game.Tests
                 game.Run("quit");
                 Assert.True(File.Exists(game.SavePath));
                 Assert.DoesNotContain("Exception: SerializationException", game.Run("quit"));
+
+                ProductionTests.EditSave(game, data => data.obstaclesToDestroy = null);   // a save from before the obstacles' list
+                Assert.DoesNotContain("Exception", game.Run("quit"));
             }
         }
 
