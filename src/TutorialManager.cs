@@ -150,7 +150,7 @@ public class TutorialManager : MonoBehaviour
             }
             else if (shop == 2)
             {
-                buildings.SetActive(false);
+                habitats.SetActive(false);
                 dragons.SetActive(true);
                 TranslatePointer(-174, -54, 0);
                 shop = 3;
