@@ -216,7 +216,7 @@ public class TutorialManager : MonoBehaviour
 
                 DeactivateWhatToDeactivate();
 
-                farm.SetActive(false);
+                breedingCave.SetActive(false);
                 park.SetActive(true);
                 TranslatePointer(-200, -127, 0);
             }
