@@ -110,6 +110,11 @@ public class InAppPurchaseManager : MonoBehaviour, IStoreListener, IUnityAdsList
         Advertisement.Initialize(gameId, testMode);
 	}
 
+	void OnDestroy()
+	{
+        Advertisement.RemoveListener(this);
+	}
+
 	public void InitializePurchasing() 
 	{
         if (IsInitialized())

@@ -21,6 +21,11 @@ namespace UnityEngine.Advertisements
             if (!listeners.Contains(listener)) listeners.Add(listener);
         }
 
+        public static void RemoveListener(IUnityAdsListener listener)
+        {
+            listeners.Remove(listener);
+        }
+
         public static void Initialize(string gameId, bool testMode)
         {
             Debug.Log("[Ads] initialized (game id " + gameId + ", test mode " + testMode + ")");
