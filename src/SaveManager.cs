@@ -91,9 +91,10 @@ public class SaveManager : MonoBehaviour
         if (File.Exists(saveLocation + "/SaveGame.dat"))
         {
             BinaryFormatter bf = new BinaryFormatter();
-            FileStream file = File.Open(saveLocation + "/SaveGame.dat", FileMode.Open);
-            dat = (SavingData)bf.Deserialize(file);
-            file.Close();
+            using (FileStream file = File.Open(saveLocation + "/SaveGame.dat", FileMode.Open))
+            {
+                dat = (SavingData)bf.Deserialize(file);
+            }
 
             if (dat.obstaclesToDestroy != null)
             {
