@@ -885,6 +885,7 @@ public class SaveManager : MonoBehaviour
     void GemsBonus()
     {
         bonusGemsCanvas.SetActive(true);
+        StartCoroutine(GemsBonusCoroutine());
     }
 
     void SetOffer(GameObject canvas)
