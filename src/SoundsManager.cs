@@ -37,7 +37,7 @@ public class SoundsManager : MonoBehaviour
         {
             if(sound.name == name)
             {
-                source.PlayOneShot(sound.clip, 1f);
+                source.PlayOneShot(sound.clip, sound.volume);
                 break;
             }
         }
