@@ -461,17 +461,10 @@ public class DragonsUnionManager : MonoBehaviour
             List<string> newDataList = new List<string>(data.Split(new string[1] { "|" }, StringSplitOptions.RemoveEmptyEntries));
             List<string> messagesToAdd = new List<string>();
             List<string> messagesToRemove = new List<string>();
-            if (newDataList.Count > lastDataList.Count)
+            messagesToRemove = lastDataList.Except(newDataList).ToList();
+            foreach (string oldMessage in lastDataList)
             {
-                foreach (string oldMessage in lastDataList)
-                {
-                    newDataList.RemoveAt(0);
-                }
-            }
-            else if (newDataList.Count < lastDataList.Count)
-            {
-                messagesToRemove = lastDataList.Except(newDataList).ToList();
-                newDataList = new();
+                newDataList.Remove(oldMessage);
             }
             messagesToAdd = newDataList;
             lastData = data;
@@ -524,7 +517,8 @@ public class DragonsUnionManager : MonoBehaviour
                         string name = child.Find("Name").GetComponent<Text>().text;
                         bool hasButton = child.Find("Button") != null;
                         string[] splitmessageToremove = messageToremove.Split('&');
-                        if (name == splitmessageToremove[0] && (splitmessageToremove[2] == "Battle" && hasButton || splitmessageToremove[2] == "Normal" && !hasButton || splitmessageToremove[2] == "Dragon" && hasButton))
+                        bool sameText = child.Find("Text") == null || child.Find("Text").GetComponent<Text>().text == splitmessageToremove[1];
+                        if (name == splitmessageToremove[0] && sameText && (splitmessageToremove[2] == "Battle" && hasButton || splitmessageToremove[2] == "Normal" && !hasButton || splitmessageToremove[2] == "Dragon" && hasButton))
                         {
                             Destroy(child.gameObject);
                             if (splitmessageToremove[2] == "Dragon")

@@ -61,7 +61,16 @@ namespace Game.Tests
                 Assert.Matches("UnionChat\\s+UnionName: \"Red Wings\"", joined);
                 Assert.Matches("Name: \"Ann\"\\s+Text: \"Hello all\"", joined);
                 Assert.Matches("DragonsUnionCastle\\r?\\n  Flag\\r?\\n", joined);   // the clan's flag is up
-                Player.AssertClean(created + joined);
+
+                // Bob leaves and joins another clan with one message: its chat replaces the old one's.
+                server.Post("clan-server.example/CreateClan.php", "id", "BLUE000001", "device", "Android", "clan",
+                    "{\"name\":\"Blue Fangs\",\"id\":\"BLUE000001\",\"owner\":\"Cid\",\"password\":\"\",\"members\":[{\"level\":1,\"trophies\":10,\"name\":\"Cid\"}]}");
+                server.Post("clan-server.example/SendMessage.php", "id", "BLUE000001", "sender", "Cid", "message", "Hi there", "type", "Normal");
+                string moved = bob.Run("wait 4", "tap DragonsUnionCastle", "wait 1", "click UnionCanvas/Button", "click SearchTab", "type SearchField Blue",
+                    "click SearchSection/SearchButton", "click UnionButton(Clone)", "click UnionCanvas/Button", "wait 3", "show Messages");
+                Assert.Matches("Name: \"Cid\"\\s+Text: \"Hi there\"", moved);
+                Assert.DoesNotContain("Hello all", moved);
+                Player.AssertClean(created + joined + moved);
             }
         }
 
