@@ -83,13 +83,14 @@ namespace Game.Tests
             using (var ann = new Player(server, "Ann"))
             {
                 string output = ann.Run(BuildFireHabitatWithADragon.Concat(CreateClan("Red Wings"))
-                    .Concat(new[] { "click ClanBattleButton", "wait 1", "show BattleCanvas/Timer" }).ToArray());
+                    .Concat(new[] { "type RequestField Need a fire dragon", "click RequestButton", "click ClanBattleButton", "wait 1", "show BattleCanvas/Timer", "show Messages" }).ToArray());
 
                 string number = Regex.Match(server.Log, "sender=Ann message=(\\d+) type=Battle").Groups[1].Value;
                 Assert.NotEqual("", number);
                 Assert.Contains("[PlayGames] room 1: quick game, variant " + number + ", opponent Mirror", output);
                 Assert.Matches("Timer: \"\\d+s\"", output);
                 Assert.Contains("RemoveBattle.php name=Ann", server.Log);
+                Assert.Contains("Text: \"Need a fire dragon\"", output);   // the request stays in the chat
                 Assert.DoesNotContain("Exception", output);   // the copy of the battle island's castle raises the clan's flag
             }
         }
