@@ -126,7 +126,7 @@ public class ChristmasManager : MonoBehaviour
                 Money.MoneyManager.SaveCustomMoney("Gems"); 
                 randomGiftCanvas.transform.Find("Gems").gameObject.SetActive(true);
             }
+            WWW www2 = new WWW("http://gifts.example/RemoveGift.php", uploadData);
         }
-        WWW www2 = new WWW("http://gifts.example/RemoveGift.php");
     }
 }

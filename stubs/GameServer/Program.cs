@@ -31,7 +31,7 @@ public static class GameServer
     static readonly Dictionary<string, string> donations = new Dictionary<string, string>();
     static readonly Dictionary<string, bool> invites = new Dictionary<string, bool>();   // code -> completed
     static readonly List<string[]> gifts = new List<string[]>();                           // { sender, type }
-    static string[] lastGift;                                                             // what GetGift handed out
+    static readonly Dictionary<string, string[]> handedOut = new Dictionary<string, string[]>();  // receiver -> gift
     static readonly HashSet<string> paidPromos = new HashSet<string>();
     static readonly Random random = new Random();
     static string dataDir;
@@ -179,16 +179,17 @@ public static class GameServer
                 return string.Join("|", Lines("news.txt"));
 
             // Christmas gifts: "0" coins, "1" gems, "2" none; GetGift hands out the oldest gift of another
-            // player, RemoveGift (no fields) removes the one handed out last.
+            // player, RemoveGift (the same sender field) removes the one handed out to that player.
             case "gifts.example/AddGift.php":
                 gifts.Add(new[] { Get(f, "sender"), Get(f, "type") });
                 return "";
             case "gifts.example/GetGift.php":
-                lastGift = gifts.FirstOrDefault(g => g[0] != Get(f, "sender"));
-                return lastGift == null ? "2" : lastGift[1];
+                string[] gift = gifts.FirstOrDefault(g => g[0] != Get(f, "sender"));
+                handedOut[Get(f, "sender")] = gift;
+                return gift == null ? "2" : gift[1];
             case "gifts.example/RemoveGift.php":
-                if (lastGift != null) gifts.Remove(lastGift);
-                lastGift = null;
+                if (handedOut.TryGetValue(Get(f, "sender"), out gift) && gift != null) gifts.Remove(gift);
+                handedOut.Remove(Get(f, "sender"));
                 return "";
 
             // Promo: the gems of the player's first unpaid grant, or "".

@@ -269,7 +269,11 @@ namespace Game.Tests
                 string receiver = ann.Run("wait 3", "show HUDCanvas/Coins", "show RandomGiftCanvas");
                 Assert.Contains("Coins: \"33310\"", receiver);
                 Player.AssertActive(receiver, "Coins");
-                Player.AssertClean(sender + receiver);
+
+                string next = ann.Run("wait 3", "show HUDCanvas");   // the coins were removed: the next gift is gems
+                Assert.Contains("Coins: \"33310\"", next);
+                Assert.Contains("Gems: \"127\"", next);
+                Player.AssertClean(sender + receiver + next);
             }
         }
 
