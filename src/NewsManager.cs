@@ -62,7 +62,7 @@ public class NewsManager : MonoBehaviour
 		}
 		else
 		{
-			if(data.text != PlayerPrefs.GetString("LastNews"))
+			if(data.error == null && data.text != PlayerPrefs.GetString("LastNews"))
 			{
 				newNewsIcon.SetActive(true);
 			}
