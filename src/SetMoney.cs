@@ -59,9 +59,9 @@ public class SetMoney: MonoBehaviour
         WWW promoData = new WWW("http://promo.example/GetPromo.php", form);
 
         yield return promoData;
-        if (promoData.text != "")
+        int gems;
+        if (int.TryParse(promoData.text, out gems))
         {
-            int gems = int.Parse(promoData.text);
             Money.MoneyManager.AddCustomMoney("Gems", gems);
             Money.MoneyManager.SaveCustomMoney("Gems");
 
