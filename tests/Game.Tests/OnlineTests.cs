@@ -61,7 +61,16 @@ namespace Game.Tests
                 Assert.Matches("UnionChat\\s+UnionName: \"Red Wings\"", joined);
                 Assert.Matches("Name: \"Ann\"\\s+Text: \"Hello all\"", joined);
                 Assert.Matches("DragonsUnionCastle\\r?\\n  Flag\\r?\\n", joined);   // the clan's flag is up
-                Player.AssertClean(created + joined);
+
+                // Bob leaves and joins another clan with one message: its chat replaces the old one's.
+                server.Post("clan-server.example/CreateClan.php", "id", "BLUE000001", "device", "Android", "clan",
+                    "{\"name\":\"Blue Fangs\",\"id\":\"BLUE000001\",\"owner\":\"Cid\",\"password\":\"\",\"members\":[{\"level\":1,\"trophies\":10,\"name\":\"Cid\"}]}");
+                server.Post("clan-server.example/SendMessage.php", "id", "BLUE000001", "sender", "Cid", "message", "Hi there", "type", "Normal");
+                string moved = bob.Run("wait 4", "tap DragonsUnionCastle", "wait 1", "click UnionCanvas/Button", "click SearchTab", "type SearchField Blue",
+                    "click SearchSection/SearchButton", "click UnionButton(Clone)", "click UnionCanvas/Button", "wait 3", "show Messages");
+                Assert.Matches("Name: \"Cid\"\\s+Text: \"Hi there\"", moved);
+                Assert.DoesNotContain("Hello all", moved);
+                Player.AssertClean(created + joined + moved);
             }
         }
 
@@ -74,13 +83,14 @@ namespace Game.Tests
             using (var ann = new Player(server, "Ann"))
             {
                 string output = ann.Run(BuildFireHabitatWithADragon.Concat(CreateClan("Red Wings"))
-                    .Concat(new[] { "click ClanBattleButton", "wait 1", "show BattleCanvas/Timer" }).ToArray());
+                    .Concat(new[] { "type RequestField Need a fire dragon", "click RequestButton", "click ClanBattleButton", "wait 1", "show BattleCanvas/Timer", "show Messages" }).ToArray());
 
                 string number = Regex.Match(server.Log, "sender=Ann message=(\\d+) type=Battle").Groups[1].Value;
                 Assert.NotEqual("", number);
                 Assert.Contains("[PlayGames] room 1: quick game, variant " + number + ", opponent Mirror", output);
                 Assert.Matches("Timer: \"\\d+s\"", output);
                 Assert.Contains("RemoveBattle.php name=Ann", server.Log);
+                Assert.Contains("Text: \"Need a fire dragon\"", output);   // the request stays in the chat
                 Assert.DoesNotContain("Exception", output);   // the copy of the battle island's castle raises the clan's flag
             }
         }
@@ -259,7 +269,11 @@ namespace Game.Tests
                 string receiver = ann.Run("wait 3", "show HUDCanvas/Coins", "show RandomGiftCanvas");
                 Assert.Contains("Coins: \"33310\"", receiver);
                 Player.AssertActive(receiver, "Coins");
-                Player.AssertClean(sender + receiver);
+
+                string next = ann.Run("wait 3", "show HUDCanvas");   // the coins were removed: the next gift is gems
+                Assert.Contains("Coins: \"33310\"", next);
+                Assert.Contains("Gems: \"127\"", next);
+                Player.AssertClean(sender + receiver + next);
             }
         }
 
