@@ -70,6 +70,7 @@ public class DragonSelling : MonoBehaviour
             lastRequestTime = TimeSpan.FromDays(1f) - (DateTime.UtcNow - DateTime.Parse(PlayerPrefs.GetString("LastRequest")));
         }
         
+        requests = new List<Dragon>();
         if(PlayerPrefs.GetString("FirstRequest") == "" || lastRequestTime.TotalMinutes < 1)
         {
             List<Dragon> listToIndicate = new List<Dragon>();

@@ -217,10 +217,15 @@ namespace Game.Tests
             using (var game = new GameHost())
             {
                 game.Run("call TutorialManager.FinishedTutorial", "call PlayerPrefs.SetInt Level 3");
-                string output = game.Run("call Random.InitState 0", "call DragonSelling.AddDragons", "call PlayerPrefs.GetString FirstRequest",
-                    "call PlayerPrefs.GetString SecondRequest");
+                string output = game.Run("call BuildingPlacement.InstantiateBuilding FireHabitat", "click BuildCanvas/ConfirmButton", "wait 130",
+                    "call DragonsPlacement.InstaniateDragon FireDragon", "tap FireHabitat(Clone)", "call DragonsPlacement.StopDragon",
+                    "call Random.InitState 4", "click SellDragonsButton", "call PlayerPrefs.GetString FirstRequest", "call PlayerPrefs.GetString SecondRequest",
+                    "call PlayerPrefs.SetString LastRequest 2020-01-01", "click DragonSellingCanvas/Scroll/Viewport/Content/SellingDragon(Clone)",
+                    "call PlayerPrefs.GetString SecondRequest", "show SellDragonCanvas");
 
-                Assert.Contains("SteamDragon", Values(output));
+                Assert.Equal(new[] { "SteamDragon", "WaterDragon", "FireDragon" }, Values(output));
+                // A day later in the same session, the new requests are the ones asked for.
+                Assert.Contains("Confirm giving\nFire Dragon", output.Replace("\r", ""));
             }
         }
 
