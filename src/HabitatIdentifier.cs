@@ -91,9 +91,8 @@ public class HabitatIdentifier : MonoBehaviour
     // If the dragon can't generate more money and it's full, spawn a coin
     void Max()
     {
-        Vector3 pos = transform.localPosition;
         instatiedCoin = Instantiate(coinPrefab, transform);
-        instatiedCoin.transform.localPosition = new Vector3(pos.x, 5, pos.z);
+        instatiedCoin.transform.localPosition = new Vector3(0, 5, 0);
         timerActive = false;
     }
 
