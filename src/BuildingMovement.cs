@@ -78,7 +78,7 @@ public class BuildingMovement : MonoBehaviour
                 // This runs every frame while the pointer is over a slot, so the same entry is
                 // added again on each such frame; all of them point at the same transform and
                 // slot.
-                if (canMove && hit.transform.CompareTag("Slot") && (hit.transform.childCount == 0 || hit.transform == hittedBuilding.parent))
+                if (canMove && hit.transform.CompareTag("Slot") && (hit.transform.GetComponentInChildren<IsABuilding>() == null || hit.transform == hittedBuilding.parent))
                 {
                     thisHittedBuilding.slot = hit.transform;
                     hittedBuildings.Add(thisHittedBuilding);

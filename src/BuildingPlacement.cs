@@ -70,7 +70,7 @@ public class BuildingPlacement : MonoBehaviour
 
             if (Physics.Raycast(ray, out hit, 100000f) && !EventSystem.current.IsPointerOverGameObject(0))
             {
-                if (hit.transform.CompareTag("Slot") && hit.transform.childCount == 0)
+                if (hit.transform.CompareTag("Slot") && hit.transform.GetComponentInChildren<IsABuilding>() == null)
                 {
                     Vector3 slotTransform = hit.transform.position;
                     instantiedBuilding.transform.position = new Vector3(slotTransform.x, 5, slotTransform.z);
