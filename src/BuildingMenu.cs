@@ -2095,7 +2095,7 @@ public class BuildingMenu : MonoBehaviour
 	/// </summary>
 	public void MoveDragon(HabitatDragon dragon, bool fromAPark)
 	{
-		if (!isFromAPark)
+		if (!fromAPark)
 		{
 			habitatCanvas.GetComponent<CanvasAnimator>().Close();
 		}

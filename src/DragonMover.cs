@@ -38,7 +38,7 @@ public class DragonMover : MonoBehaviour
                 randomRotation = Random.Range(0, 360);
                 secondRotation = true;
             }
-            if (secondRotation)
+            else if (secondRotation)
             {
                 randomRotation = randomRotation + 180;
                 secondRotation = false;

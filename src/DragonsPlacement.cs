@@ -112,6 +112,7 @@ public class DragonsPlacement : MonoBehaviour
         {            
             if (dragon.identificationName == dragonToPlace)
             {
+                unlocked = false;
                 foreach (Level level in levelsManager.allLevels)
                 {
                     foreach (Unlock unlock in level.whatToUnlock)
