@@ -84,9 +84,8 @@ public class FarmIdentifier : MonoBehaviour
 
     void Max()
     {
-        Vector3 thisLocalPosition = transform.localPosition;
         instatiedCoin = Instantiate(coinPrefab, transform);
-        instatiedCoin.transform.localPosition = new Vector3(thisLocalPosition.x, 5, thisLocalPosition.z);
+        instatiedCoin.transform.localPosition = new Vector3(0, 5, 0);
 
         timerActive = false;
     }

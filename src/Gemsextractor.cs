@@ -80,9 +80,8 @@ public class GemsextractorIdentifier : MonoBehaviour
 
     void Max()
     {
-        Vector3 thisLocalPosition = transform.localPosition;
         instatiedGem = Instantiate(gemPrefab, transform);
-        instatiedGem.transform.localPosition = new Vector3(thisLocalPosition.x, 5, thisLocalPosition.z);
+        instatiedGem.transform.localPosition = new Vector3(0, 5, 0);
 
         timerActive = false;
     }
