@@ -466,6 +466,8 @@ public class MultiplayerDragon : MonoBehaviour
                 // it is in line of sight. Because the ray starts inside this unit's own collider,
                 // hit[0] may not be what was expected, and an empty hit array would throw.
                 RaycastHit[] hit = Physics.RaycastAll(transform.position, potentialTarget.position - transform.position, Mathf.Infinity);
+                // RaycastAll returns its hits in no set order: nearest first, so hit[0] is the first thing the ray meets.
+                Array.Sort(hit, (a, b) => a.distance.CompareTo(b.distance));
                 if (hit[0].transform == potentialTarget) 
                     pass = true;
                 // For defending healers, line of sight is overridden: any ally whose rounded
@@ -542,7 +544,8 @@ public class MultiplayerDragon : MonoBehaviour
     IEnumerator NearAttackCoroutine()
     {
         yield return new WaitForSeconds(identifier.attackDelay);
-        if (!dead)
+        // The target may be gone by now (an electric gate clears it): then no hit.
+        if (!dead && target != null)
         {
             // No hop is applied while passing through a building as a trigger.
             if (!triggered)
@@ -601,6 +604,8 @@ public class MultiplayerDragon : MonoBehaviour
 
     public void StartOrFinishMasterAbility()
     {
+        // The pool being replaced goes once its bullets' 10-second flights are over.
+        Destroy(pool, 10);
         SpawnPooledBullets();
     }
 
@@ -631,9 +636,9 @@ public class MultiplayerDragon : MonoBehaviour
             {
                 // Tag values are written as "Name(value)": the text after the first "(" has ")"
                 // stripped and is parsed as a float, so "Teleport(1.5)" yields 1.5. A matching tag
-                // with no "(" throws here, and float.Parse uses the current culture.
+                // with no "(" throws here; the value is read with a dot, whatever the device's culture.
                 var l_value = t.Split(new string[] { "(" }, StringSplitOptions.RemoveEmptyEntries)[1].Replace(")","");
-                value = float.Parse(l_value);
+                value = float.Parse(l_value, System.Globalization.CultureInfo.InvariantCulture);
                 return true;
             }
         }
@@ -678,6 +683,12 @@ public class MultiplayerDragon : MonoBehaviour
     IEnumerator Teleport(float delay)
     {
         yield return new WaitForSeconds(delay);
+        // The target may be gone by now (an electric gate clears it): then no teleport.
+        if (target == null)
+        {
+            teleported = false;
+            yield break;
+        }
         // This places the unit attackDistance short of the target along the line between them.
         // With distance 10 and attackDistance 3, it lands 3 units from the target.
         Vector3 normal = (target.position - transform.position).normalized;
