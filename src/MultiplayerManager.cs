@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text;
+using System.Globalization;
 using VelvilorEngine.Prefs;
 using System.Collections;
 using GooglePlayGames;
@@ -137,7 +138,7 @@ public class MultiplayerManager : MonoBehaviour
                     var clone = Instantiate(original);
                     clone.GetComponent<DragonsUnionCastleIdentifer>().Rebuild();
                     clone.AddComponent<BoxCollider>();
-                    clone.transform.position = new Vector3(float.Parse(message[2]), 5.01f, float.Parse(message[3]) + -300);
+                    clone.transform.position = new Vector3(float.Parse(message[2], CultureInfo.InvariantCulture), 5.01f, float.Parse(message[3], CultureInfo.InvariantCulture) + -300);
                     clone.transform.name = "ClonedCastle";
                     spawnedBuildings.Add(clone.transform);
 
@@ -148,7 +149,7 @@ public class MultiplayerManager : MonoBehaviour
                 if (buildingPrefab != null)
                 {
                     GameObject building = Instantiate(buildingPrefab, GameObject.Find("BattleTerrain").transform);
-                    building.transform.position = new Vector3(float.Parse(message[2]), 5.01f, float.Parse(message[3]) + -300);
+                    building.transform.position = new Vector3(float.Parse(message[2], CultureInfo.InvariantCulture), 5.01f, float.Parse(message[3], CultureInfo.InvariantCulture) + -300);
 
                     if (building.transform.name.Contains("Habitat"))
                     {
@@ -197,9 +198,9 @@ public class MultiplayerManager : MonoBehaviour
             {
                 DragonBoost boost = new DragonBoost();
                 boost.name = message[1];
-                boost.health = float.Parse(message[2]);
-                boost.damage = float.Parse(message[3]);
-                boost.attackSpeed = float.Parse(message[4]);
+                boost.health = float.Parse(message[2], CultureInfo.InvariantCulture);
+                boost.damage = float.Parse(message[3], CultureInfo.InvariantCulture);
+                boost.attackSpeed = float.Parse(message[4], CultureInfo.InvariantCulture);
 
                 defenseBoosts.Add(boost);
             }
@@ -218,7 +219,7 @@ public class MultiplayerManager : MonoBehaviour
                 }
 
                 GameObject dragon_ = Instantiate(dragonPrefab, GameObject.Find("BattleTerrain").transform);
-                dragon_.transform.position = new Vector3(float.Parse(message[2]), float.Parse(message[3]), float.Parse(message[4]) + -300);
+                dragon_.transform.position = new Vector3(float.Parse(message[2], CultureInfo.InvariantCulture), float.Parse(message[3], CultureInfo.InvariantCulture), float.Parse(message[4], CultureInfo.InvariantCulture) + -300);
 
                 dragon_.tag = "Multiplayer";
                 Destroy(dragon_.GetComponent<Animator>());
@@ -247,8 +248,8 @@ public class MultiplayerManager : MonoBehaviour
 
                 foreach (GameObject obstacle in obstacles)
                 {
-                    if (Math.Abs(obstacle.transform.position.x - float.Parse(message[1])) < 0.01f &&
-                        Math.Abs(obstacle.transform.position.z - float.Parse(message[2])) < 0.01f)
+                    if (Math.Abs(obstacle.transform.position.x - float.Parse(message[1], CultureInfo.InvariantCulture)) < 0.01f &&
+                        Math.Abs(obstacle.transform.position.z - float.Parse(message[2], CultureInfo.InvariantCulture)) < 0.01f)
                     {
                         obstacle.GetComponent<ObstacleCost>().originalMatchPosition = obstacle.transform.position;
                         obstacle.transform.position = new Vector3(1000, 1000, 1000);
@@ -491,8 +492,9 @@ public class MultiplayerManager : MonoBehaviour
 
         foreach (MultiplayerBuilding building in multiplayerBuildings)
         {
+            // Numbers go with a dot whatever the device's culture, as the receiver reads them.
             string message = "Building:" + building.transform.tag + ":" +
-                building.transform.position.x + ":" + building.transform.position.z;
+                building.transform.position.x.ToString(CultureInfo.InvariantCulture) + ":" + building.transform.position.z.ToString(CultureInfo.InvariantCulture);
 
             if (building.transform.tag == "Farm" && building.GetComponent<FarmIdentifier>().upgradedFarm)
             {
@@ -516,7 +518,7 @@ public class MultiplayerManager : MonoBehaviour
 
         foreach (DragonBoost b in dragonBoosts)
         {
-            SendReliableStringToAll("Boost:" + b.name + ":" + b.health + ":" + b.damage + ":" + b.attackSpeed);
+            SendReliableStringToAll("Boost:" + b.name + ":" + b.health.ToString(CultureInfo.InvariantCulture) + ":" + b.damage.ToString(CultureInfo.InvariantCulture) + ":" + b.attackSpeed.ToString(CultureInfo.InvariantCulture));
         }
     }
 
@@ -531,9 +533,9 @@ public class MultiplayerManager : MonoBehaviour
             foreach (HabitatDragon dragon in dragons)
             {
                 SendReliableStringToAll("Dragon:" + dragon.name + ":" +
-                    (habitat.gameObject.transform.position.x - habitat.spawnPos[dragon.spawnPos].x) + ":" +
-                    (habitat.gameObject.transform.position.y + habitat.spawnPos[dragon.spawnPos].y) + ":" +
-                    (habitat.gameObject.transform.position.z - habitat.spawnPos[dragon.spawnPos].z) + ":");
+                    (habitat.gameObject.transform.position.x - habitat.spawnPos[dragon.spawnPos].x).ToString(CultureInfo.InvariantCulture) + ":" +
+                    (habitat.gameObject.transform.position.y + habitat.spawnPos[dragon.spawnPos].y).ToString(CultureInfo.InvariantCulture) + ":" +
+                    (habitat.gameObject.transform.position.z - habitat.spawnPos[dragon.spawnPos].z).ToString(CultureInfo.InvariantCulture) + ":");
             }
         }
     }
@@ -544,7 +546,7 @@ public class MultiplayerManager : MonoBehaviour
 
         foreach (SerializableVector3 obstacle in saveManager.obstaclesToDestroy)
         {
-            SendReliableStringToAll("Obstacle:" + (obstacle.x) + ":" + (obstacle.z - 300));
+            SendReliableStringToAll("Obstacle:" + (obstacle.x).ToString(CultureInfo.InvariantCulture) + ":" + (obstacle.z - 300).ToString(CultureInfo.InvariantCulture));
         }
     }
 
