@@ -149,8 +149,12 @@ public class MasterDragonController : MonoBehaviour
             dragon.GetComponent<MultiplayerDragon>().damageBoostAmount = 0;
             dragon.GetComponent<MultiplayerDragon>().speedBoostAmount = 0;
 
-            dragon.Find("Rage").GetComponent<ParticleSystem>().Stop();
-            Destroy(dragon.Find("Rage").gameObject, 2f);
+            // A dragon spawned while the ability ran has no Rage child.
+            if (dragon.Find("Rage") != null)
+            {
+                dragon.Find("Rage").GetComponent<ParticleSystem>().Stop();
+                Destroy(dragon.Find("Rage").gameObject, 2f);
+            }
         }
     }
 
@@ -160,8 +164,12 @@ public class MasterDragonController : MonoBehaviour
 
         foreach (Transform dragon in MultiplayerManager.spawnedMultiplayerDragons)
         {
-            dragon.Find("Healing").GetComponent<ParticleSystem>().Stop();
-            Destroy(dragon.Find("Healing").gameObject, 2f);
+            // A dragon spawned while the ability ran has no Healing child.
+            if (dragon.Find("Healing") != null)
+            {
+                dragon.Find("Healing").GetComponent<ParticleSystem>().Stop();
+                Destroy(dragon.Find("Healing").gameObject, 2f);
+            }
         }
 
         moon.GetComponent<Animator>().SetTrigger("back");
