@@ -21,6 +21,7 @@ public class TurretController : MonoBehaviour
     private Transform head;
     private bool canAttack;
     private bool start;
+    private Coroutine shooting;
 
     [HideInInspector] public float currentHealth;
     [HideInInspector] public bool isDefense;
@@ -65,7 +66,7 @@ public class TurretController : MonoBehaviour
                         if (hit.transform == target)
                         {
                             canAttack = true;
-                            StartCoroutine(ShootCoroutine());
+                            shooting = StartCoroutine(ShootCoroutine());
                         }
                     }
                 }
@@ -84,7 +85,7 @@ public class TurretController : MonoBehaviour
                 if (multiDragon != null && target.GetComponent<DragonIdentifier>().currentHealth <= 0)
                 {
                     target = null;
-                    StopCoroutine(ShootCoroutine());
+                    if (shooting != null) StopCoroutine(shooting);   // the running chain, not a new one
                 }
             }
         }
@@ -109,7 +110,7 @@ public class TurretController : MonoBehaviour
         {
             // Each shot schedules the next one, so firing continues every attackDelay seconds
             // until canAttack is cleared.
-            StartCoroutine(ShootCoroutine());
+            shooting = StartCoroutine(ShootCoroutine());
         }
     }
 
