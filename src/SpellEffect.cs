@@ -99,8 +99,9 @@ public class SpellEffect : MonoBehaviour
 
             foreach (MultiplayerDragon dragon in allDefenseDragons)
             {
-                // The pull radius is fixed at 12, independent of any inspector setting.
-                if (Vector3.Distance(transform.position, dragon.transform.position) <= 12)
+                // The pull radius is fixed at 12, independent of any inspector setting. A dragon
+                // killed and destroyed since Start is skipped.
+                if (dragon != null && Vector3.Distance(transform.position, dragon.transform.position) <= 12)
                 {
                     // Dividing by 1/fixedDeltaTime is the per-step share of the rate. At 10 per
                     // second with a 0.02 step, that is 0.2 per step.
