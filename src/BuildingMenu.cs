@@ -1395,7 +1395,7 @@ public class BuildingMenu : MonoBehaviour
 		Destroy(spawnedDragon.GetComponent<Animator>());
 		Destroy(spawnedDragon.GetComponent<DragonMover>());
 		spawnedDragon.AddComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeRotationX;
-		spawnedDragon.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeRotationZ;
+		spawnedDragon.GetComponent<Rigidbody>().constraints |= RigidbodyConstraints.FreezeRotationZ;
 		spawnedDragon.GetComponent<Rigidbody>().angularDrag = 100;
 		spawnedDragon.AddComponent<BoxCollider>();
 		spawnedDragon.AddComponent<MultiplayerDragon>();

@@ -162,7 +162,7 @@ public class SpellController : MonoBehaviour
 
             particle.GetComponent<Rigidbody>().AddForce(-particle.transform.up * 500);
             particle.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeRotationX;
-            particle.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeRotationZ;
+            particle.GetComponent<Rigidbody>().constraints |= RigidbodyConstraints.FreezeRotationZ;
 
             SpellEffect spawnedParticle = particle.AddComponent<SpellEffect>();
             spawnedParticle.spell = SpellType.Wall;
