@@ -300,13 +300,14 @@ public class PlayAreaManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Clears the pair list so the first Update spawns a new duel; indices are left as
-    /// StopSimulation last reset them.
+    /// Clears the pair list so the first Update spawns a new duel, and an earlier run's results;
+    /// indices are left as StopSimulation last reset them.
     /// </summary>
     public void StartSimulation()
     {
         isSimulating = true;
         dragonsInSimulation = new List<GameObject>();
+        allSimulations = new Dictionary<string, List<SimulatedBattle>>();
     }
 
     /// <summary>

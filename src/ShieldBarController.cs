@@ -18,7 +18,7 @@ public class ShieldBarController : MonoBehaviour
         shieldBarCanvas = transform.Find("ShieldBar").gameObject;
         shieldBar = shieldBarCanvas.transform.GetChild(0).GetComponent<Image>();
 
-        shieldBar.color = new Color(0, 191, 255);
+        shieldBar.color = new Color(0, 191 / 255f, 1);
 
         shieldBar.gameObject.SetActive(false);
 

@@ -211,10 +211,9 @@ public class TouchCamera : MonoBehaviour
                                 }
                                 else
                                 {
-                                    // Here the upper bound is -(zSize-120), unlike -(zSize-80) in
-                                    // the one-finger branch; at size 20 that gives z in [-360,
-                                    // -240].
-                                    transform.position = new Vector3(Mathf.Clamp(transform.position.x, -size, zSizex), Mathf.Clamp(transform.position.y, -size, ySize), Mathf.Clamp(transform.position.z, -zSize, -(zSize - 380 + 260)));
+                                    // The same upper bound -(zSize-80) as in the one-finger branch;
+                                    // at size 20 that gives z in [-360, -280].
+                                    transform.position = new Vector3(Mathf.Clamp(transform.position.x, -size, zSizex), Mathf.Clamp(transform.position.y, -size, ySize), Mathf.Clamp(transform.position.z, -zSize, -(zSize - 80)));
                                 }
                             }
 
