@@ -463,11 +463,13 @@ public static partial class Scene
         {
             battleMenuCanvas.SetActive(false);
             playAreaManager.LoadPlayArea();
-            // The healer's button gets a name of its own, so a click can pick it out of the list (the others keep the prefab's).
+            // The healer's and the spells' buttons get names of their own, so a click can pick them out of the list (the
+            // others keep the prefab's): "HealerDragonButton", "BlackHoleSpellButton" ...
             foreach (Transform button in playAreaManager.dragonsList.transform)
             {
                 var sprite = button.Find("Image").GetComponent<Image>().sprite;
-                if (sprite != null && sprite.name == "HealerDragonIcon") button.name = "HealerDragonButton";
+                if (sprite != null && (sprite.name == "HealerDragonIcon" || sprite.name.EndsWith("SpellIcon")))
+                    button.name = sprite.name.Replace("Icon", "Button");
             }
         });
         CloseButton(battleMenuCanvas);

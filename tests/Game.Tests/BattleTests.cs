@@ -210,8 +210,9 @@ namespace Game.Tests
             }
         }
 
-        // Job 24: dragons dropped on either team duel; the simulation fights every type against every type (the first duel
-        // and the last type included) and writes its report; the exit restores the town.
+        // Job 24: dragons dropped on either team duel; a black hole on the defender goes on after it is killed and destroyed;
+        // the simulation fights every type against every type (the first duel and the last type included) and writes its
+        // report; the exit restores the town.
         [Fact]
         public void PlayAreaSimulationWritesItsReport()
         {
@@ -221,7 +222,8 @@ namespace Game.Tests
                 var output = game.Run("call TutorialManager.FinishedTutorial", "wait 3", "click HUDCanvas/BattleButton",
                     "click BattleMenuCanvas/PlayAreaButton", "click PlayAreaCanvas/SwitchTeamButton", "show PlayAreaCanvas/DefendersText",
                     "click PlayAreaCanvas/DragonsList/SpawnButton(Clone)", "tap PlayArea/Left", "click PlayAreaCanvas/SwitchTeamButton",
-                    "tap PlayArea/Right", "wait 5", "click PlayAreaCanvas/KillAllButton", "wait 4",
+                    "tap PlayArea/Right", "wait 5", "click PlayAreaCanvas/DragonsList/BlackHoleSpellButton", "tap PlayArea/Left",
+                    "wait 2.5", "click PlayAreaCanvas/KillAllButton", "wait 4",
                     "click PlayAreaCanvas/StartSimulationButton", "wait 500", "show SimulationCanvas",
                     "click PlayAreaCanvas/ExitButton", "wait 1", "show HUDCanvas/LevelText", "quit").Replace("\r", "");
                 var report = File.ReadAllText(Path.Combine(game.DataDir, "Simulation.txt"));
@@ -295,21 +297,26 @@ namespace Game.Tests
             }
         }
 
-        // Match rules: the opponent's name (cut to ten letters) and percentage (clamped to 100) come from its messages;
-        // a lost quick match costs half its percentage; leaving a connected match costs 50 on the next start.
+        // Match rules: the opponent's name (cut to ten letters) and percentage (clamped to 100) come from its messages, its
+        // numbers read with a dot on a device whose culture writes a comma; a lost quick match costs half its percentage;
+        // leaving a connected match costs 50 on the next start.
         [Fact]
         public void ALostOrLeftMatchCostsTrophies()
         {
             using (var game = new GameHost())
             {
                 game.Run(Town);
+                game.Settings["LC_ALL"] = "de_DE.UTF-8";
                 var output = game.Run("wait 3", "call MultiplayerManager.CreateCompetitiveRoom", "wait 0.5",
                     "call MultiplayerManager.SendReliableStringToAll Name:AVeryLongOpponentName",
+                    "call MultiplayerManager.SendReliableStringToAll Boost:HealerDragon:12.5:0:0.5",
+                    "call MultiplayerManager.SendReliableStringToAll \"Dragon:Healer Dragon:0:5:0\"",
                     "call MultiplayerManager.SendReliableStringToAll Percentage:150", "wait 0.5", "click BattleCanvas/SurrenderButton",
                     "wait 3", "show EndCanvas", "click EndCanvas/ExitButton", "wait 3", "show HUDCanvas/Trophies",
                     "call MultiplayerManager.CreateCompetitiveRoom", "wait 1", "quit").Replace("\r", "");
                 var next = game.Run("wait 3", "show LostLastMatchCanvas", "show HUDCanvas/Trophies", "quit");
 
+                Assert.Contains("{\"name\":\"HealerDragon\",\"damage\":0,\"health\":12.5,\"attackSpeed\":0.5}", output);
                 Assert.Contains("Player_1: \"AVeryLongO...\"\n  PlayerPercentage_1: \"100%\"\n  TrophiesEarned: \"-50\"", output);
                 Assert.Contains("Trophies: \"250\"", output);
                 Assert.Contains("Text: \"-50\"", next);
