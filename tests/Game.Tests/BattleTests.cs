@@ -86,16 +86,20 @@ namespace Game.Tests
             }
         }
 
-        // The end: a lone dragon that falls with no button left ends the battle lost; it pays nothing, the level stays.
+        // The end: a lone dragon and a lone spell (its button's last use) that fall with no button left end the battle
+        // lost; it pays nothing, the level stays.
         [Fact]
         public void ALostCampaignBattlePaysNothing()
         {
             using (var game = new GameHost())
             {
-                game.Run("call TutorialManager.FinishedTutorial", "call BuildingPlacement.InstantiateBuilding FireHabitat",
-                    "click BuildCanvas/ConfirmButton", "wait 62", "call DragonsPlacement.InstaniateDragon FireDragon", "tap Slot1",
-                    "click DragonCanvas/DoneButton", "quit");
+                game.Run("call TutorialManager.FinishedTutorial", "call PlayerPrefs.SetInt Level 3", "quit");
+                game.Run("wait 3", "call BuildingPlacement.InstantiateBuilding FireHabitat", "click BuildCanvas/ConfirmButton",
+                    "call BuildingPlacement.InstantiateBuilding SpellFactory", "click BuildCanvas/ConfirmButton", "wait 130",
+                    "call DragonsPlacement.InstaniateDragon FireDragon", "tap Slot1", "click DragonCanvas/DoneButton",
+                    "tap SpellFactory(Clone)", "click Spells/FireSpell", "wait 61", "quit");
                 var output = game.Run("call CampaignManager.EnterCampaign", "wait 1",
+                    "click BattleCanvas/Dragons/Content/SpawnButton(Clone)", "tap BattleTerrain/E5/Slot",
                     "click BattleCanvas/Dragons/Content/SpawnButton(Clone)", "tap BattleTerrain/E5/Slot", "wait 40",
                     "show EndCanvas", "click EndCanvas/ExitButton", "wait 1", "call CampaignManager.OpenCanvas",
                     "show CampaignCanvas/LevelAndReward", "show HUDCanvas/BattlePoints", "quit").Replace("\r", "");
@@ -105,6 +109,8 @@ namespace Game.Tests
                 Assert.Contains("Player_0 (inactive)", output);
                 Assert.Contains("LevelAndReward: \"Level: 1\nReward: 1\"", output);
                 Assert.Contains("BattlePoints: \"0\"", output);
+                Assert.Contains("[Analytics] spellUsed {Name: =Fire Spell}", output);
+                Assert.DoesNotContain("Exception", output);
             }
         }
 
@@ -239,6 +245,23 @@ namespace Game.Tests
                 Assert.DoesNotContain("Exception", output);
             }
         }
+        // A fireball that lands on a defender is spent: another collider touched before it goes takes nothing, throws nothing.
+        [Fact]
+        public void AFireballHitsOnce()
+        {
+            using (var server = new ServerStandIn())
+            using (var game = Online(server))
+            {
+                var output = game.Run("call TutorialManager.FinishedTutorial", "wait 3", "click HUDCanvas/BattleButton",
+                    "click BattleMenuCanvas/PlayAreaButton", "click PlayAreaCanvas/SwitchTeamButton",
+                    "click PlayAreaCanvas/DragonsList/SpawnButton(Clone)", "tap PlayArea/Left",
+                    "click PlayAreaCanvas/DragonsList/FireSpellButton", "tap PlayArea/Left", "wait 5", "quit");
+
+                Assert.Contains("[Analytics] spellUsed {Name: =Fire Spell}", output);
+                Assert.DoesNotContain("Exception", output);
+            }
+        }
+
         // Healing: an attacking Fire Dragon bitten by a defender is healed by an attacking Healer Dragon's bullets back to
         // full health once the defender is dead (its health bar, shown while it is below full, goes; nothing else heals).
         [Fact]
