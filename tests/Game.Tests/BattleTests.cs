@@ -86,16 +86,20 @@ namespace Game.Tests
             }
         }
 
-        // The end: a lone dragon that falls with no button left ends the battle lost; it pays nothing, the level stays.
+        // The end: a lone dragon and a lone spell (its button's last use) that fall with no button left end the battle
+        // lost; it pays nothing, the level stays.
         [Fact]
         public void ALostCampaignBattlePaysNothing()
         {
             using (var game = new GameHost())
             {
-                game.Run("call TutorialManager.FinishedTutorial", "call BuildingPlacement.InstantiateBuilding FireHabitat",
-                    "click BuildCanvas/ConfirmButton", "wait 62", "call DragonsPlacement.InstaniateDragon FireDragon", "tap Slot1",
-                    "click DragonCanvas/DoneButton", "quit");
+                game.Run("call TutorialManager.FinishedTutorial", "call PlayerPrefs.SetInt Level 3", "quit");
+                game.Run("wait 3", "call BuildingPlacement.InstantiateBuilding FireHabitat", "click BuildCanvas/ConfirmButton",
+                    "call BuildingPlacement.InstantiateBuilding SpellFactory", "click BuildCanvas/ConfirmButton", "wait 130",
+                    "call DragonsPlacement.InstaniateDragon FireDragon", "tap Slot1", "click DragonCanvas/DoneButton",
+                    "tap SpellFactory(Clone)", "click Spells/FireSpell", "wait 61", "quit");
                 var output = game.Run("call CampaignManager.EnterCampaign", "wait 1",
+                    "click BattleCanvas/Dragons/Content/SpawnButton(Clone)", "tap BattleTerrain/E5/Slot",
                     "click BattleCanvas/Dragons/Content/SpawnButton(Clone)", "tap BattleTerrain/E5/Slot", "wait 40",
                     "show EndCanvas", "click EndCanvas/ExitButton", "wait 1", "call CampaignManager.OpenCanvas",
                     "show CampaignCanvas/LevelAndReward", "show HUDCanvas/BattlePoints", "quit").Replace("\r", "");
@@ -105,6 +109,8 @@ namespace Game.Tests
                 Assert.Contains("Player_0 (inactive)", output);
                 Assert.Contains("LevelAndReward: \"Level: 1\nReward: 1\"", output);
                 Assert.Contains("BattlePoints: \"0\"", output);
+                Assert.Contains("[Analytics] spellUsed {Name: =Fire Spell}", output);
+                Assert.DoesNotContain("Exception", output);
             }
         }
 
@@ -210,8 +216,9 @@ namespace Game.Tests
             }
         }
 
-        // Job 24: dragons dropped on either team duel; the simulation fights every type against every type (the first duel
-        // and the last type included) and writes its report; the exit restores the town.
+        // Job 24: dragons dropped on either team duel; a black hole on the defender goes on after it is killed and destroyed;
+        // the simulation fights every type against every type (the first duel and the last type included) and writes its
+        // report; the exit restores the town.
         [Fact]
         public void PlayAreaSimulationWritesItsReport()
         {
@@ -221,7 +228,8 @@ namespace Game.Tests
                 var output = game.Run("call TutorialManager.FinishedTutorial", "wait 3", "click HUDCanvas/BattleButton",
                     "click BattleMenuCanvas/PlayAreaButton", "click PlayAreaCanvas/SwitchTeamButton", "show PlayAreaCanvas/DefendersText",
                     "click PlayAreaCanvas/DragonsList/SpawnButton(Clone)", "tap PlayArea/Left", "click PlayAreaCanvas/SwitchTeamButton",
-                    "tap PlayArea/Right", "wait 5", "click PlayAreaCanvas/KillAllButton", "wait 4",
+                    "tap PlayArea/Right", "wait 5", "click PlayAreaCanvas/DragonsList/BlackHoleSpellButton", "tap PlayArea/Left",
+                    "wait 2.5", "click PlayAreaCanvas/KillAllButton", "wait 4",
                     "click PlayAreaCanvas/StartSimulationButton", "wait 500", "show SimulationCanvas",
                     "click PlayAreaCanvas/ExitButton", "wait 1", "show HUDCanvas/LevelText", "quit").Replace("\r", "");
                 var report = File.ReadAllText(Path.Combine(game.DataDir, "Simulation.txt"));
@@ -237,6 +245,23 @@ namespace Game.Tests
                 Assert.DoesNotContain("Exception", output);
             }
         }
+        // A fireball that lands on a defender is spent: another collider touched before it goes takes nothing, throws nothing.
+        [Fact]
+        public void AFireballHitsOnce()
+        {
+            using (var server = new ServerStandIn())
+            using (var game = Online(server))
+            {
+                var output = game.Run("call TutorialManager.FinishedTutorial", "wait 3", "click HUDCanvas/BattleButton",
+                    "click BattleMenuCanvas/PlayAreaButton", "click PlayAreaCanvas/SwitchTeamButton",
+                    "click PlayAreaCanvas/DragonsList/SpawnButton(Clone)", "tap PlayArea/Left",
+                    "click PlayAreaCanvas/DragonsList/FireSpellButton", "tap PlayArea/Left", "wait 5", "quit");
+
+                Assert.Contains("[Analytics] spellUsed {Name: =Fire Spell}", output);
+                Assert.DoesNotContain("Exception", output);
+            }
+        }
+
         // Healing: an attacking Fire Dragon bitten by a defender is healed by an attacking Healer Dragon's bullets back to
         // full health once the defender is dead (its health bar, shown while it is below full, goes; nothing else heals).
         [Fact]
@@ -295,21 +320,26 @@ namespace Game.Tests
             }
         }
 
-        // Match rules: the opponent's name (cut to ten letters) and percentage (clamped to 100) come from its messages;
-        // a lost quick match costs half its percentage; leaving a connected match costs 50 on the next start.
+        // Match rules: the opponent's name (cut to ten letters) and percentage (clamped to 100) come from its messages, its
+        // numbers read with a dot on a device whose culture writes a comma; a lost quick match costs half its percentage;
+        // leaving a connected match costs 50 on the next start.
         [Fact]
         public void ALostOrLeftMatchCostsTrophies()
         {
             using (var game = new GameHost())
             {
                 game.Run(Town);
+                game.Settings["LC_ALL"] = "de_DE.UTF-8";
                 var output = game.Run("wait 3", "call MultiplayerManager.CreateCompetitiveRoom", "wait 0.5",
                     "call MultiplayerManager.SendReliableStringToAll Name:AVeryLongOpponentName",
+                    "call MultiplayerManager.SendReliableStringToAll Boost:HealerDragon:12.5:0:0.5",
+                    "call MultiplayerManager.SendReliableStringToAll \"Dragon:Healer Dragon:0:5:0\"",
                     "call MultiplayerManager.SendReliableStringToAll Percentage:150", "wait 0.5", "click BattleCanvas/SurrenderButton",
                     "wait 3", "show EndCanvas", "click EndCanvas/ExitButton", "wait 3", "show HUDCanvas/Trophies",
                     "call MultiplayerManager.CreateCompetitiveRoom", "wait 1", "quit").Replace("\r", "");
                 var next = game.Run("wait 3", "show LostLastMatchCanvas", "show HUDCanvas/Trophies", "quit");
 
+                Assert.Contains("{\"name\":\"HealerDragon\",\"damage\":0,\"health\":12.5,\"attackSpeed\":0.5}", output);
                 Assert.Contains("Player_1: \"AVeryLongO...\"\n  PlayerPercentage_1: \"100%\"\n  TrophiesEarned: \"-50\"", output);
                 Assert.Contains("Trophies: \"250\"", output);
                 Assert.Contains("Text: \"-50\"", next);
