@@ -245,6 +245,7 @@ namespace Game.Tests
                 Assert.DoesNotContain("Exception", output);
             }
         }
+
         // A fireball that lands on a defender is spent: another collider touched before it goes takes nothing, throws nothing.
         [Fact]
         public void AFireballHitsOnce()
