@@ -153,13 +153,13 @@ public class DragonsUnionManager : MonoBehaviour
         {
             if (union.id != PlayerPrefs.GetString("Clan"))
             {
-                GameObject getdragonsUnionButton = Instantiate(unionButtonPrefab, unionsContent);
-                getdragonsUnionButton.transform.Find("Name").GetComponent<Text>().text = union.name;
+                GameObject unionButton = Instantiate(unionButtonPrefab, unionsContent);
+                unionButton.transform.Find("Name").GetComponent<Text>().text = union.name;
                 foreach (FlagType myFlag in FindObjectOfType<FlagsManager>().allFlags)
                 {
                     if (union.icon == myFlag.name)
                     {
-                        getdragonsUnionButton.transform.Find("Image").GetComponent<Image>().sprite = myFlag.icon;
+                        unionButton.transform.Find("Image").GetComponent<Image>().sprite = myFlag.icon;
                         break;
                     }
                 }
@@ -167,12 +167,12 @@ public class DragonsUnionManager : MonoBehaviour
                 {
                     if (color.color == union.color)
                     {
-                        getdragonsUnionButton.GetComponent<Image>().sprite = color.sprite;
+                        unionButton.GetComponent<Image>().sprite = color.sprite;
                         break;
                     }
                 }
-                getdragonsUnionButton.GetComponent<Button>().onClick.AddListener(FindObjectOfType<SoundsManager>().PlayUIEffect);
-                getdragonsUnionButton.GetComponent<Button>().onClick.AddListener(delegate
+                unionButton.GetComponent<Button>().onClick.AddListener(FindObjectOfType<SoundsManager>().PlayUIEffect);
+                unionButton.GetComponent<Button>().onClick.AddListener(delegate
                 {
                     OpenUnionCanvas(union, myClan: false);
                 });
@@ -263,27 +263,27 @@ public class DragonsUnionManager : MonoBehaviour
         {
             Destroy(child.gameObject);
         }
-        List<Person> members2 = new List<Person>();
-        members2.AddRange(union.members);
-        members2.Sort((Person x, Person y) => x.trophies.CompareTo(y.trophies));
-        foreach (Person person2 in members2)
+        List<Person> sortedMembers = new List<Person>();
+        sortedMembers.AddRange(union.members);
+        sortedMembers.Sort((Person x, Person y) => x.trophies.CompareTo(y.trophies));
+        foreach (Person member in sortedMembers)
         {
-            GameObject button2 = Instantiate(memberButtonPrefab, membersContent);
-            button2.transform.Find("Name").GetComponent<Text>().text = person2.name;
-            button2.transform.Find("Level").GetComponent<Text>().text = person2.level.ToString();
-            button2.transform.Find("Trophies").GetComponent<Text>().text = person2.trophies.ToString();
-            button2.GetComponent<Image>().sprite = sprite;
-            if ((person2.name != GetUsername() && union.owner == GetUsername()) & myClan)
+            GameObject memberButton = Instantiate(memberButtonPrefab, membersContent);
+            memberButton.transform.Find("Name").GetComponent<Text>().text = member.name;
+            memberButton.transform.Find("Level").GetComponent<Text>().text = member.level.ToString();
+            memberButton.transform.Find("Trophies").GetComponent<Text>().text = member.trophies.ToString();
+            memberButton.GetComponent<Image>().sprite = sprite;
+            if ((member.name != GetUsername() && union.owner == GetUsername()) & myClan)
             {
-                button2.GetComponent<Button>().onClick.AddListener(All.soundsManager.PlayUIEffect);
-                button2.GetComponent<Button>().onClick.AddListener(delegate
+                memberButton.GetComponent<Button>().onClick.AddListener(All.soundsManager.PlayUIEffect);
+                memberButton.GetComponent<Button>().onClick.AddListener(delegate
                 {
-                    OpenKickCanvas(person2.name, button2);
+                    OpenKickCanvas(member.name, memberButton);
                 });
             }
-            if (person2.name != "CrownKeeper01")
+            if (member.name != "CrownKeeper01")
             {
-                button2.transform.Find("Crown").gameObject.SetActive(value: false);
+                memberButton.transform.Find("Crown").gameObject.SetActive(value: false);
             }
         }
     }
