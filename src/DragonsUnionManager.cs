@@ -953,13 +953,13 @@ public class DragonsUnionManager : MonoBehaviour
         print(textToPost);
         JoinClan(union.id);
         AddUnionToDatabase(textToPost, union.id, union.device);
-        string achievementName = "clanCreated";
-        Dictionary<string, object> achievementProperties = new()
+        string eventName = "clanCreated";
+        Dictionary<string, object> eventProperties = new()
         {
             { "Name: " , union.name },
             { "ID: " , union.id }
         };
-        Analytics.CustomEvent(achievementName, achievementProperties);
+        Analytics.CustomEvent(eventName, eventProperties);
     }
     static void AddUnionToDatabase(string union, string id, string device)
     {
