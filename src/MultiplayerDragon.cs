@@ -40,7 +40,7 @@ public class MultiplayerDragon : MonoBehaviour
 
     private string[] tags;
 
-    private GameObject teleportPariclesPrefab;
+    private GameObject teleportParticlesPrefab;
     [HideInInspector] public bool shrinked;
 
     private int pooledBulletsAmount = 3;
@@ -53,7 +53,7 @@ public class MultiplayerDragon : MonoBehaviour
     public float shieldMaxHealth;
     public float shieldHealth;
 
-    private float lashHealth;
+    private float lastHealth;
 
     void Start()
     {
@@ -72,7 +72,7 @@ public class MultiplayerDragon : MonoBehaviour
             l_boxCollider.size = new Vector3(l_boxCollider.size.x, YBound, l_boxCollider.size.z);
         }
         if (HasTag("Teleport"))
-            teleportPariclesPrefab = FindObjectOfType<All>().staticPrefabs[0];
+            teleportParticlesPrefab = FindObjectOfType<All>().staticPrefabs[0];
         multiplayerManager = FindObjectOfType<MultiplayerManager>();
         if (canStartFindTarget)
             FindTarget();
@@ -205,7 +205,7 @@ public class MultiplayerDragon : MonoBehaviour
                             float waitTime = 0;
                             if (HasTag("Teleport", out waitTime))
                             {
-                                Instantiate(teleportPariclesPrefab, transform.position, Quaternion.identity);
+                                Instantiate(teleportParticlesPrefab, transform.position, Quaternion.identity);
                                 teleported = true;
                                 StartCoroutine(Teleport(waitTime));
                             }
@@ -329,12 +329,12 @@ public class MultiplayerDragon : MonoBehaviour
         }
 
         // The shield soaks damage by comparing this frame's health with last frame's. Any drop is
-        // charged to the shield and health is restored: with lashHealth 50, health 40 and shield
+        // charged to the shield and health is restored: with lastHealth 50, health 40 and shield
         // 30, the shield goes to 20 and health back to 50.
-        if (identifier.currentHealth < lashHealth && hasShield)
+        if (identifier.currentHealth < lastHealth && hasShield)
         {
-            shieldHealth -= lashHealth - identifier.currentHealth;
-            identifier.currentHealth = lashHealth;
+            shieldHealth -= lastHealth - identifier.currentHealth;
+            identifier.currentHealth = lastHealth;
             if (shieldHealth <= 0)
             {
                 Destroy(transform.Find("ShieldBar").gameObject);
@@ -347,7 +347,7 @@ public class MultiplayerDragon : MonoBehaviour
         }
         // Record health after clamping and shield handling so next frame's comparison only sees
         // new damage. Healing above this value is never charged to the shield.
-        lashHealth = identifier.currentHealth;
+        lastHealth = identifier.currentHealth;
     }
 
     private void FollowMultiTarget(Transform l_multiTarget)

@@ -49,16 +49,16 @@ public class RewardsManager : MonoBehaviour
     {
         // With no stored time, the 10-day value is only a placeholder; the empty-string check
         // forces a reset.
-        TimeSpan diference = TimeSpan.FromDays(10);
+        TimeSpan difference = TimeSpan.FromDays(10);
 
         if (PlayerPrefs.GetString("LastRewards") != "")
         {
-            diference = TimeSpan.FromDays(1) - (DateTime.UtcNow - DateTime.Parse(PlayerPrefs.GetString("LastRewards")));
+            difference = TimeSpan.FromDays(1) - (DateTime.UtcNow - DateTime.Parse(PlayerPrefs.GetString("LastRewards")));
         }
 
         // Resets once under a minute is left, so wins and collected flags never carry past about a
         // day.
-        if (diference.TotalMinutes < 1 || PlayerPrefs.GetString("LastRewards") == "")
+        if (difference.TotalMinutes < 1 || PlayerPrefs.GetString("LastRewards") == "")
         {
             PlayerPrefs.SetInt("BattleWon", 0);
             PlayerPrefs.SetInt("RewardCollected0", 0);
@@ -75,8 +75,8 @@ public class RewardsManager : MonoBehaviour
         }
 
         // Recomputed after a possible reset so the countdown starts from a full day.
-        diference = TimeSpan.FromDays(1) - (DateTime.UtcNow - DateTime.Parse(PlayerPrefs.GetString("LastRewards")));
-        refreshingText.text = "Rewards <size=20>refreshing in " + diference.Hours + "h " + diference.Minutes + "m</size>";
+        difference = TimeSpan.FromDays(1) - (DateTime.UtcNow - DateTime.Parse(PlayerPrefs.GetString("LastRewards")));
+        refreshingText.text = "Rewards <size=20>refreshing in " + difference.Hours + "h " + difference.Minutes + "m</size>";
     }
 
     public void GetReward(int id)
