@@ -448,13 +448,11 @@ public class MultiplayerDragon : MonoBehaviour
     private Transform GetClosestBuilding(Transform[] objects)
     {
         Transform bestTarget = null;
-        float closestDistanceSqr = Mathf.Infinity;
+        float closestDistance = Mathf.Infinity;
         Vector3 currentPosition = transform.position;
         foreach (Transform potentialTarget in objects)
         {
-            // Despite the name, this is the true distance rather than its square. The comparison
-            // stays correct because both sides use the same measure.
-            float dSqrToTarget = Vector3.Distance(potentialTarget.transform.position, currentPosition);
+            float distanceToTarget = Vector3.Distance(potentialTarget.transform.position, currentPosition);
             bool pass = false;
             if (!isADefenseDragon)
             {
@@ -483,10 +481,10 @@ public class MultiplayerDragon : MonoBehaviour
                     }
                 }
             }
-            if (dSqrToTarget < closestDistanceSqr && pass)
+            if (distanceToTarget < closestDistance && pass)
             {
                 bestTarget = potentialTarget.transform;
-                closestDistanceSqr = dSqrToTarget;
+                closestDistance = distanceToTarget;
             }
         }
         return bestTarget;
@@ -691,10 +689,10 @@ public class MultiplayerDragon : MonoBehaviour
         }
         // This places the unit attackDistance short of the target along the line between them.
         // With distance 10 and attackDistance 3, it lands 3 units from the target.
-        Vector3 normal = (target.position - transform.position).normalized;
-        Vector3 angle = normal * ((target.position - transform.position).magnitude - identifier.attackDistance);
-        Vector3 b = target.position - transform.position - angle;
-        Vector3 position = target.position - b;
+        Vector3 direction = (target.position - transform.position).normalized;
+        Vector3 travel = direction * ((target.position - transform.position).magnitude - identifier.attackDistance);
+        Vector3 gap = target.position - transform.position - travel;
+        Vector3 position = target.position - gap;
         transform.position = position;
     }
 
