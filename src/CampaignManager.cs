@@ -44,8 +44,8 @@ public class CampaignManager : MonoBehaviour
         {
             // The reward is floor(level^1.275). For example, level 10 gives floor(18.8) = 18.
             // EndGame uses the same formula.
-            int reward1 = Mathf.FloorToInt(Mathf.Pow(currentLevel, 1.275f));
-            levelAndRewardsText.text = "Level: " + currentLevel + "\nReward: " + reward1;
+            int reward = Mathf.FloorToInt(Mathf.Pow(currentLevel, 1.275f));
+            levelAndRewardsText.text = "Level: " + currentLevel + "\nReward: " + reward;
         }
         else
         {
@@ -295,7 +295,7 @@ public class CampaignManager : MonoBehaviour
             foreach (Vector3 p in occupiedPositions)
             {
                 Vector3 pos = new Vector3();
-                bool nothingFree = false;
+                bool foundFree = false;
                 do
                 {
                     int xR = SimpleRandom.SeedRandom(seed, generationId, 0, 1);
@@ -310,13 +310,13 @@ public class CampaignManager : MonoBehaviour
                     if (!taken.Contains(pos))
                     {
                         taken.Add(pos);
-                        nothingFree = true;
+                        foundFree = true;
                     }
                     else
                     {
                         generationId += 2;
                     }
-                } while (!nothingFree);
+                } while (!foundFree);
                 GameObject spawnedGoblin = Instantiate(goblin, pos, Quaternion.identity);
                 spawnedGoblin.transform.parent = gameContainer;
                 BecomeMultiplayerDragon(spawnedGoblin);
@@ -432,11 +432,11 @@ public class CampaignManager : MonoBehaviour
         if (level % 10 == 0)
         {
             Vector3 spawnPosition = GetRandomFreePosition(generationId);
-            GameObject spawnedTrainingCamp = Instantiate(dragonStatue, spawnPosition, Quaternion.identity);
-            spawnedTrainingCamp.transform.localRotation = Quaternion.Euler(0, 180, 0);
-            spawnedTrainingCamp.transform.parent = gameContainer;
-            spawnedTrainingCamp.layer = 2;
-            Destroy(spawnedTrainingCamp.GetComponent<BoxCollider>());
+            GameObject spawnedDragonStatue = Instantiate(dragonStatue, spawnPosition, Quaternion.identity);
+            spawnedDragonStatue.transform.localRotation = Quaternion.Euler(0, 180, 0);
+            spawnedDragonStatue.transform.parent = gameContainer;
+            spawnedDragonStatue.layer = 2;
+            Destroy(spawnedDragonStatue.GetComponent<BoxCollider>());
             RemoveObstacle(spawnPosition);
             generationId += 2;
         }
@@ -515,7 +515,7 @@ public class CampaignManager : MonoBehaviour
     private Vector3 GetRandomFreePosition(uint index)
     {
         Vector3 pos = new Vector3();
-        bool nothingFree = false;
+        bool foundFree = false;
         do
         {
             // Normalization folds the 16 raw rolls into 7 grid cells weighted toward the middle:
@@ -531,7 +531,7 @@ public class CampaignManager : MonoBehaviour
             if (!IsPositionContained(pos))
             {
                 occupiedPositions.Add(pos);
-                nothingFree = true;
+                foundFree = true;
             }
             else
             {
@@ -541,7 +541,7 @@ public class CampaignManager : MonoBehaviour
                 index += 2;
                 generationId += 2;
             }
-        } while (!nothingFree);
+        } while (!foundFree);
 
         return pos;
     }
