@@ -117,8 +117,8 @@ public class MultiplayerManager : MonoBehaviour
     {
         try
         {
-            string objectStringToInstantiate = Encoding.ASCII.GetString(data);
-            string[] message = objectStringToInstantiate.Split(new[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
+            string text = Encoding.ASCII.GetString(data);
+            string[] message = text.Split(new[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
 
             if (message[0].Contains("Building"))
             {

@@ -320,7 +320,7 @@ public class PlayAreaManager : MonoBehaviour
         firstDragon = 0;
         enemyDragon = 0;
         DragonsPlacement _dp = FindObjectOfType<DragonsPlacement>();
-        string path = string.Empty;
+        string report = string.Empty;
 
         
         string[] keys = allSimulations.Keys.ToArray();
@@ -338,7 +338,7 @@ public class PlayAreaManager : MonoBehaviour
                 // Draws are left out of the report and the power total but still get a bar.
                 if(sim.remainingHealth != sim.enemyRemainingHealth)
                 {
-                    path += Environment.NewLine + key + " vs " + sim.enemy + ": " + sim.remainingHealth + "% " + sim.enemyRemainingHealth + "%";
+                    report += Environment.NewLine + key + " vs " + sim.enemy + ": " + sim.remainingHealth + "% " + sim.enemyRemainingHealth + "%";
 
                     foreach (Dragon dragon in _dp.allDragonsType)
                     {
@@ -403,6 +403,6 @@ public class PlayAreaManager : MonoBehaviour
             statsParent.SetActive(false);
         }
         // Overwrites the report each run; with no decisive duels the file is empty.
-        IO.File.WriteAllText(Application.persistentDataPath + "/Simulation.txt", path);
+        IO.File.WriteAllText(Application.persistentDataPath + "/Simulation.txt", report);
     }
 }

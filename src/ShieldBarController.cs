@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 public class ShieldBarController : MonoBehaviour
 {
-    MultiplayerDragon identifier;
+    MultiplayerDragon multiplayerDragon;
 
     GameObject shieldBarCanvas;
     Image shieldBar;
@@ -13,7 +13,7 @@ public class ShieldBarController : MonoBehaviour
 
     void Start()
     {
-        identifier = GetComponent<MultiplayerDragon>();
+        multiplayerDragon = GetComponent<MultiplayerDragon>();
 
         shieldBarCanvas = transform.Find("ShieldBar").gameObject;
         shieldBar = shieldBarCanvas.transform.GetChild(0).GetComponent<Image>();
@@ -35,7 +35,7 @@ public class ShieldBarController : MonoBehaviour
     {
         shieldBar.transform.rotation = Quaternion.LookRotation(direction);
 
-        shieldBar.fillAmount = identifier.shieldHealth / identifier.shieldMaxHealth;
+        shieldBar.fillAmount = multiplayerDragon.shieldHealth / multiplayerDragon.shieldMaxHealth;
 
         // The bar stays hidden while the shield is full and appears once the shield has taken
         // damage.

@@ -197,10 +197,10 @@ public class SpellEffect : MonoBehaviour
 
                         shield.transform.name = "Shield";
 
-                        MultiplayerDragon identifier = other.GetComponent<MultiplayerDragon>();
-                        identifier.hasShield = true;
-                        identifier.shieldMaxHealth = shieldHealth;
-                        identifier.shieldHealth = shieldHealth;
+                        MultiplayerDragon multiplayerDragon = other.GetComponent<MultiplayerDragon>();
+                        multiplayerDragon.hasShield = true;
+                        multiplayerDragon.shieldMaxHealth = shieldHealth;
+                        multiplayerDragon.shieldHealth = shieldHealth;
 
                         GameObject shieldBar = Instantiate(GameObject.FindObjectOfType<MultiplayerManager>().shieldBarPrefab, other.transform);
 
