@@ -692,8 +692,7 @@ public class MultiplayerDragon : MonoBehaviour
         Vector3 direction = (target.position - transform.position).normalized;
         Vector3 travel = direction * ((target.position - transform.position).magnitude - identifier.attackDistance);
         Vector3 gap = target.position - transform.position - travel;
-        Vector3 position = target.position - gap;
-        transform.position = position;
+        transform.position = target.position - gap;
     }
 
     IEnumerator DeathCoroutine()

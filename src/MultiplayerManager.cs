@@ -226,7 +226,7 @@ public class MultiplayerManager : MonoBehaviour
                 dragon_.AddComponent<BoxCollider>().isTrigger = true;
                 MultiplayerDragon multiplayerDragon = dragon_.AddComponent<MultiplayerDragon>();
                 multiplayerDragon.isADefenseDragon = true;
-                AudioSource audioSource = dragon_.AddComponent<AudioSource>();
+                dragon_.AddComponent<AudioSource>();
                 Rigidbody rb = dragon_.AddComponent<Rigidbody>();
                 rb.useGravity = false;
 
@@ -505,8 +505,6 @@ public class MultiplayerManager : MonoBehaviour
             {
                 message += ":Upgraded";
             }
-
-            Encoding.ASCII.GetBytes(message);
 
             SendReliableStringToAll(message);
         }
