@@ -333,21 +333,21 @@ public class CampaignManager : MonoBehaviour
         foreach (CampaignHabitat habitat in campaignHabitats)
         {
             int habitatsCount = 0;
-            int firstDragonsCount = 0;
+            int newestCopyLevel = 0;
             // Habitats below level 90 come in up to two copies, a second unlocking five levels
-            // after the first. firstDragonsCount holds the level at which the newest copy
+            // after the first. newestCopyLevel holds the level at which the newest copy
             // unlocked.
             if (habitat.firstLevel < 90)
             {
                 if (level >= habitat.firstLevel)
                 {
                     habitatsCount++;
-                    firstDragonsCount = habitat.firstLevel;
+                    newestCopyLevel = habitat.firstLevel;
                 }
                 if (level >= habitat.firstLevel + 5)
                 {
                     habitatsCount++;
-                    firstDragonsCount = habitat.firstLevel + 5;
+                    newestCopyLevel = habitat.firstLevel + 5;
                 }
             }
             else
@@ -378,13 +378,13 @@ public class CampaignManager : MonoBehaviour
                     int dragonCount = 1;
                     // Dragons per habitat grow with the levels since the newest copy unlocked: 1
                     // at once, 2 after one level, 3 after three. For example, with firstLevel 20
-                    // at level 23 there are 2 habitats, firstDragonsCount is 20, and each holds 3
+                    // at level 23 there are 2 habitats, newestCopyLevel is 20, and each holds 3
                     // dragons. At level 26 it resets to 25 and each holds 2.
-                    if (level >= firstDragonsCount + 1)
+                    if (level >= newestCopyLevel + 1)
                     {
                         dragonCount = 2;
                     }
-                    if (level >= firstDragonsCount + 3)
+                    if (level >= newestCopyLevel + 3)
                     {
                         dragonCount = 3;
                     }
