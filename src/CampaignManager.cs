@@ -44,8 +44,8 @@ public class CampaignManager : MonoBehaviour
         {
             // The reward is floor(level^1.275). For example, level 10 gives floor(18.8) = 18.
             // EndGame uses the same formula.
-            int reward1 = Mathf.FloorToInt(Mathf.Pow(currentLevel, 1.275f));
-            levelAndRewardsText.text = "Level: " + currentLevel + "\nReward: " + reward1;
+            int reward = Mathf.FloorToInt(Mathf.Pow(currentLevel, 1.275f));
+            levelAndRewardsText.text = "Level: " + currentLevel + "\nReward: " + reward;
         }
         else
         {
@@ -295,7 +295,7 @@ public class CampaignManager : MonoBehaviour
             foreach (Vector3 p in occupiedPositions)
             {
                 Vector3 pos = new Vector3();
-                bool nothingFree = false;
+                bool foundFree = false;
                 do
                 {
                     int xR = SimpleRandom.SeedRandom(seed, generationId, 0, 1);
@@ -310,13 +310,13 @@ public class CampaignManager : MonoBehaviour
                     if (!taken.Contains(pos))
                     {
                         taken.Add(pos);
-                        nothingFree = true;
+                        foundFree = true;
                     }
                     else
                     {
                         generationId += 2;
                     }
-                } while (!nothingFree);
+                } while (!foundFree);
                 GameObject spawnedGoblin = Instantiate(goblin, pos, Quaternion.identity);
                 spawnedGoblin.transform.parent = gameContainer;
                 BecomeMultiplayerDragon(spawnedGoblin);
@@ -333,21 +333,21 @@ public class CampaignManager : MonoBehaviour
         foreach (CampaignHabitat habitat in campaignHabitats)
         {
             int habitatsCount = 0;
-            int firstDragonsCount = 0;
+            int newestCopyLevel = 0;
             // Habitats below level 90 come in up to two copies, a second unlocking five levels
-            // after the first. firstDragonsCount holds the level at which the newest copy
+            // after the first. newestCopyLevel holds the level at which the newest copy
             // unlocked.
             if (habitat.firstLevel < 90)
             {
                 if (level >= habitat.firstLevel)
                 {
                     habitatsCount++;
-                    firstDragonsCount = habitat.firstLevel;
+                    newestCopyLevel = habitat.firstLevel;
                 }
                 if (level >= habitat.firstLevel + 5)
                 {
                     habitatsCount++;
-                    firstDragonsCount = habitat.firstLevel + 5;
+                    newestCopyLevel = habitat.firstLevel + 5;
                 }
             }
             else
@@ -378,13 +378,13 @@ public class CampaignManager : MonoBehaviour
                     int dragonCount = 1;
                     // Dragons per habitat grow with the levels since the newest copy unlocked: 1
                     // at once, 2 after one level, 3 after three. For example, with firstLevel 20
-                    // at level 23 there are 2 habitats, firstDragonsCount is 20, and each holds 3
+                    // at level 23 there are 2 habitats, newestCopyLevel is 20, and each holds 3
                     // dragons. At level 26 it resets to 25 and each holds 2.
-                    if (level >= firstDragonsCount + 1)
+                    if (level >= newestCopyLevel + 1)
                     {
                         dragonCount = 2;
                     }
-                    if (level >= firstDragonsCount + 3)
+                    if (level >= newestCopyLevel + 3)
                     {
                         dragonCount = 3;
                     }
@@ -432,11 +432,11 @@ public class CampaignManager : MonoBehaviour
         if (level % 10 == 0)
         {
             Vector3 spawnPosition = GetRandomFreePosition(generationId);
-            GameObject spawnedTrainingCamp = Instantiate(dragonStatue, spawnPosition, Quaternion.identity);
-            spawnedTrainingCamp.transform.localRotation = Quaternion.Euler(0, 180, 0);
-            spawnedTrainingCamp.transform.parent = gameContainer;
-            spawnedTrainingCamp.layer = 2;
-            Destroy(spawnedTrainingCamp.GetComponent<BoxCollider>());
+            GameObject spawnedDragonStatue = Instantiate(dragonStatue, spawnPosition, Quaternion.identity);
+            spawnedDragonStatue.transform.localRotation = Quaternion.Euler(0, 180, 0);
+            spawnedDragonStatue.transform.parent = gameContainer;
+            spawnedDragonStatue.layer = 2;
+            Destroy(spawnedDragonStatue.GetComponent<BoxCollider>());
             RemoveObstacle(spawnPosition);
             generationId += 2;
         }
@@ -515,7 +515,7 @@ public class CampaignManager : MonoBehaviour
     private Vector3 GetRandomFreePosition(uint index)
     {
         Vector3 pos = new Vector3();
-        bool nothingFree = false;
+        bool foundFree = false;
         do
         {
             // Normalization folds the 16 raw rolls into 7 grid cells weighted toward the middle:
@@ -531,7 +531,7 @@ public class CampaignManager : MonoBehaviour
             if (!IsPositionContained(pos))
             {
                 occupiedPositions.Add(pos);
-                nothingFree = true;
+                foundFree = true;
             }
             else
             {
@@ -541,7 +541,7 @@ public class CampaignManager : MonoBehaviour
                 index += 2;
                 generationId += 2;
             }
-        } while (!nothingFree);
+        } while (!foundFree);
 
         return pos;
     }

@@ -117,8 +117,8 @@ public class MultiplayerManager : MonoBehaviour
     {
         try
         {
-            string objectStringToInstantiate = Encoding.ASCII.GetString(data);
-            string[] message = objectStringToInstantiate.Split(new[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
+            string text = Encoding.ASCII.GetString(data);
+            string[] message = text.Split(new[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
 
             if (message[0].Contains("Building"))
             {
@@ -226,7 +226,7 @@ public class MultiplayerManager : MonoBehaviour
                 dragon_.AddComponent<BoxCollider>().isTrigger = true;
                 MultiplayerDragon multiplayerDragon = dragon_.AddComponent<MultiplayerDragon>();
                 multiplayerDragon.isADefenseDragon = true;
-                AudioSource audioSource = dragon_.AddComponent<AudioSource>();
+                dragon_.AddComponent<AudioSource>();
                 Rigidbody rb = dragon_.AddComponent<Rigidbody>();
                 rb.useGravity = false;
 
@@ -505,8 +505,6 @@ public class MultiplayerManager : MonoBehaviour
             {
                 message += ":Upgraded";
             }
-
-            Encoding.ASCII.GetBytes(message);
 
             SendReliableStringToAll(message);
         }
