@@ -378,8 +378,8 @@ public class CampaignManager : MonoBehaviour
                     int dragonCount = 1;
                     // Dragons per habitat grow with the levels since the newest copy unlocked: 1
                     // at once, 2 after one level, 3 after three. For example, with firstLevel 20
-                    // at level 23 there are 2 habitats, newestCopyLevel is 20, and each holds 3
-                    // dragons. At level 26 it resets to 25 and each holds 2.
+                    // at level 23 there is 1 habitat, newestCopyLevel is 20, and it holds 3
+                    // dragons. At level 26 there are 2, it resets to 25 and each holds 2.
                     if (level >= newestCopyLevel + 1)
                     {
                         dragonCount = 2;
