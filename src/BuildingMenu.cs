@@ -336,9 +336,9 @@ public class BuildingMenu : MonoBehaviour
 				// The camera being at x = -300, or PlayAreaManager.isInPlayArea, marks the
 				// placement mode in which dragons and spells are placed without using up button
 				// counts.
-				var firstTimeAtSecondTimer = ( FindObjectOfType<Camera>().gameObject.transform.position.x==-300 || PlayAreaManager.isInPlayArea);
+				var inPlayArea = ( FindObjectOfType<Camera>().gameObject.transform.position.x==-300 || PlayAreaManager.isInPlayArea);
 
-				if (MultiplayerManager.selectedSpell != null&& (TouchCamera.inBattle || firstTimeAtSecondTimer))
+				if (MultiplayerManager.selectedSpell != null&& (TouchCamera.inBattle || inPlayArea))
 				{
 					// At most two objects tagged "Spell" can exist at once.
 					if (GameObject.FindGameObjectsWithTag("Spell").Length < 2)
@@ -357,7 +357,7 @@ public class BuildingMenu : MonoBehaviour
 
 						// Button counts and the battle's first-timer switch only change outside
 						// the placement mode above.
-						if (!firstTimeAtSecondTimer)
+						if (!inPlayArea)
 						{
 							FindObjectOfType<MultiplayerManager>().selectedButton.GetComponent<DragonButton>().count--;
 							if (FindObjectOfType<MultiplayerManager>().selectedButton.GetComponent<DragonButton>().count ==0)
@@ -386,7 +386,7 @@ public class BuildingMenu : MonoBehaviour
 
 				// The hit object must be a "Slot" in battle or in the training zone, except in
 				// placement mode, where any hit point is accepted.
-				if ((hit.transform.name == "Slot" && TouchCamera.inBattle) || firstTimeAtSecondTimer || (hit.transform.name=="Slot" && TrainingZoneManager.isInTrainingZone))
+				if ((hit.transform.name == "Slot" && TouchCamera.inBattle) || inPlayArea || (hit.transform.name=="Slot" && TrainingZoneManager.isInTrainingZone))
 				{
 					if (MultiplayerManager.selectedDragon == null && MultiplayerManager.selectedSpell == null)
 					{
@@ -396,7 +396,7 @@ public class BuildingMenu : MonoBehaviour
 					{
 						// Spawning needs at least one dragon button left in the battle bar or the
 						// training zone, unless placement mode is on.
-						if ((battleCanvas.transform.GetChild(0).GetChild(0).childCount > 0 || firstTimeAtSecondTimer || FindObjectOfType<TrainingZoneManager>().content.childCount>0))
+						if ((battleCanvas.transform.GetChild(0).GetChild(0).childCount > 0 || inPlayArea || FindObjectOfType<TrainingZoneManager>().content.childCount>0))
 						{
 							if (MultiplayerManager.selectedDragon != null && MultiplayerManager.selectedDragon != new Dragon())
 							{
@@ -1385,7 +1385,7 @@ public class BuildingMenu : MonoBehaviour
 	/// </summary>
 	public GameObject SpawnMultiplayerDragon(Dragon dragon, Vector3 position, bool supplyBoxDragon)
 	{
-		var firstTimeAtSecondTimer = ( FindObjectOfType<Camera>().gameObject.transform.position.x==-300);
+		var inPlayArea = ( FindObjectOfType<Camera>().gameObject.transform.position.x==-300);
 		
 		
 		var spawnedDragon = Instantiate(dragon.prefab);
@@ -1423,7 +1423,7 @@ public class BuildingMenu : MonoBehaviour
 		}
 
 
-		if (firstTimeAtSecondTimer)
+		if (inPlayArea)
 		{
 			spawnedDragon.GetComponent<MultiplayerDragon>().isADefenseDragon = PlayAreaManager.defenders;
 			if (PlayAreaManager.defenders)
@@ -1462,7 +1462,7 @@ public class BuildingMenu : MonoBehaviour
 				// marks a one-use button, which is set to -10 once spent.
 				if (selectedButton.count >= 0)
 				{
-					if (!firstTimeAtSecondTimer)
+					if (!inPlayArea)
 					{
 						selectedButton.count--;
 						if (selectedButton.count == 0)
@@ -1479,7 +1479,7 @@ public class BuildingMenu : MonoBehaviour
 					selectedButton.gameObject.GetComponent<RectTransform>().localScale = new Vector3(1,1,1);
 				}
 				
-				if (!firstTimeAtSecondTimer && !FindObjectOfType<MultiplayerManager>().firstTimerFinished)
+				if (!inPlayArea && !FindObjectOfType<MultiplayerManager>().firstTimerFinished)
 				{
 					FindObjectOfType<MultiplayerManager>().firstTimer = MultiplayerManager.maxSecondTimer;
 					FindObjectOfType<MultiplayerManager>().firstTimerFinished = true;
@@ -1503,9 +1503,9 @@ public class BuildingMenu : MonoBehaviour
 	{
 		var spawnedDrop = Instantiate(supplyBoxPrefab, new Vector3(position.x, position.y + 50, position.z), Quaternion.identity);
 		
-		var firstTimeAtSecondTimer = ( FindObjectOfType<Camera>().gameObject.transform.position.x==-300);
+		var inPlayArea = ( FindObjectOfType<Camera>().gameObject.transform.position.x==-300);
 		
-		if (!firstTimeAtSecondTimer)
+		if (!inPlayArea)
 		{
 			Destroy(FindObjectOfType<MultiplayerManager>().selectedButton);
 			MultiplayerManager.selectedDragon = null;
@@ -1520,9 +1520,9 @@ public class BuildingMenu : MonoBehaviour
 		spawnedBanner.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeRotation;
 		spawnedBanner.GetComponent<Rigidbody>().AddForce(-spawnedBanner.transform.up * 3000);
 
-		var firstTimeAtSecondTimer = (FindObjectOfType<Camera>().gameObject.transform.position.x == -300);
+		var inPlayArea = (FindObjectOfType<Camera>().gameObject.transform.position.x == -300);
 		
-		if (!firstTimeAtSecondTimer)
+		if (!inPlayArea)
 		{
 			Destroy(FindObjectOfType<MultiplayerManager>().selectedButton);
 			MultiplayerManager.selectedDragon = null;
