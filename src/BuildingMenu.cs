@@ -1966,19 +1966,19 @@ public class BuildingMenu : MonoBehaviour
 		
 		foreach (Dragon egg in dragonsPlacement.allDragonsType)
 		{
-			string antonEgg = "";
+			string eggToHatch = "";
 			if (isGolden)
 			{
-				antonEgg = "Golden Dragon";
+				eggToHatch = "Golden Dragon";
 			}else if (isSanta)
 			{
-				antonEgg = "Santa Dragon";
+				eggToHatch = "Santa Dragon";
 			}
 			else
 			{
-				antonEgg = breedingCaveIdentifier.eggName;
+				eggToHatch = breedingCaveIdentifier.eggName;
 			}
-			if (antonEgg == egg.name)
+			if (eggToHatch == egg.name)
 			{
 				GameObject hatchedDragon =
 					Instantiate(egg.prefab, parkToSpawn.gameObject.transform);
@@ -2428,9 +2428,9 @@ public class BuildingMenu : MonoBehaviour
 		FindObjectOfType<DragonSelling>().habitatButton = habitatButton;
 	}
 
-	private Text GetTextInChild(GameObject text, string textName)
+	private Text GetTextInChild(GameObject parent, string textName)
 	{
-		return text.transform.Find(textName).GetComponent<Text>();
+		return parent.transform.Find(textName).GetComponent<Text>();
 	}
 
 	private void ChangeText(Text text, string newText)
