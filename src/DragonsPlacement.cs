@@ -32,7 +32,7 @@ public class DragonsPlacement : MonoBehaviour
     private Vector3[] spawnPos;
 
     private string habitat;
-    private string name;
+    private string dragonName;
     private int cost;
     private int moneyPerMinute;
 
@@ -128,7 +128,7 @@ public class DragonsPlacement : MonoBehaviour
                 {
                     dragonToInstantiate = dragon.prefab;
                     habitat = dragon.habitat;
-                    name = dragon.name;
+                    dragonName = dragon.name;
                     cost = dragon.cost;
                     moneyPerMinute = dragon.moneyPerMinute;
                     instantied = true;
@@ -155,43 +155,43 @@ public class DragonsPlacement : MonoBehaviour
                 dragonObject.transform.parent = habitatObject.transform;
                 habitatIdentifier.space += 1;
                 pos = 0;
-                bool valueToChange = true;
+                bool possiblePos = true;
                 for (int i = 0; i < habitatIdentifier.maxSpace; i++)
                 {
                     foreach (var dragon in habitatIdentifier.allDragons)
                     {
                         if (i == dragon.spawnPos)
                         {
-                            valueToChange = false;
+                            possiblePos = false;
                         }
                     }
 
-                    if (valueToChange)
+                    if (possiblePos)
                     {
                         pos = i;
                         break;
                     }
                     else
                     {
-                        valueToChange = true;
+                        possiblePos = true;
                     }
                 }
                 dragonObject.transform.localPosition = habitatIdentifier.spawnPos[pos];
 
                 HabitatDragon newHabitatDragon = new HabitatDragon();
-                newHabitatDragon.name = name;
+                newHabitatDragon.name = dragonName;
                 newHabitatDragon.earning = moneyPerMinute;
                 newHabitatDragon.sellValue = (cost / 3) * 2;
                 newHabitatDragon.spawnPos = pos;
                 newHabitatDragon.remaingGrowingTime = 0;
                 habitatIdentifier.allDragons.Add(newHabitatDragon);
 
-                AllDragon AllDragonDragon = new AllDragon();
-                AllDragonDragon.dragonGameobject = dragonObject;
-                AllDragonDragon.dragonName = name;
-                AllDragonDragon.habitatDragon = newHabitatDragon;
-                allDragons.allDragons.Add(AllDragonDragon);
-                FindObjectOfType<DragopediaManager>().UnlockDragon(AllDragonDragon.dragonName);
+                AllDragon allDragon = new AllDragon();
+                allDragon.dragonGameobject = dragonObject;
+                allDragon.dragonName = dragonName;
+                allDragon.habitatDragon = newHabitatDragon;
+                allDragons.allDragons.Add(allDragon);
+                FindObjectOfType<DragopediaManager>().UnlockDragon(allDragon.dragonName);
 
                 int rotationY = UnityEngine.Random.Range(-45, 45);
                 dragonObject.transform.localRotation = Quaternion.Euler(0, rotationY, 0);
