@@ -82,11 +82,11 @@ public class BuildingMovement : MonoBehaviour
                 {
                     thisHittedBuilding.slot = hit.transform;
                     hittedBuildings.Add(thisHittedBuilding);
-                    Vector3 slotTransform = hit.transform.position;
+                    Vector3 slotPosition = hit.transform.position;
                     slot = hit.transform;
                     // The height is fixed at 5 so the building hovers above the slot while it is
                     // being placed.
-                    hittedBuilding.transform.position = new Vector3(slotTransform.x, 5, slotTransform.z);
+                    hittedBuilding.transform.position = new Vector3(slotPosition.x, 5, slotPosition.z);
                 }
             }
         }

@@ -30,7 +30,7 @@ public class BuildingPlacement : MonoBehaviour
     GameObject instantiedBuilding;
     private GameObject[] allSlots;
     private GameObject slot;
-    private GameObject[] allHabitats;
+    private GameObject[] existingBuildings;
 
     public FloatingText floatingText;
     public LevelsManager levelsManager;
@@ -72,8 +72,8 @@ public class BuildingPlacement : MonoBehaviour
             {
                 if (hit.transform.CompareTag("Slot") && hit.transform.GetComponentInChildren<IsABuilding>() == null)
                 {
-                    Vector3 slotTransform = hit.transform.position;
-                    instantiedBuilding.transform.position = new Vector3(slotTransform.x, 5, slotTransform.z);
+                    Vector3 slotPosition = hit.transform.position;
+                    instantiedBuilding.transform.position = new Vector3(slotPosition.x, 5, slotPosition.z);
                     slot = hit.transform.gameObject;
                 }     
             }
@@ -91,7 +91,7 @@ public class BuildingPlacement : MonoBehaviour
                 buildingCost = thisBuilding.cost;
                 costInGems = thisBuilding.costInGems;
                 // Buildings already standing are counted by tag, which is the identificationName.
-                allHabitats = GameObject.FindGameObjectsWithTag(thisBuilding.identificationName);
+                existingBuildings = GameObject.FindGameObjectsWithTag(thisBuilding.identificationName);
 
                 foreach (Level thisLevel in levelsManager.allLevels)
                 {
@@ -119,9 +119,9 @@ public class BuildingPlacement : MonoBehaviour
         }
         // Both checks use strict less-than. For example, a limit of 3 with 3 built is refused, and
         // an unlock count of 0 always refuses.
-        if (allHabitats.Length < buildLimit)
+        if (existingBuildings.Length < buildLimit)
         {
-            if(allHabitats.Length < unlockedQuantity)
+            if(existingBuildings.Length < unlockedQuantity)
             {
                 if ((Money.MoneyManager.HasMoney(buildingCost) && !costInGems) || (costInGems && Money.MoneyManager.HasCustomMoney("Gems", buildingCost)))
                 {
@@ -137,8 +137,8 @@ public class BuildingPlacement : MonoBehaviour
                             instantied = true;
                             slot = allSlots[i];
 
-                            Vector3 slotTransform = allSlots[i].transform.position;
-                            instantiedBuilding.transform.position = new Vector3(slotTransform.x, 5, slotTransform.z);
+                            Vector3 slotPosition = allSlots[i].transform.position;
+                            instantiedBuilding.transform.position = new Vector3(slotPosition.x, 5, slotPosition.z);
                             buildCanvas.SetActive(true);
                             buildingsCanvas.GetComponent<CanvasAnimator>().Close();
                             habitatsCanvas.GetComponent<CanvasAnimator>().Close();

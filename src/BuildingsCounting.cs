@@ -9,7 +9,7 @@ public class BuildingsCounting : MonoBehaviour
 {
     public string building;
     public int limit;
-    private GameObject[] allHabitats;
+    private GameObject[] existingBuildings;
 
     Text text;
 
@@ -22,8 +22,8 @@ public class BuildingsCounting : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        allHabitats = GameObject.FindGameObjectsWithTag(building);
+        existingBuildings = GameObject.FindGameObjectsWithTag(building);
 
-        text.text = "Quantity: " + allHabitats.Length + " / " + limit;
+        text.text = "Quantity: " + existingBuildings.Length + " / " + limit;
     }
 }
