@@ -152,12 +152,12 @@ public class BreedingCaveIdentifier : MonoBehaviour
         string currentDragon2 = eggsDragons[1].dragonName.Replace(" Dragon", "");
 
         bool breeded = false;
-        GameObject instantiedEgg = null;
+        GameObject eggPrefab = null;
         foreach (EggType ET in eggsType)
         {
             if ((ET.types[0] == currentDragon1 && ET.types[1] == currentDragon2) || (ET.types[0] == currentDragon2 && ET.types[1] == currentDragon1))
             {
-                instantiedEgg = ET.eggPrefab;
+                eggPrefab = ET.eggPrefab;
                 eggName = ET.dragonName;
                 breeded = true;
                 break;
@@ -168,7 +168,7 @@ public class BreedingCaveIdentifier : MonoBehaviour
             // With no hybrid recipe, one parent's egg is chosen at random, since the upper bound 2
             // is exclusive.
             int winner = UnityEngine.Random.Range(0, 2);
-            instantiedEgg = eggsDragons[winner].eggPrefab;
+            eggPrefab = eggsDragons[winner].eggPrefab;
             eggName = eggsDragons[winner].dragonName;
         }
 
@@ -182,7 +182,7 @@ public class BreedingCaveIdentifier : MonoBehaviour
                 {
                     if(eT.dragonName == "Banana Dragon")
                     {
-                        instantiedEgg = eT.eggPrefab;
+                        eggPrefab = eT.eggPrefab;
                         eggName = eT.dragonName;
                         transform.parent.GetComponent<BananaSlot>().BananaDragonCreated();
                         break;
@@ -192,7 +192,7 @@ public class BreedingCaveIdentifier : MonoBehaviour
         }
 
 
-        GameObject returnEgg = Instantiate(instantiedEgg, transform);
-        returnEgg.transform.localPosition = constantEggSpawnPosition;
+        GameObject instantiedEgg = Instantiate(eggPrefab, transform);
+        instantiedEgg.transform.localPosition = constantEggSpawnPosition;
     }
 }
