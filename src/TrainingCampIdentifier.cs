@@ -21,8 +21,8 @@ public class TrainingCampIdentifier : MonoBehaviour
 
     GameObject spawnedDragon;                       // GLOBAL VARIABLES
 
-    float timer = 1;                                // GLOBAL VARIABLES
-    float time;                                     // GLOBAL VARIABLES
+    float time = 1;                                 // GLOBAL VARIABLES
+    float timer;                                    // GLOBAL VARIABLES
 
     // Start function
     void Start()
@@ -71,13 +71,13 @@ public class TrainingCampIdentifier : MonoBehaviour
         {
             if (remainingTime > 0)
             {
-                time += Time.fixedDeltaTime;
+                timer += Time.fixedDeltaTime;
 
                 // One second of training is taken off per second of play.
-                if (time >= timer)
+                if (timer >= time)
                 {
                     remainingTime--;
-                    time = 0;
+                    timer = 0;
 
                 }
             }
