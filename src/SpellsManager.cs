@@ -77,7 +77,7 @@ public class SpellsManager : MonoBehaviour
         {
             if (spell.name == spellName)
             {
-                if (MoneyManager.HasMoney((int) spell.cost))
+                if (MoneyManager.HasMoney(spell.cost))
                 {
                     SpellFactoryIdentifier spellFactory = FindObjectOfType<SpellFactoryIdentifier>();
 
