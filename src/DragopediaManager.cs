@@ -19,12 +19,12 @@ public class DragopediaManager : MonoBehaviour
             int unlockedDragons = 0;
             foreach (Dragon dragon in dragonsPlacement.allDragonsType){
 
-                bool hasExtraType = false;
+                bool isOfType = false;
                 if(typeName != "Legendary"){
                     if(dragon.identificationName != "BananaDragon" && dragon.identificationName != "GoldenDragon" && dragon.identificationName != "SantaDragon" && dragon.identificationName != "PhotonicDragon"){
                         foreach (string habitat in dragon.movingHabitats){
                             if(habitat.Contains(typeName)){
-                                hasExtraType = true;
+                                isOfType = true;
                                 break;
                             }
                         }
@@ -32,11 +32,11 @@ public class DragopediaManager : MonoBehaviour
                 }
                 else{
                     if(dragon.movingHabitats[0] == "RainbowHabitat" || dragon.movingHabitats[0] == "MoonHabitat" || dragon.movingHabitats[0] == "SunHabitat" ||dragon.identificationName == "BananaDragon" || dragon.identificationName == "GoldenDragon" || dragon.identificationName == "SantaDragon" || dragon.identificationName == "PhotonicDragon"){
-                        hasExtraType = true;
+                        isOfType = true;
                     }
                 }
 
-                if(hasExtraType){
+                if(isOfType){
                     totalDragons++;
                     if(PlayerPrefs.GetInt(dragon.name) == 1){
                         unlockedDragons++;
@@ -62,12 +62,12 @@ public class DragopediaManager : MonoBehaviour
         }
         List<Dragon> filteredItems = new List<Dragon>();
         foreach (Dragon dragon in dragonsPlacement.allDragonsType){
-            bool hasExtraType = false;
+            bool isOfType = false;
             if(type != "Master"){
                 if(dragon.identificationName != "BananaDragon" && dragon.identificationName != "GoldenDragon" && dragon.identificationName != "SantaDragon" && dragon.identificationName != "PhotonicDragon"){
                     foreach (string habitat in dragon.movingHabitats){
                         if(habitat.Contains(type)){
-                            hasExtraType = true;
+                            isOfType = true;
                             break;
                         }
                     }
@@ -75,11 +75,11 @@ public class DragopediaManager : MonoBehaviour
             }
             else{
                 if(dragon.movingHabitats[0] == "RainbowHabitat" || dragon.movingHabitats[0] == "MoonHabitat" || dragon.movingHabitats[0] == "SunHabitat" ||dragon.identificationName == "BananaDragon" || dragon.identificationName == "GoldenDragon" || dragon.identificationName == "SantaDragon" || dragon.identificationName == "PhotonicDragon"){
-                    hasExtraType = true;
+                    isOfType = true;
                 }
             }
 
-            if(hasExtraType){
+            if(isOfType){
                 filteredItems.Add(dragon);
             }
         }
