@@ -240,13 +240,13 @@ public class SaveManager : MonoBehaviour
                 savedCave.identificationName = "BreedingCave";
 
                 IsABuilding buildingState = cave.GetComponent<IsABuilding>();
-                IsABuidingSaves saves3 = new IsABuidingSaves();
-                saves3.isBuilding = buildingState.isBuilding;
-                saves3.remainingTime = buildingState.remainingTime;
-                saves3.lastTime = DateTime.UtcNow;
-                saves3.notificationIdentifier = buildingState.notificationIdentifier;
+                IsABuidingSaves buildingSaves = new IsABuidingSaves();
+                buildingSaves.isBuilding = buildingState.isBuilding;
+                buildingSaves.remainingTime = buildingState.remainingTime;
+                buildingSaves.lastTime = DateTime.UtcNow;
+                buildingSaves.notificationIdentifier = buildingState.notificationIdentifier;
 
-                savedCave.buildingSaves = saves3;
+                savedCave.buildingSaves = buildingSaves;
 
                 dat.allBreedingCaves.Add(savedCave);
             }
@@ -268,13 +268,13 @@ public class SaveManager : MonoBehaviour
                 savedHabitat.identificationName = habitat.gameObject.transform.tag;
 
                 IsABuilding buildingState = habitat.gameObject.GetComponent<IsABuilding>();
-                IsABuidingSaves saves3 = new IsABuidingSaves();
-                saves3.isBuilding = buildingState.isBuilding;
-                saves3.remainingTime = buildingState.remainingTime;
-                saves3.lastTime = DateTime.UtcNow;
-                saves3.notificationIdentifier = buildingState.notificationIdentifier;
+                IsABuidingSaves buildingSaves = new IsABuidingSaves();
+                buildingSaves.isBuilding = buildingState.isBuilding;
+                buildingSaves.remainingTime = buildingState.remainingTime;
+                buildingSaves.lastTime = DateTime.UtcNow;
+                buildingSaves.notificationIdentifier = buildingState.notificationIdentifier;
 
-                savedHabitat.buildingSaves = saves3;
+                savedHabitat.buildingSaves = buildingSaves;
 
                 dat.allHabitats.Add(savedHabitat);
             }
@@ -295,13 +295,13 @@ public class SaveManager : MonoBehaviour
                 savedFarm.identificationName = "Farm";
 
                 IsABuilding buildingState = farm.GetComponent<IsABuilding>();
-                IsABuidingSaves saves3 = new IsABuidingSaves();
-                saves3.isBuilding = buildingState.isBuilding;
-                saves3.remainingTime = buildingState.remainingTime;
-                saves3.lastTime = DateTime.UtcNow;
-                saves3.notificationIdentifier = buildingState.notificationIdentifier;
+                IsABuidingSaves buildingSaves = new IsABuidingSaves();
+                buildingSaves.isBuilding = buildingState.isBuilding;
+                buildingSaves.remainingTime = buildingState.remainingTime;
+                buildingSaves.lastTime = DateTime.UtcNow;
+                buildingSaves.notificationIdentifier = buildingState.notificationIdentifier;
 
-                savedFarm.buildingSaves = saves3;
+                savedFarm.buildingSaves = buildingSaves;
 
                 dat.allFarms.Add(savedFarm);
             }
@@ -322,13 +322,13 @@ public class SaveManager : MonoBehaviour
                 savedPark.identificationName = "Park";
 
                 IsABuilding buildingState = park.GetComponent<IsABuilding>();
-                IsABuidingSaves saves3 = new IsABuidingSaves();
-                saves3.isBuilding = buildingState.isBuilding;
-                saves3.remainingTime = buildingState.remainingTime;
-                saves3.lastTime = DateTime.UtcNow;
-                saves3.notificationIdentifier = buildingState.notificationIdentifier;
+                IsABuidingSaves buildingSaves = new IsABuidingSaves();
+                buildingSaves.isBuilding = buildingState.isBuilding;
+                buildingSaves.remainingTime = buildingState.remainingTime;
+                buildingSaves.lastTime = DateTime.UtcNow;
+                buildingSaves.notificationIdentifier = buildingState.notificationIdentifier;
 
-                savedPark.buildingSaves = saves3;
+                savedPark.buildingSaves = buildingSaves;
 
                 dat.allParks.Add(savedPark);
             }
@@ -349,13 +349,13 @@ public class SaveManager : MonoBehaviour
                 savedGem.identificationName = "GemsExtractor";
 
                 IsABuilding buildingState = gem.GetComponent<IsABuilding>();
-                IsABuidingSaves saves3 = new IsABuidingSaves();
-                saves3.isBuilding = buildingState.isBuilding;
-                saves3.remainingTime = buildingState.remainingTime;
-                saves3.lastTime = DateTime.UtcNow;
-                saves3.notificationIdentifier = buildingState.notificationIdentifier;
+                IsABuidingSaves buildingSaves = new IsABuidingSaves();
+                buildingSaves.isBuilding = buildingState.isBuilding;
+                buildingSaves.remainingTime = buildingState.remainingTime;
+                buildingSaves.lastTime = DateTime.UtcNow;
+                buildingSaves.notificationIdentifier = buildingState.notificationIdentifier;
 
-                savedGem.buildingSaves = saves3;
+                savedGem.buildingSaves = buildingSaves;
 
                 dat.allGemsExtractors.Add(savedGem);
             }
@@ -381,13 +381,13 @@ public class SaveManager : MonoBehaviour
                 savedSpell.identificationName = "SpellFactory";
 
                 IsABuilding buildingState = spell.GetComponent<IsABuilding>();
-                IsABuidingSaves saves3 = new IsABuidingSaves();
-                saves3.isBuilding = buildingState.isBuilding;
-                saves3.remainingTime = buildingState.remainingTime;
-                saves3.lastTime = DateTime.UtcNow;
-                saves3.notificationIdentifier = buildingState.notificationIdentifier;
+                IsABuidingSaves buildingSaves = new IsABuidingSaves();
+                buildingSaves.isBuilding = buildingState.isBuilding;
+                buildingSaves.remainingTime = buildingState.remainingTime;
+                buildingSaves.lastTime = DateTime.UtcNow;
+                buildingSaves.notificationIdentifier = buildingState.notificationIdentifier;
 
-                savedSpell.buildingSaves = saves3;
+                savedSpell.buildingSaves = buildingSaves;
 
                 dat.allSpellFactories.Add(savedSpell);
             }
@@ -408,13 +408,13 @@ public class SaveManager : MonoBehaviour
                 savedSupply.identificationName = "SupplyDropPlatform";
 
                 IsABuilding buildingState = supply.GetComponent<IsABuilding>();
-                IsABuidingSaves saves3 = new IsABuidingSaves();
-                saves3.isBuilding = buildingState.isBuilding;
-                saves3.remainingTime = buildingState.remainingTime;
-                saves3.lastTime = DateTime.UtcNow;
-                saves3.notificationIdentifier = buildingState.notificationIdentifier;
+                IsABuidingSaves buildingSaves = new IsABuidingSaves();
+                buildingSaves.isBuilding = buildingState.isBuilding;
+                buildingSaves.remainingTime = buildingState.remainingTime;
+                buildingSaves.lastTime = DateTime.UtcNow;
+                buildingSaves.notificationIdentifier = buildingState.notificationIdentifier;
 
-                savedSupply.buildingSaves = saves3;
+                savedSupply.buildingSaves = buildingSaves;
 
                 dat.allSupplyDropPlatforms.Add(savedSupply);
             }
@@ -436,13 +436,13 @@ public class SaveManager : MonoBehaviour
                 savedTrain.identificationName = "TrainingCamp";
 
                 IsABuilding buildingState = train.GetComponent<IsABuilding>();
-                IsABuidingSaves saves3 = new IsABuidingSaves();
-                saves3.isBuilding = buildingState.isBuilding;
-                saves3.remainingTime = buildingState.remainingTime;
-                saves3.lastTime = DateTime.UtcNow;
-                saves3.notificationIdentifier = buildingState.notificationIdentifier;
+                IsABuidingSaves buildingSaves = new IsABuidingSaves();
+                buildingSaves.isBuilding = buildingState.isBuilding;
+                buildingSaves.remainingTime = buildingState.remainingTime;
+                buildingSaves.lastTime = DateTime.UtcNow;
+                buildingSaves.notificationIdentifier = buildingState.notificationIdentifier;
 
-                savedTrain.buildingSaves = saves3;
+                savedTrain.buildingSaves = buildingSaves;
 
                 dat.allTrainingCamps.Add(savedTrain);
             }
@@ -463,13 +463,13 @@ public class SaveManager : MonoBehaviour
                 savedResearch.identificationName = "ResearchFacility";
 
                 IsABuilding buildingState = research.GetComponent<IsABuilding>();
-                IsABuidingSaves saves3 = new IsABuidingSaves();
-                saves3.isBuilding = buildingState.isBuilding;
-                saves3.remainingTime = buildingState.remainingTime;
-                saves3.lastTime = DateTime.UtcNow;
-                saves3.notificationIdentifier = buildingState.notificationIdentifier;
+                IsABuidingSaves buildingSaves = new IsABuidingSaves();
+                buildingSaves.isBuilding = buildingState.isBuilding;
+                buildingSaves.remainingTime = buildingState.remainingTime;
+                buildingSaves.lastTime = DateTime.UtcNow;
+                buildingSaves.notificationIdentifier = buildingState.notificationIdentifier;
 
-                savedResearch.buildingSaves = saves3;
+                savedResearch.buildingSaves = buildingSaves;
 
                 dat.allResearchFacilities.Add(savedResearch);
             }
@@ -549,13 +549,13 @@ public class SaveManager : MonoBehaviour
                 savedDeco.identificationName = deco.transform.tag;
 
                 IsABuilding buildingState = deco.GetComponent<IsABuilding>();
-                IsABuidingSaves saves3 = new IsABuidingSaves();
-                saves3.isBuilding = buildingState.isBuilding;
-                saves3.remainingTime = buildingState.remainingTime;
-                saves3.lastTime = DateTime.UtcNow;
-                saves3.notificationIdentifier = buildingState.notificationIdentifier;
+                IsABuidingSaves buildingSaves = new IsABuidingSaves();
+                buildingSaves.isBuilding = buildingState.isBuilding;
+                buildingSaves.remainingTime = buildingState.remainingTime;
+                buildingSaves.lastTime = DateTime.UtcNow;
+                buildingSaves.notificationIdentifier = buildingState.notificationIdentifier;
 
-                savedDeco.buildingSaves = saves3;
+                savedDeco.buildingSaves = buildingSaves;
 
                 dat.allDecorations.Add(savedDeco);
 
