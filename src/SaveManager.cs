@@ -371,10 +371,10 @@ public class SaveManager : MonoBehaviour
                 SpellFactorySaves saves = new SpellFactorySaves();
                 foreach (Spell spells in identifier.spellsInProduction)
                 {
-                    SavedSpell assave = new SavedSpell();
-                    assave.name = spells.name;
-                    assave.remainingTime = spells.remainingTime;
-                    saves.spellsInProduction.Add(assave);
+                    SavedSpell spellSave = new SavedSpell();
+                    spellSave.name = spells.name;
+                    spellSave.remainingTime = spells.remainingTime;
+                    saves.spellsInProduction.Add(spellSave);
                 }
                 saves.lastTime = DateTime.UtcNow;
                 savedSpell.identifier = saves;
@@ -734,14 +734,14 @@ public class SaveManager : MonoBehaviour
 
         spellIdentifier.lastTime = identifier.lastTime;
 
-        foreach (SavedSpell assave in identifier.spellsInProduction)
+        foreach (SavedSpell spellSave in identifier.spellsInProduction)
         {
             foreach (Spell spells in FindObjectOfType<SpellsManager>().allSpells)
             {
-                if (spells.name == assave.name)
+                if (spells.name == spellSave.name)
                 {
                     Spell appendSpell = (Spell)spells.Clone();
-                    appendSpell.remainingTime = assave.remainingTime;
+                    appendSpell.remainingTime = spellSave.remainingTime;
                     spellIdentifier.spellsInProduction.Add(appendSpell);
                 }
             }
@@ -862,9 +862,9 @@ public class SaveManager : MonoBehaviour
 
     void DestroyObstacles()
     {
-        GameObject[] spawnSlots = GameObject.FindGameObjectsWithTag("Obstacle");
+        GameObject[] obstacles = GameObject.FindGameObjectsWithTag("Obstacle");
 
-        foreach (GameObject obstacle in spawnSlots)
+        foreach (GameObject obstacle in obstacles)
         {
             foreach (SerializableVector3 obstacleId in dat.obstaclesToDestroy)
             {
