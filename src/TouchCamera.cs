@@ -17,7 +17,7 @@ public class TouchCamera : MonoBehaviour
     float size;
     float zSize;
     float ySize;
-    float zSizex;
+    float xSize;
 
     public Transform canvas;
     /// <summary>
@@ -120,7 +120,7 @@ public class TouchCamera : MonoBehaviour
                             // x is clamped to [-20, 60] and y to [-20, 35].
                             size = 40 - GetComponent<Camera>().orthographicSize;
                             zSize = 80 - GetComponent<Camera>().orthographicSize;
-                            zSizex = 80 - GetComponent<Camera>().orthographicSize;
+                            xSize = 80 - GetComponent<Camera>().orthographicSize;
                             ySize = 55 - GetComponent<Camera>().orthographicSize;
                             if (inBattle == true)
                             {
@@ -132,13 +132,13 @@ public class TouchCamera : MonoBehaviour
                             {
                                 if (inBattle == false)
                                 {
-                                    transform.position = new Vector3(Mathf.Clamp(transform.position.x, -size, zSizex), Mathf.Clamp(transform.position.y, -size, ySize), Mathf.Clamp(transform.position.z, -zSize, size));
+                                    transform.position = new Vector3(Mathf.Clamp(transform.position.x, -size, xSize), Mathf.Clamp(transform.position.y, -size, ySize), Mathf.Clamp(transform.position.z, -zSize, size));
                                 }
                                 else
                                 {
                                     // In battle the upper z bound is -(zSize-80); at size 20 that
                                     // gives z in [-360, -280].
-                                    transform.position = new Vector3(Mathf.Clamp(transform.position.x, -size, zSizex), Mathf.Clamp(transform.position.y, -size, ySize), Mathf.Clamp(transform.position.z, -zSize, -(zSize - 80)));
+                                    transform.position = new Vector3(Mathf.Clamp(transform.position.x, -size, xSize), Mathf.Clamp(transform.position.y, -size, ySize), Mathf.Clamp(transform.position.z, -zSize, -(zSize - 80)));
                                 }
                             }
 
@@ -191,7 +191,7 @@ public class TouchCamera : MonoBehaviour
                             size = 40 - GetComponent<Camera>().orthographicSize;
 
                             zSize = 80 - GetComponent<Camera>().orthographicSize;
-                            zSizex = 80 - GetComponent<Camera>().orthographicSize;
+                            xSize = 80 - GetComponent<Camera>().orthographicSize;
                             ySize = 55 - GetComponent<Camera>().orthographicSize;
                             if (inBattle == true)
                             {
@@ -207,13 +207,13 @@ public class TouchCamera : MonoBehaviour
                             {
                                 if (inBattle == false)
                                 {
-                                    transform.position = new Vector3(Mathf.Clamp(transform.position.x, -size, zSizex), Mathf.Clamp(transform.position.y, -size, ySize), Mathf.Clamp(transform.position.z, -zSize, size));
+                                    transform.position = new Vector3(Mathf.Clamp(transform.position.x, -size, xSize), Mathf.Clamp(transform.position.y, -size, ySize), Mathf.Clamp(transform.position.z, -zSize, size));
                                 }
                                 else
                                 {
                                     // The same upper bound -(zSize-80) as in the one-finger branch;
                                     // at size 20 that gives z in [-360, -280].
-                                    transform.position = new Vector3(Mathf.Clamp(transform.position.x, -size, zSizex), Mathf.Clamp(transform.position.y, -size, ySize), Mathf.Clamp(transform.position.z, -zSize, -(zSize - 80)));
+                                    transform.position = new Vector3(Mathf.Clamp(transform.position.x, -size, xSize), Mathf.Clamp(transform.position.y, -size, ySize), Mathf.Clamp(transform.position.z, -zSize, -(zSize - 80)));
                                 }
                             }
 
