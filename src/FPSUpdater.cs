@@ -29,7 +29,7 @@ public class FPSUpdater : MonoBehaviour
         else
         {
             // Average over the window, e.g. 60 frames in 1.0 s shows "FPS: 60.0".
-            currentFramerate = (float)frameCounter / timeCounter;
+            currentFramerate = frameCounter / timeCounter;
             frameCounter = 0;
             timeCounter = 0.0f;
             valueText.text = "FPS: " + currentFramerate.ToString("F1");

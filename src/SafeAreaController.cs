@@ -12,7 +12,7 @@ public class SafeAreaController : MonoBehaviour
 
         if(paddingX > 0)
         {
-            panel.localPosition = new Vector2((int)(paddingX / 2), 0);
+            panel.localPosition = new Vector2(paddingX / 2, 0);
         }
     }
 }

@@ -200,7 +200,7 @@ public class TouchCamera : MonoBehaviour
                             if (isLerping == false)
                             {
 
-                                transform.position -= transform.TransformDirection((Vector3)(((newTouchPositions[0] + newTouchPositions[1] - screen) * GetComponent<Camera>().orthographicSize) / screen.y));
+                                transform.position -= transform.TransformDirection(((newTouchPositions[0] + newTouchPositions[1] - screen) * GetComponent<Camera>().orthographicSize) / screen.y);
                             }
 
                             if (isLerping == false)
