@@ -585,8 +585,7 @@ public class SaveManager : MonoBehaviour
                     GameObject activeDragon = Instantiate(allDragon.prefab);
                     activeDragon.transform.parent = cave.transform;
                     activeDragon.transform.localPosition = caveIdentifier.spawnPos[i];
-                    int rotY = UnityEngine.Random.Range(-45, 45);
-                    activeDragon.transform.localRotation = Quaternion.Euler(0, rotY, 0);
+                    activeDragon.transform.localRotation = Quaternion.Euler(0, UnityEngine.Random.Range(-45, 45), 0);
                 }
             }
         }
@@ -616,8 +615,7 @@ public class SaveManager : MonoBehaviour
                         activeDragon = Instantiate(allDragon.prefab);
                         activeDragon.transform.parent = habitat.transform;
                         activeDragon.transform.localPosition = habitatIdentifier.spawnPos[habitatIdentifier.allDragons[i].spawnPos];
-                        int rotY = UnityEngine.Random.Range(-45, 45);
-                        activeDragon.transform.localRotation = Quaternion.Euler(0, rotY, 0);
+                        activeDragon.transform.localRotation = Quaternion.Euler(0, UnityEngine.Random.Range(-45, 45), 0);
                     }
 
                     AllDragon newDragon = new AllDragon();
@@ -687,8 +685,7 @@ public class SaveManager : MonoBehaviour
                     GameObject activeDragon = Instantiate(allDragon.prefab);
                     activeDragon.transform.parent = park.transform;
                     activeDragon.transform.localPosition = parkIdentifier.spawnPos[parkIdentifier.allDragons[i].spawnPos];
-                    int rotY = UnityEngine.Random.Range(-45, 45);
-                    activeDragon.transform.localRotation = Quaternion.Euler(0, rotY, 0);
+                    activeDragon.transform.localRotation = Quaternion.Euler(0, UnityEngine.Random.Range(-45, 45), 0);
                     if (parkIdentifier.allDragons[i].remaingGrowingTime > 0)
                     {
                         activeDragon.GetComponent<DragonMover>().smallDragon = true;
