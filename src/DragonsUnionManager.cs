@@ -460,8 +460,7 @@ public class DragonsUnionManager : MonoBehaviour
             List<string> lastDataList = new List<string>(lastData.Split(new string[1] { "|" }, StringSplitOptions.RemoveEmptyEntries));
             List<string> newDataList = new List<string>(data.Split(new string[1] { "|" }, StringSplitOptions.RemoveEmptyEntries));
             List<string> messagesToAdd = new List<string>();
-            List<string> messagesToRemove = new List<string>();
-            messagesToRemove = lastDataList.Except(newDataList).ToList();
+            List<string> messagesToRemove = lastDataList.Except(newDataList).ToList();
             foreach (string oldMessage in lastDataList)
             {
                 newDataList.Remove(oldMessage);
