@@ -150,10 +150,11 @@ public class MasterDragonController : MonoBehaviour
             dragon.GetComponent<MultiplayerDragon>().speedBoostAmount = 0;
 
             // A dragon spawned while the ability ran has no Rage child.
-            if (dragon.Find("Rage") != null)
+            Transform rage = dragon.Find("Rage");
+            if (rage != null)
             {
-                dragon.Find("Rage").GetComponent<ParticleSystem>().Stop();
-                Destroy(dragon.Find("Rage").gameObject, 2f);
+                rage.GetComponent<ParticleSystem>().Stop();
+                Destroy(rage.gameObject, 2f);
             }
         }
     }
@@ -165,10 +166,11 @@ public class MasterDragonController : MonoBehaviour
         foreach (Transform dragon in MultiplayerManager.spawnedMultiplayerDragons)
         {
             // A dragon spawned while the ability ran has no Healing child.
-            if (dragon.Find("Healing") != null)
+            Transform healing = dragon.Find("Healing");
+            if (healing != null)
             {
-                dragon.Find("Healing").GetComponent<ParticleSystem>().Stop();
-                Destroy(dragon.Find("Healing").gameObject, 2f);
+                healing.GetComponent<ParticleSystem>().Stop();
+                Destroy(healing.gameObject, 2f);
             }
         }
 
